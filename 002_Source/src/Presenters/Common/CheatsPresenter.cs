@@ -1,0 +1,114 @@
+using System;
+using System.Linq;
+using CyvoVia.Core;
+using CyvoVia.Gourmania.Model;
+using CyvoVia.Gourmania.View.Common;
+
+namespace CyvoVia.Gourmania.Presentation.Common
+{
+    internal sealed class CheatsPresenter : Presenter<ICheatsView>
+    {
+        #region Fields
+
+        private bool mDisposing;
+
+        #endregion
+
+        #region Methods
+
+        protected override void OnCreateView()
+        {
+            base.OnCreateView();
+
+            View.Apply += OnApply;
+            View.Close += OnClose;
+        }
+
+        private void OnApply(string pValue)
+        {
+            if (!Alive)
+                return;
+
+            if (!string.IsNullOrEmpty(pValue))
+            {
+                mDisposing = true;
+
+                Model.Run(() =>
+                {
+                    if (!Alive)
+                        return;
+
+                    try
+                    {
+                        Log.Info(LogTag, pValue);
+
+                        string[] pArgs = pValue.Split(' ');
+                        string pCommand = pArgs[0].ToLowerInvariant();
+                      	pArgs = pArgs.Skip(count: 1).ToArray();
+
+                      	ApplyCommand(pCommand, pArgs);
+                    }
+                    finally
+                    {
+                        Dispose();
+                    }
+                });
+            }
+            else
+            {
+                Dispose();
+            }
+        }
+
+        protected override void OnClose()
+        {
+            if (!Alive && mDisposing)
+                return;
+
+            Dispose();
+        }
+
+        private void ApplyCommand(string pCommand, string[] pArgs)
+        {
+            switch (pCommand)
+            {
+                case "money":
+                    ApplyMoney(pArgs);
+                    break;
+
+                case "levels":
+                    ApplyLevel(pArgs);
+                    break;
+
+                case "reset":
+                    ApplyReset(pArgs);
+                    break;
+            }
+        }
+
+        private void ApplyMoney(string[] pArgs)
+        {
+            int pCount;
+            if (pArgs.Length != 1 || !int.TryParse(pArgs[0], out pCount) || pCount <= 0)
+                return;
+
+            UserData.GainItem(UserData.Items.All[3], pCount);
+        }
+
+        private void ApplyLevel(string[] pArgs)
+        {
+            int pLevels;
+            if (pArgs.Length != 1 || !int.TryParse(pArgs[0], out pLevels) || pLevels <= 0)
+                return;
+
+            UserData.GainLevel(pLevels);
+        }
+
+        private void ApplyReset(string[] pArgs)
+        {
+            UserData.Reset();
+        }
+
+        #endregion
+    }
+}

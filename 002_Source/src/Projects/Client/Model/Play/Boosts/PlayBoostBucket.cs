@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using System.Linq;
+using CyvoVia.Gourmania.Model.Play.Combinations;
+using CyvoVia.Gourmania.Model.Play.Field;
+using CyvoVia.Gourmania.Model.Play.Objects;
+
+namespace CyvoVia.Gourmania.Model.Play.Boosts
+{
+  public sealed class PlayBoostBucket : PlayBoost
+  {
+    public PlayBoostBucket() { }
+
+    #region Properties
+    public override IList<PlayObject> Affected
+    {
+      get
+      {
+        var lObject = Object as PlayObjectColor;
+        if (lObject == null)
+          return null;
+
+        var lResult = Field.Matrix.Objects.Where(i => i.CanMatchWith(lObject) && !i.IsFrozen).ToList();
+        return lResult.Count > 0 ? lResult : null;
+      }
+    }
+    #endregion
+
+    #region Methods
+    internal override PlayFieldChange GetChange(Combination pCombination)
+    {
+      var lChange = new PlayFieldChange();
+      lChange.Animate(new PlayFieldAnimation { Position = pCombination.MainObject.Position, Type = PlayFieldAnimation.AnimationType.BoostBucket });
+      return lChange;
+    }
+    #endregion
+  }
+}
