@@ -759,7 +759,7 @@ namespace CyvoVia.Gourmania.Model.User
             {
                 switch (pProduct.Type)
                 {
-                    case BankProductType.Item:
+                    case ProductType.Life: case ProductType.Days:
                         UserItem lItem = Items.All[pProduct.Id];
                         if (lItem.Item.Type == "vip")
                         {

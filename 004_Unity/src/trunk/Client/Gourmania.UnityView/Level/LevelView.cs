@@ -373,7 +373,7 @@ namespace CyvoVia.Gourmania.View.Level
 			if (this.Field.Level.Type == LevelType.Collection && this.Field.Level.Targets.IsCollectionObject(pType))
 				return String.Format("level_object_coll_{0}", this.Field.Level.Id);
 
-			if (pType == LevelElementType.CookieBreakableBlock)
+			if (pType == LevelElementType.MegaBoom)
 				return "super_boom";
 
 			return String.Format("level_object_{0}", (Int32)pType);
@@ -738,14 +738,14 @@ namespace CyvoVia.Gourmania.View.Level
 				pView.transform.DOKill(true);
 				pView.UpdateAlive(false);
 
-				if (pCombinationType == CombinationType.CookieBreakableBlock)
+				if (pCombinationType == CombinationType.Mouse)
 				{
 					pView.gameObject.SetSortingLayer("Overlay");
 
 					yield return new WaitForSeconds(0.3f);
 				}
 
-				if (pView.Object.Type != LevelElementType.Mega)
+				if (pView.Object.Type != LevelElementType.MegaBoom)
 				{
 					float lDelay = UnityEngine.Random.value * 0.2f;
 					Tweener lDestroyTween = pView.transform.DOScale(0, 0.3F).SetDelay(lDelay);
@@ -860,7 +860,7 @@ namespace CyvoVia.Gourmania.View.Level
 					pChange.SetShiftStart(iCopy.Key, lNewPosition);
 				}
 
-				LevelObjectView lObjectView = this.CreateLevelObjectView(iCopy.Key, iCopy.Value, iCopy.Key.Type != LevelElementType.Mega, (lMaxY - lShiftFrom.y) * ShiftTime);
+				LevelObjectView lObjectView = this.CreateLevelObjectView(iCopy.Key, iCopy.Value, iCopy.Key.Type != LevelElementType.MegaBoom, (lMaxY - lShiftFrom.y) * ShiftTime);
 
 				if (pChange.Shifted.Count == 0)
 				{
@@ -1064,7 +1064,7 @@ namespace CyvoVia.Gourmania.View.Level
 
 		private Boolean IsNeedMoveToPanel(PlayObject pObject, CombinationType pCombinationType)
 		{
-			if (pCombinationType == CombinationType.Mega || pCombinationType == CombinationType.CookieBreakableBlock)
+			if (pCombinationType == CombinationType.Changed || pCombinationType == CombinationType.Mouse)
 				return false;
 
 			if (pObject is PlayObjectEgg && pObject.State != pObject.MaxState)

@@ -67,7 +67,7 @@ namespace CyvoVia.Gourmania.View.Level.Panels
             {
                 foreach (GameObject lObject in FoxObjects)
                 {
-                    lObject.SetActive(Statistics.Level.Type == LevelType.Game);
+                    lObject.SetActive(Statistics.Level.Type == LevelType.Boss);
                 }
             }
 
@@ -80,7 +80,7 @@ namespace CyvoVia.Gourmania.View.Level.Panels
             {
                 int iType = lPair.Key;
 
-                bool lDiamondCollection = Statistics.Level.Type == LevelType.Dig &&
+                bool lDiamondCollection = Statistics.Level.Type == LevelType.Collection &&
                                           Statistics.Level.Targets.IsCollectionObject((LevelElementType)iType);
 
                 Sprite lSprite = lDiamondCollection
@@ -125,7 +125,7 @@ namespace CyvoVia.Gourmania.View.Level.Panels
                 ScoreBar.value = Statistics.Percent;
                 ScoreBar.onValueChanged.Invoke(ScoreBar.value);
 
-                if (Statistics.Level.Type == LevelType.Game)
+                if (Statistics.Level.Type == LevelType.Boss)
                 {
                     HealthBar.minValue = 0;
                     HealthBar.maxValue = Statistics.NeededObjects;
@@ -152,7 +152,7 @@ namespace CyvoVia.Gourmania.View.Level.Panels
 
         public GameObject GetTarget(int pType)
         {
-            if (Statistics.Level.Type != LevelType.Game)
+            if (Statistics.Level.Type != LevelType.Boss)
             {
                 GameObject lTarget;
                 if (mTargets.TryGetValue(pType, out lTarget))
@@ -175,7 +175,7 @@ namespace CyvoVia.Gourmania.View.Level.Panels
             ScoreBar.DOKill(false);
             ScoreBar.DOValue(Statistics.GetPercent(Container.CollectedObjects), 0.5f);
 
-            if (Statistics.Level.Type == LevelType.Game)
+            if (Statistics.Level.Type == LevelType.Boss)
             {
                 HealthBar.DOKill(false);
                 HealthBar.DOValue(Math.Max(0, Statistics.NeededObjects - Container.CollectedObjects), 0.5f);
@@ -199,7 +199,7 @@ namespace CyvoVia.Gourmania.View.Level.Panels
             ScoreBar.DOKill(false);
             ScoreBar.DOValue(Statistics.GetPercent(Container.CollectedObjects), 0.5f);
 
-            if (Statistics.Level.Type == LevelType.Game)
+            if (Statistics.Level.Type == LevelType.Boss)
             {
                 HealthBar.DOKill(false);
                 HealthBar.DOValue(Math.Max(0, Statistics.NeededObjects - Container.CollectedObjects), 0.5f);
@@ -248,7 +248,7 @@ namespace CyvoVia.Gourmania.View.Level.Panels
                 Text lTargetText = lTargetParent.GetComponentsInChildren<Text>(true)[0];
                 Transform lTargetStar = lTargetParent.transform.Find("Complete");
 
-                if (Statistics.Level.Type != LevelType.Game)
+                if (Statistics.Level.Type != LevelType.Boss)
                 {
                     int lCollected = Container.Collected[pType];
                     int lNeeded = Targets.NeedObjects[pType];
@@ -271,7 +271,7 @@ namespace CyvoVia.Gourmania.View.Level.Panels
 
         private void UpdateBars()
         {
-            bool lFoxMode = Statistics.Level.Type == LevelType.Game &&
+            bool lFoxMode = Statistics.Level.Type == LevelType.Boss &&
                             Container.CollectedObjects < Statistics.NeededObjects;
 
             ScoreBar.gameObject.SetActive(!lFoxMode);

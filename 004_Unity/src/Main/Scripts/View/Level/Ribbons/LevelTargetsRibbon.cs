@@ -24,9 +24,9 @@ namespace CyvoVia.Gourmania.View.Level.Ribbons
         {
             base.OnCreateView();
 
-            ContainerNormal.SetActive(Level.Type != LevelType.BossFox);
-            ContainerFox.SetActive(Level.Type == LevelType.BossFox);
-            if (Level.Type == LevelType.BossFox)
+            ContainerNormal.SetActive(Level.Type != LevelType.Boss);
+            ContainerFox.SetActive(Level.Type == LevelType.Boss);
+            if (Level.Type == LevelType.Boss)
             {
                 if (Level.Fair != null)
                 {
@@ -91,7 +91,7 @@ namespace CyvoVia.Gourmania.View.Level.Ribbons
         private void CreateTargets()
         {
             int lIndex = 0;
-            GameObject lContainer = Level.Type == LevelType.BossFox ? ContainerFox : ContainerNormal;
+            GameObject lContainer = Level.Type == LevelType.Boss ? ContainerFox : ContainerNormal;
 
             foreach (var lKvp in Level.Targets.NeedObjects)
             {
@@ -115,7 +115,7 @@ namespace CyvoVia.Gourmania.View.Level.Ribbons
                 TargetTween(lImage.transform).PrependInterval(0.2f*lIndex++);
 
                 Text lText = lTargetPlacer.GetComponentsInChildren<Text>(true)[0];
-                if (Level.Type != LevelType.BossFox)
+                if (Level.Type != LevelType.Boss)
                 {
                     lText.text = string.Format("{0}", lKvp.Value);
                 }

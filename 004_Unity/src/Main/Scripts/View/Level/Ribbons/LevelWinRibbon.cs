@@ -18,9 +18,9 @@ namespace CyvoVia.Gourmania.View.Level.Ribbons
         {
             base.OnCreateView();
 
-            ContainerNormal.SetActive(Level.Type != LevelType.BossFox);
-            ContainerFox.SetActive(Level.Type == LevelType.BossFox);
-            if (Level.Type == LevelType.BossFox)
+            ContainerNormal.SetActive(Level.Type != LevelType.Boss);
+            ContainerFox.SetActive(Level.Type == LevelType.Boss);
+            if (Level.Type == LevelType.Boss)
             {
                 if (Level.Fair != null)
                 {

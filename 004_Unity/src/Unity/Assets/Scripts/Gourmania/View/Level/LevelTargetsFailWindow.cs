@@ -42,7 +42,7 @@ namespace CyvoVia.Gourmania.View.Level
 		{
 			base.OnCreateView ();
 
-			bool isKarat = Statistics.Level.Type == LevelType.Karat;
+			bool isKarat = Statistics.Level.Type == LevelType.Boss;
 			
 			ContainerNormal.SetActive (!isKarat);
 			ContainerFox.SetActive (isKarat);
