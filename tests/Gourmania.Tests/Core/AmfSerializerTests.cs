@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using CyvoVia.Core;
 using CyvoVia.Core.Serialization;
 using Xunit;
 
@@ -47,7 +48,7 @@ namespace Gourmania.Tests.Core
         }
 
         [Fact]
-        public void ReadsHandWrittenBytesFromDeflateStream()
+        public void ReadsHandWrittenBytesThroughProgressAndDeflateStreams()
         {
             var amf = new byte[]
             {
@@ -70,8 +71,13 @@ namespace Gourmania.Tests.Core
             packed.Position = 0;
 
             object value;
-            using (var inflate = new DeflateStream(packed, CompressionMode.Decompress))
-                value = AmfSerializer.Deserialize(inflate);
+            var progress = new List<float>();
+            using (var progressStream = new ProgressStream(packed))
+            {
+                progressStream.BytesRead += (sender, args) => progress.Add((float)args.StreamPosition / args.StreamLength);
+                using (var inflate = new DeflateStream(progressStream, CompressionMode.Decompress))
+                    value = AmfSerializer.Deserialize(inflate);
+            }
 
             var root = (IDictionary<string, object>)value;
             Assert.Equal(128, root["a"]);
@@ -83,6 +89,7 @@ namespace Gourmania.Tests.Core
             Assert.Equal(true, ((IDictionary<string, object>)e[1])["x"]);
             Assert.Same(e, root["f"]);
             Assert.Equal(new Dictionary<string, object> { { "k", false }, { "0", 7 } }, root["g"]);
+            Assert.Equal(1f, progress[progress.Count - 1]);
         }
 
         [Fact]
