@@ -93,6 +93,23 @@ namespace Gourmania.Tests.Core
         }
 
         [Fact]
+        public void WritesStringObjectAndTraitReferences()
+        {
+            var a = new Dictionary<string, object> { { "a", 1 } };
+            var b = new Dictionary<string, object> { { "a", "a" } };
+
+            AmfSerializer.Serialize(new List<object> { a, a, b }, out var bytes);
+
+            Assert.Equal(new byte[]
+            {
+                0x09, 0x07, 0x01,                               // dense array of 3
+                0x0A, 0x0B, 0x01, 0x03, 0x61, 0x04, 0x01, 0x01, // { a: 1 }, traits inline
+                0x0A, 0x02,                                     // object reference 1
+                0x0A, 0x01, 0x00, 0x06, 0x00, 0x01,             // traits reference 0, { a: "a" } by string references
+            }, bytes);
+        }
+
+        [Fact]
         public void TruncatedDataThrows()
         {
             Assert.Throws<EndOfStreamException>(() => AmfSerializer.Deserialize(new byte[] { 0x06, 0x09, 0x61 }));
