@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CyvoVia.Core.Serialization;
 using CyvoVia.Gourmania.Model.Static.Drops;
 using CyvoVia.Gourmania.Model.Static.Episodes;
 using CyvoVia.Gourmania.Model.Static.Fairs;
@@ -42,22 +43,22 @@ namespace CyvoVia.Gourmania.Model.Static
             Items = ReadMap(lRoot, "items", (id, d) => new Item
             {
                 Id = id,
-                Type = d.ContainsKey("type") ? (string)d["type"] : "",
+                Type = d.ToString("type") ?? "",
                 Value = ReadInt(d, "value"),
                 Count = ReadInt(d, "count"),
                 Level = ReadInt(d, "level"),
                 RestTime = ReadInt(d, "rest"),
                 ActionTime = ReadInt(d, "action"),
                 AdvertisingCount = ReadInt(d, "ads"),
-                UseDrop = d.ContainsKey("usedrop") ? ((IDictionary<string, object>)d["usedrop"]).ToDictionary(i => i.Key, i => Convert.ToSingle(i.Value)) : null
+                UseDrop = d.ToDictionary<string, float>("usedrop")
             });
             foreach (var lPair in ReadObject(lRoot, "items"))
             {
                 Items[int.Parse(lPair.Key)].Price = ReadPrice((IDictionary<string, object>)lPair.Value);
             }
 
-            Drops = ReadObject(lRoot, "drops").ToDictionary(i => i.Key,
-                i => new Drop(i.Key, ((IDictionary<string, object>)i.Value).ToDictionary(p => Items[int.Parse(p.Key)], p => Convert.ToInt32(p.Value))));
+            var lDrops = ReadObject(lRoot, "drops");
+            Drops = lDrops.Keys.ToDictionary(i => i, i => new Drop(i, lDrops.ToDictionary<int, int>(i).ToDictionary(p => Items[p.Key], p => p.Value)));
 
             var lLegend = ReadObject(lRoot, "cells");
             Levels = ReadMap(lRoot, "levels", (id, d) => ReadLevel(id, d, lLegend, lElements));
@@ -67,7 +68,7 @@ namespace CyvoVia.Gourmania.Model.Static
                 Id = id,
                 Level = ReadInt(d, "level"),
                 Friends = ReadInt(d, "friends"),
-                Time = ReadInt(d, "time"),
+                Time = d.ToLong("time"),
                 Price = ReadPrice(d)
             });
 
@@ -82,12 +83,12 @@ namespace CyvoVia.Gourmania.Model.Static
 
         private Level ReadLevel(int pId, IDictionary<string, object> pData, IDictionary<string, object> pLegend, IDictionary<int, LevelElement> pElements)
         {
-            var lRows = (IList<object>)pData["cells"];
-            var lLegend = pData.ContainsKey("legend") ? (IDictionary<string, object>)pData["legend"] : new Dictionary<string, object>();
-            var lCells = new LevelCell[((string)lRows[0]).Length, lRows.Count];
+            var lRows = pData.ToList<string>("cells");
+            var lLegend = ReadObject(pData, "legend");
+            var lCells = new LevelCell[lRows[0].Length, lRows.Count];
             for (int y = 0; y < lRows.Count; y++)
             {
-                var lRow = (string)lRows[y];
+                var lRow = lRows[y];
                 for (int x = 0; x < lRow.Length; x++)
                 {
                     object lCell;
@@ -102,7 +103,7 @@ namespace CyvoVia.Gourmania.Model.Static
                     LevelElement lElement = null;
                     if (lObject != null)
                     {
-                        pElements.TryGetValue(Convert.ToInt32(lObject), out lElement);
+                        pElements.TryGetValue(CyvoVia.Core.Serialization.Convert.ToInt(lObject), out lElement);
                     }
                     lCells[x, y] = new LevelCell
                     {
@@ -124,14 +125,14 @@ namespace CyvoVia.Gourmania.Model.Static
                 Moves = ReadInt(pData, "moves"),
                 IsMouse = ReadBool(pData, "mouse"),
                 Cells = lCells,
-                Random = ReadObject(pData, "random").ToDictionary(i => pElements[int.Parse(i.Key)], i => Convert.ToSingle(i.Value)),
-                Limits = ReadObject(pData, "limits").ToDictionary(i => int.Parse(i.Key), i => Convert.ToInt32(i.Value)),
+                Random = pData.ToDictionary<int, float>("random").ToDictionary(i => pElements[i.Key], i => i.Value),
+                Limits = pData.ToDictionary<int, int>("limits") ?? new Dictionary<int, int>(),
                 Targets = new LevelTargets
                 {
-                    NeedObjects = ReadObject(pData, "targets").ToDictionary(i => int.Parse(i.Key), i => Convert.ToInt32(i.Value)),
+                    NeedObjects = pData.ToDictionary<int, int>("targets"),
                     BossNeedCount = ReadInt(pData, "boss"),
-                    Stars = ((IList<object>)pData["stars"]).Select(Convert.ToInt32).ToList(),
-                    CollectionObjects = pData.ContainsKey("collection") ? new HashSet<int>(((IList<object>)pData["collection"]).Select(Convert.ToInt32)) : new HashSet<int>()
+                    Stars = pData.ToList<int>("stars"),
+                    CollectionObjects = new HashSet<int>(pData.ToList<int>("collection") ?? new int[0])
                 }
             };
         }
@@ -139,11 +140,10 @@ namespace CyvoVia.Gourmania.Model.Static
         private Fair ReadFair(int pId, IDictionary<string, object> pData)
         {
             var lFair = new Fair { Id = pId, Levels = new Dictionary<int, FairLevel>() };
-            var lLevels = (IList<object>)pData["levels"];
+            var lLevels = pData.ToList<IDictionary<string, object>>("levels");
             for (int i = 0; i < lLevels.Count; i++)
             {
-                var lData = (IDictionary<string, object>)lLevels[i];
-                var lFairLevel = new FairLevel { Id = i + 1, Fair = lFair, Level = Levels[ReadInt(lData, "level")], Reset = ReadInt(lData, "reset") };
+                var lFairLevel = new FairLevel { Id = i + 1, Fair = lFair, Level = Levels[ReadInt(lLevels[i], "level")], Reset = ReadInt(lLevels[i], "reset") };
                 lFair.Levels.Add(lFairLevel.Id, lFairLevel);
                 lFairLevel.Level.Fair = lFair;
                 lFairLevel.Level.FairLevel = lFairLevel;
@@ -154,11 +154,11 @@ namespace CyvoVia.Gourmania.Model.Static
 
         private ItemPrice ReadPrice(IDictionary<string, object> pData)
         {
-            if (!pData.ContainsKey("price"))
+            var lPrice = pData.ToDictionary("price");
+            if (lPrice == null)
             {
                 return null;
             }
-            var lPrice = (IDictionary<string, object>)pData["price"];
             return new ItemPrice(Items[ReadInt(lPrice, "item")], ReadInt(lPrice, "count"));
         }
 
@@ -166,8 +166,7 @@ namespace CyvoVia.Gourmania.Model.Static
 
         private static IDictionary<string, object> ReadObject(IDictionary<string, object> pData, string pKey)
         {
-            object lValue;
-            return pData.TryGetValue(pKey, out lValue) ? (IDictionary<string, object>)lValue : new Dictionary<string, object>();
+            return pData.ToDictionary(pKey) ?? new Dictionary<string, object>();
         }
 
         /// <summary>
@@ -180,19 +179,18 @@ namespace CyvoVia.Gourmania.Model.Static
 
         private static int ReadInt(IDictionary<string, object> pData, string pKey)
         {
-            object lValue;
-            return pData.TryGetValue(pKey, out lValue) ? Convert.ToInt32(lValue) : 0;
+            return (int)pData.ToLong(pKey);
         }
 
         private static bool ReadBool(IDictionary<string, object> pData, string pKey)
         {
             object lValue;
-            return pData.TryGetValue(pKey, out lValue) && Convert.ToBoolean(lValue);
+            return pData.TryGetValue(pKey, out lValue) && System.Convert.ToBoolean(lValue);
         }
 
         private static T ReadEnum<T>(IDictionary<string, object> pData, string pKey)
         {
-            return (T)Enum.Parse(typeof(T), (string)pData[pKey]);
+            return (T)Enum.Parse(typeof(T), pData.ToString(pKey));
         }
 
         #endregion
