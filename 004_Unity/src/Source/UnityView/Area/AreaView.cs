@@ -14,6 +14,7 @@ using CyvoVia.Gourmania.View.Area;
 using CyvoVia.Gourmania.View.Common;
 using UnityEngine;
 using UnityEngine.UI;
+using Serialization = CyvoVia.Core.Serialization;
 
 namespace CyvoVia.Gourmania.View.Area {
 	internal sealed class AreaView : SceneView, IAreaView {

@@ -217,7 +217,7 @@ namespace CyvoVia.Gourmania.View
                 throw new Exception("Create view error");
             }
 
-            if (lView.GetType().IsAssignableFrom(pType))
+            if (!pType.IsAssignableFrom(lView.GetType()))
             {
                 throw new Exception("Invalid implementation of "+pType.Name);
             }

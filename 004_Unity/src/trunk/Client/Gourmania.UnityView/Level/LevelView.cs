@@ -525,44 +525,44 @@ namespace CyvoVia.Gourmania.View.Level
 					case PlayFieldAnimation.AnimationType.Match4:
 						yield return this.StartCoroutine(this.AnimateMatch4(iAnimation));
 						break;
-					case PlayFieldAnimation.AnimationType.Match3:
+					case PlayFieldAnimation.AnimationType.MatchCross:
 						this.Shake();
 						this.AddEffect("match_cross", iAnimation.Position);
 						yield return new WaitForSeconds(0.7f);
 						break;
-					case PlayFieldAnimation.AnimationType.MegaBoomActivate:
+					case PlayFieldAnimation.AnimationType.MegaBoom:
 						yield return this.StartCoroutine(this.AnimateMegaBoom(iAnimation));
 						break;
-					case PlayFieldAnimation.AnimationType.SplintHorBoost:
+					case PlayFieldAnimation.AnimationType.TurboSplinterHorizontal:
 						this.PlayEffect(this.EffectsSounds.BoostSplinter);
 						this.AddEffect("boost_turbosplinter_hor", new Vector2i(3, iAnimation.Position.y));
 						break;
-					case PlayFieldAnimation.AnimationType.SplintVerBoost:
+					case PlayFieldAnimation.AnimationType.TurboSplinterVertical:
 						this.PlayEffect(this.EffectsSounds.BoostSplinter);
 						this.AddEffect("boost_turbosplinter_vert", new Vector2i(iAnimation.Position.x, 3));
 						break;
-					case PlayFieldAnimation.AnimationType.OvenBoost:
+					case PlayFieldAnimation.AnimationType.Oven:
 						this.PlayEffect(this.EffectsSounds.BoostOven);
 						this.AddEffect("boost_oven", new Vector2i(3, 3));
 						break;
-					case PlayFieldAnimation.AnimationType.SuperFruitBoost:
+					case PlayFieldAnimation.AnimationType.SuperFruit:
 						this.PlayEffect(this.EffectsSounds.BoostSuperFruit);
 						yield return this.StartCoroutine(this.AnimateMatch4(iAnimation));
 						break;
-					case PlayFieldAnimation.AnimationType.BlenderBoost:
+					case PlayFieldAnimation.AnimationType.Mixer:
 						this.AddEffect("mixer", iAnimation.Position);
 						yield return new WaitForSeconds(0.6f);
 						break;
-					case PlayFieldAnimation.AnimationType.ScoopBoost:
+					case PlayFieldAnimation.AnimationType.BoostScoop:
 						this.PlayEffect(this.EffectsSounds.BoostScoop);
 						this.AddEffect("boost_scoop", iAnimation.Position);
 						yield return new WaitForSeconds(0.8f);
 						break;
-					case PlayFieldAnimation.AnimationType.SplintBoost:
+					case PlayFieldAnimation.AnimationType.BoostSplinter:
 						this.PlayEffect(this.EffectsSounds.BoostSplinter);
 						this.AddEffect("boost_splinter", new Vector2i(3, iAnimation.Position.y));
 						break;
-					case PlayFieldAnimation.AnimationType.CookerBoost:
+					case PlayFieldAnimation.AnimationType.BoostCooker:
 						this.PlayEffect(this.EffectsSounds.BoostCooker);
 						this.AddEffect("boost_cooker", new Vector2i(3, 3));
 
@@ -575,12 +575,12 @@ namespace CyvoVia.Gourmania.View.Level
 
 						yield return new WaitForSeconds(0.5f);
 						break;
-					case PlayFieldAnimation.AnimationType.BucketBoost:
+					case PlayFieldAnimation.AnimationType.BoostBucket:
 						this.PlayEffect(this.EffectsSounds.BoostBucket);
 						this.AddEffect("boost_bucket", iAnimation.Position);
 						yield return new WaitForSeconds(0.5f);
 						break;
-					case PlayFieldAnimation.AnimationType.PrimusBoost:
+					case PlayFieldAnimation.AnimationType.BoostPrimus:
 						this.PlayEffect(this.EffectsSounds.BoostPrimus);
 						this.AddEffect("boost_primus", new Vector2i(3, 3));
 						yield return new WaitForSeconds(0.8f);
@@ -685,11 +685,11 @@ namespace CyvoVia.Gourmania.View.Level
 			if (lCollider != null)
 				lCollider.enabled = false;
 
-			if (this.mLastAnimation != null && (this.mLastAnimation.Type == PlayFieldAnimation.AnimationType.SplintBoost || this.mLastAnimation.Type == PlayFieldAnimation.AnimationType.SplintHorBoost))
+			if (this.mLastAnimation != null && (this.mLastAnimation.Type == PlayFieldAnimation.AnimationType.BoostSplinter || this.mLastAnimation.Type == PlayFieldAnimation.AnimationType.TurboSplinterHorizontal))
 			{
 				yield return new WaitForSeconds(0.3f * pView.Object.Position.x);
 			}
-			else if (this.mLastAnimation != null && this.mLastAnimation.Type == PlayFieldAnimation.AnimationType.SplintVerBoost)
+			else if (this.mLastAnimation != null && this.mLastAnimation.Type == PlayFieldAnimation.AnimationType.TurboSplinterVertical)
 			{
 				yield return new WaitForSeconds(0.3f * pView.Object.Position.y);
 			}
@@ -945,7 +945,7 @@ namespace CyvoVia.Gourmania.View.Level
 		{
 			Single lMaxShiftTime = 0;
 
-			Boolean lNeedSpecialAnimation = pChange.IsOnlyShifted && pChange.Shifted.Count == 2 && pChange.Shifted.Keys.Any(i => i is PlayObjectMixer) && pChange.Sequence.HasAnimation(PlayFieldAnimation.AnimationType.BlenderBoost) && pChange.Sequence.FieldChanges[0] == pChange;
+			Boolean lNeedSpecialAnimation = pChange.IsOnlyShifted && pChange.Shifted.Count == 2 && pChange.Shifted.Keys.Any(i => i is PlayObjectMixer) && pChange.Sequence.HasAnimation(PlayFieldAnimation.AnimationType.Mixer) && pChange.Sequence.FieldChanges[0] == pChange;
 
 			foreach (KeyValuePair<PlayObject, IList<Vector2i>> iShift in pChange.Shifted)
 			{

@@ -58,7 +58,7 @@ namespace CyvoVia.Gourmania.View.Level.Panels
         protected override void OnCreateView()
         {
             base.OnCreateView();
-            UnityEngine.Object.FindObjectOfType<View.Level.LevelView>().TargetsPanel = this;
+            UnityEngine.Object.FindObjectOfType<LevelView>().TargetsPanel = this;
 
             RectTransform lRect = GetComponent<RectTransform>();
             lRect.sizeDelta = mSwitcher.IsHorizontal ? new Vector2(400, 0) : new Vector2(0, 400);
@@ -67,7 +67,7 @@ namespace CyvoVia.Gourmania.View.Level.Panels
 
         protected override void OnDestroyView()
         {
-            UnityEngine.Object.FindObjectOfType<View.Level.LevelView>().TargetsPanel = null;
+            UnityEngine.Object.FindObjectOfType<LevelView>().TargetsPanel = null;
             base.OnDestroyView();
         }
 
