@@ -1,0 +1,6 @@
+namespace CyvoVia.Gourmania.View.Game
+{
+    sealed class FairFinishWindow : Window, IFairFinishWindow
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CyvoVia.Gourmania.View.Viral
+{
+    sealed class ViralNewCollectionWindow : ViralShareWindow, IViralNewCollectionWindow
+    {
+    }
+}

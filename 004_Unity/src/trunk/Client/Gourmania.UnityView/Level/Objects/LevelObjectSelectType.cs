@@ -1,0 +1,8 @@
+namespace CyvoVia.Gourmania.View.Level.Objects
+{
+	internal enum LevelObjectSelectType
+	{
+		Selected,
+		Boost
+	}
+}
