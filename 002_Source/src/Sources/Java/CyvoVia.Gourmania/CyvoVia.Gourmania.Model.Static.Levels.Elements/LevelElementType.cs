@@ -25,7 +25,6 @@ namespace CyvoVia.Gourmania.Model.Static.Levels.Elements
         TurboSplinter,
         Oven,
         MegaBoom,
-        Ice,
         Boost
     }
 }

@@ -52,7 +52,7 @@ namespace CyvoVia.Gourmania.Model.Play.Boosts
 
       var lObject = Object;
       if (lObject is PlayObjectCat || lObject is PlayObjectMilk || lObject is PlayObjectMouse)
-        lChange.Merge(Field.ActivateObjects(lObject));
+        lChange.Merge(Field.ActivateObjects(new[] { lObject }));
 
       return lChange;
     }
