@@ -193,10 +193,10 @@ namespace CyvoVia.Gourmania.Model.Play.Field
 
 		private void Apply(IList<Combination> pCombinations, PlayFieldChangeSequence pChangeSequence, bool pItem, bool pStart)
 		{
-			bool lCanClearDestroyed = !pItem;
+			bool lCanClearDestroyed = !pItem && !pStart;
 			bool lCanEndDetect = !pItem && !pStart;
 
-			bool lHasCombinations = !pChangeSequence.IsEmpty;
+			bool lHasCombinations = pStart || !pChangeSequence.IsEmpty;
 			bool lCanDirty = !pChangeSequence.HasSwapped(LevelElementType.Mixer);
 
 			if (pCombinations == null)
@@ -412,7 +412,7 @@ namespace CyvoVia.Gourmania.Model.Play.Field
 					lLastFailed |= GenerateRandomCell(lCell);
 				}
 
-				if (!lLastFailed && mCombinationFinder.IsExistCandidate())
+				if (!lLastFailed && mCombinationFinder.IsExistCandidate() || retry == TRY_COUNT - 1)
 				{
 					return;
 				}
@@ -989,7 +989,7 @@ namespace CyvoVia.Gourmania.Model.Play.Field
 				PlayFieldCell lCell = Matrix.GetCell(lObject.Position);
 
 				lObject.Position = lMiddle;
-				lChange.Shift(lObject, lObject.Position, lMiddle);
+				lChange.Shift(lObject, lCell.Position, lMiddle);
 
 				if (!lObject.IsFrozen && lObject.IsMovable && !(lObject is PlayObjectDropDown))
 				{

@@ -84,6 +84,8 @@ namespace CyvoVia.Gourmania.Model.Play.Combinations
             int lCount = 1;
             foreach (Vector2i lDirection in AllDirections)
             {
+                if (lDirection == -Vector2i.Up)
+                    lCount = 1;
                 lCount += EnumerateDirection(pObject, lDirection).Count();
                 if (lCount >= 3)
                     return true;
@@ -254,7 +256,7 @@ namespace CyvoVia.Gourmania.Model.Play.Combinations
                 var lIndex2 = lIndex1 + 1;
                 while (lIndex2 < pLines.Count)
                 {
-                    if (!pAffected(pLines[lIndex1]))
+                    if (!pAffected(pLines[lIndex1]) && !pAffected(pLines[lIndex2]))
                     {
                         PlayObject lIntersect = GetIntersectObject(pLines[lIndex1], pLines[lIndex2]);
                         if (lIntersect != null)
