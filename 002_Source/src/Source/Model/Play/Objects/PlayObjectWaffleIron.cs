@@ -38,7 +38,7 @@ namespace CyvoVia.Gourmania.Model.Play.Objects {
 				lChange.Destroy(lToChange, CombinationType.Changed);
 				this.Field.Matrix.Shift(this, lToChange.Position);
 				lChange.CurveAdd(this, lNewPosition, this.Position);
-				var lElement = LevelElements.GetElement((Int32)LevelElementType.Wafer);
+				var lElement = LevelElements.GetElement((Int32)LevelElementType.Ice);
 				var lNew = this.Field.CreateObject(lElement, lNewPosition);
 				this.Field.Matrix[lNewPosition] = lNew;
 				lChange.Add(lNew, lNewPosition);

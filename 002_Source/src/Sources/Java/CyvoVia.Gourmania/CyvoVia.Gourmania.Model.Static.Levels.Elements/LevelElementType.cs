@@ -25,6 +25,7 @@ namespace CyvoVia.Gourmania.Model.Static.Levels.Elements
         TurboSplinter,
         Oven,
         MegaBoom,
+        Ice,
         Boost
     }
 }
