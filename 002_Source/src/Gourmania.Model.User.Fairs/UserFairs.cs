@@ -9,6 +9,11 @@ namespace CyvoVia.Gourmania.Model.User.Fairs {
         private readonly UserData mUserData;
         private readonly IDictionary<Int32, UserFair> mAll;
 
+        protected UserFairs(UserData pUserData) {
+            mUserData = pUserData;
+            mAll = new Dictionary<Int32, UserFair>();
+        }
+
         public UserData UserData {
             get { return mUserData; }
         }

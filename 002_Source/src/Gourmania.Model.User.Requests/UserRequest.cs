@@ -19,7 +19,7 @@ namespace CyvoVia.Gourmania.Model.User.Requests {
         public static UserRequest CreateLife() {
             return new UserRequest {
                 Status = UserRequestStatus.Out,
-                Type = UserRequestType.Life,
+                Type = UserRequestType.RequestLife,
                 Data = 1
             };
         }
@@ -27,7 +27,7 @@ namespace CyvoVia.Gourmania.Model.User.Requests {
         public static UserRequest CreateEpisode(Int32 pEpisode) {
             return new UserRequest {
                 Status = UserRequestStatus.Out,
-                Type = UserRequestType.Episode,
+                Type = UserRequestType.RequestEpisode,
                 Data = pEpisode
             };
         }

@@ -44,8 +44,8 @@ namespace CyvoVia.Gourmania.Model.User.Fairs
             {
                 switch (State)
                 {
-                    case UserFairState.Enter: return Time + 7 * 24 * 3600;
-                    case UserFairState.Open: return Time + 7 * 24 * 3600;
+                    case UserFairState.Normal: return Time + 7 * 24 * 3600;
+                    case UserFairState.Special: return Time + 7 * 24 * 3600;
                     default: return 0;
                 }
             }

@@ -1,0 +1,8 @@
+namespace CyvoVia.Gourmania.Model.Viral
+{
+    public enum ProfileGender
+    {
+        Male,
+        Female
+    }
+}
