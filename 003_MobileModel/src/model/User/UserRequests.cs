@@ -15,7 +15,7 @@ namespace CyvoVia.Gourmania.Model.User
 		{
 		}
 
-		private static readonly UserRequestType[] ValidTypes = new UserRequestType[] { UserRequestType.Help, UserRequestType.Wish };
+		private static readonly UserRequestType[] ValidTypes = new UserRequestType[] { UserRequestType.RequestEpisode, UserRequestType.RequestLife };
 
 		public MobileUserData UserData
 		{
@@ -58,14 +58,14 @@ namespace CyvoVia.Gourmania.Model.User
 				UserData.Analytics.OnRequest(pRequest, vFriends);
 			}
 
-			if (pRequest.Status != UserRequestStatus.Sent)
+			if (pRequest.Status != UserRequestStatus.Out)
 			{
 				if (Requests != null)
 					Requests.Remove(pRequest);
 			}
 			else
 				AddRequests(vOperation.Requests);
-			if (pRequest.Status == UserRequestStatus.Taked)
+			if (pRequest.Status == UserRequestStatus.Helped)
 				UserData.TakeRequest(pRequest);
 
 			OnChange();

@@ -66,17 +66,17 @@ namespace CyvoVia.Gourmania.Model.Network.Operations
             var outgoing = user.ToDictionary<string, string>("reqout");
             if (outgoing != null)
                 foreach (var pair in outgoing)
-                    mRequests.Add(UserRequest.CreateFromServer(pair.Key, pair.Value, UserRequestStatus.Outgoing));
+                    mRequests.Add(UserRequest.CreateFromServer(pair.Key, pair.Value, UserRequestStatus.Out));
 
             var incoming = user.ToDictionary<string, string>("reqin");
             if (incoming != null)
                 foreach (var pair in incoming)
-                    mRequests.Add(UserRequest.CreateFromServer(pair.Key, pair.Value, UserRequestStatus.Incoming));
+                    mRequests.Add(UserRequest.CreateFromServer(pair.Key, pair.Value, UserRequestStatus.Helping));
 
             var helpers = user.ToDictionary<string, string>("reqhlp");
             if (helpers != null)
                 foreach (var pair in helpers)
-                    mRequests.Add(UserRequest.CreateFromServer(pair.Key, pair.Value, UserRequestStatus.Helper));
+                    mRequests.Add(UserRequest.CreateFromServer(pair.Key, pair.Value, UserRequestStatus.Helped));
         }
 
         /// <summary>

@@ -22,24 +22,24 @@ namespace CyvoVia.Gourmania.Model.User.Data
         /// Идентификатор эпизода.
         /// </summary>
         [PrimaryKey, Column("episode_id")]
-        public int Id { get; internal set; }
+        public int Id { get; set; }
 
         /// <summary>
         /// Булева переменная, принимает истинное значение, если эпизод открыт.
         /// </summary>
         [Column("opened")]
-        public bool IsOpen { get; internal set; }
+        public bool IsOpen { get; set; }
 
         /// <summary>
         /// Время открытия эпизода.
         /// </summary>
         [Column("open_time")]
-        public long OpenTime { get; internal set; }
+        public long OpenTime { get; set; }
 
         /// <summary>
         /// Коллекция открывших эпизод друзей.
         /// </summary>
         [Column("friends")]
-        public string FriendsHelp { get; internal set; }
+        public string FriendsHelp { get; set; }
     }
 }

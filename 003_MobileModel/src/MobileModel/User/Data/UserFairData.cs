@@ -19,36 +19,36 @@ namespace CyvoVia.Gourmania.Model.User.Data
         /// Идентификатор ярмарки.
         /// </summary>
         [Column("fair_id"), PrimaryKey]
-        public int Id { get; internal set; }
+        public int Id { get; set; }
 
         /// <summary>
         /// Числовое состояние ярмарки.
         /// </summary>
         [Column("state")]
-        public int State { get; internal set; }
+        public int State { get; set; }
 
         /// <summary>
         /// Набранное количество очков на ярмарке.
         /// </summary>
         [Column("score")]
-        public int Score { get; internal set; }
+        public int Score { get; set; }
 
         /// <summary>
         /// Отметка времени ярмарки.
         /// </summary>
         [Column("time")]
-        public long Time { get; internal set; }
+        public long Time { get; set; }
 
         /// <summary>
         /// Количество открытий ярмарки.
         /// </summary>
         [Column("open_count")]
-        public int OpenCount { get; internal set; }
+        public int OpenCount { get; set; }
 
         /// <summary>
         /// Количество завершений ярмарки.
         /// </summary>
         [Column("fisish_count")]
-        public int FinishCount { get; internal set; }
+        public int FinishCount { get; set; }
     }
 }

@@ -32,13 +32,13 @@ namespace CyvoVia.Gourmania.Model.User.Data
         /// Идентификатор предмета.
         /// </summary>
         [PrimaryKey, Column("item_id")]
-        public int Id { get; internal set; }
+        public int Id { get; set; }
 
         /// <summary>
         /// Время последнего использования предмета.
         /// </summary>
         [Column("last_use_time")]
-        public long LastUseTime { get; internal set; }
+        public long LastUseTime { get; set; }
 
         /// <summary>
         /// Доступное количество предмета.
@@ -47,7 +47,7 @@ namespace CyvoVia.Gourmania.Model.User.Data
         public int Count
         {
             get { return ~mCount; }
-            internal set { mCount = ~value; }
+            set { mCount = ~value; }
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace CyvoVia.Gourmania.Model.User.Data
         public int Change
         {
             get { return ~mChange; }
-            internal set { mChange = ~value; }
+            set { mChange = ~value; }
         }
     }
 }

@@ -22,12 +22,12 @@ namespace CyvoVia.Gourmania.Model.User.Data
         /// Идентификатор уровня.
         /// </summary>
         [PrimaryKey, Column("level_id")]
-        public int Id { get; internal set; }
+        public int Id { get; set; }
 
         /// <summary>
         /// Наилучший результат на заданном уровне.
         /// </summary>
         [Column("best_score")]
-        public int BestScore { get; internal set; }
+        public int BestScore { get; set; }
     }
 }

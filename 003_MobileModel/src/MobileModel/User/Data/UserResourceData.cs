@@ -24,13 +24,13 @@ namespace CyvoVia.Gourmania.Model.User.Data
         /// Тип ресурса.
         /// </summary>
         [Column("type"), PrimaryKey]
-        public int Type { get; internal set; }
+        public int Type { get; set; }
 
         /// <summary>
         /// Время последнего расчета.
         /// </summary>
         [Column("timestamp")]
-        public long Time { get; internal set; }
+        public long Time { get; set; }
 
         /// <summary>
         /// Рассчитанное значение ресурса.
@@ -39,7 +39,7 @@ namespace CyvoVia.Gourmania.Model.User.Data
         public int Value
         {
             get { return ~mValue; }
-            internal set { mValue = ~value; }
+            set { mValue = ~value; }
         }
     }
 }

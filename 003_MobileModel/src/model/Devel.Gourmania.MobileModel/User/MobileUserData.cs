@@ -31,6 +31,7 @@ namespace CyvoVia.Gourmania.Model.User
             Resources = new UserResources(this);
             Friends = new UserFriends(this);
             Requests = new UserRequests(this);
+            Fairs = new UserFairs(this);
         }
 
         public String Id
@@ -885,15 +886,15 @@ namespace CyvoVia.Gourmania.Model.User
             {
                 switch (pType)
                 {
-                    case GiftAdvertisingType.Lives:
+                    case GiftAdvertisingType.Bank:
                         Items.Give(Items.All[3], 1);
                         break;
 
-                    case GiftAdvertisingType.Matrix:
+                    case GiftAdvertisingType.Life:
                         Resources.GainLives(1);
                         break;
 
-                    case GiftAdvertisingType.Friend:
+                    case GiftAdvertisingType.Episode:
                         UserEpisode lEpisode = pData as UserEpisode;
                         if (lEpisode != null)
                         {
@@ -904,7 +905,7 @@ namespace CyvoVia.Gourmania.Model.User
                     case GiftAdvertisingType.Stars:
                         break;
 
-                    case GiftAdvertisingType.Coins:
+                    case GiftAdvertisingType.Boost:
                         
                         UserItem lItem = pData as UserItem;
                         if (lItem != null && lItem.Item.AdvertisingCount > 0)
@@ -944,7 +945,7 @@ namespace CyvoVia.Gourmania.Model.User
                 throw new ArgumentNullException();
             }
             
-            if(pRequest.Status != UserRequestStatus.Sended)
+            if(pRequest.Status != UserRequestStatus.Helped)
             {
                 throw new ArgumentException();
             }
@@ -954,11 +955,11 @@ namespace CyvoVia.Gourmania.Model.User
             {
                 switch (pRequest.Type)
                 {
-                    case UserRequestType.Give:
+                    case UserRequestType.RequestLife:
                         Resources.GainLives(pRequest.Data);
                         break;
 
-                    case UserRequestType.Help:
+                    case UserRequestType.RequestEpisode:
                         UserEpisode lEpisode;
                         if (Episodes.All.TryGetValue(pRequest.Data, out lEpisode))
                         {

@@ -22,7 +22,7 @@ namespace CyvoVia.Gourmania.Model.Network.Operations.Wishes
         public RequestOperation(string pId, string pKey, UserRequestStatus pStatus, UserRequestType pType, int pData, IList<string> pFriends)
             : base(string.Format("wish{0}", (int)pStatus), pId, pKey)
         {
-            if (pStatus == UserRequestStatus.Outgoing)
+            if (pStatus == UserRequestStatus.Out)
             {
                 SetData(new Dictionary<string, object>() {
                     { "type", (int)pType },
@@ -53,17 +53,17 @@ namespace CyvoVia.Gourmania.Model.Network.Operations.Wishes
             var requests = user.ToDictionary<string, string>("reqout");
             if (requests != null)
                 foreach (var pair in requests)
-                    mRequests.Add(UserRequest.CreateFromServer(pair.Key, pair.Value, UserRequestStatus.Outgoing));
+                    mRequests.Add(UserRequest.CreateFromServer(pair.Key, pair.Value, UserRequestStatus.Out));
 
             requests = user.ToDictionary<string, string>("reqin");
             if (requests != null)
                 foreach (var pair in requests)
-                    mRequests.Add(UserRequest.CreateFromServer(pair.Key, pair.Value, UserRequestStatus.Incoming));
+                    mRequests.Add(UserRequest.CreateFromServer(pair.Key, pair.Value, UserRequestStatus.Helping));
 
             requests = user.ToDictionary<string, string>("reqhlp");
             if (requests != null)
                 foreach (var pair in requests)
-                    mRequests.Add(UserRequest.CreateFromServer(pair.Key, pair.Value, UserRequestStatus.Helper));
+                    mRequests.Add(UserRequest.CreateFromServer(pair.Key, pair.Value, UserRequestStatus.Helped));
         }
     }
 }

@@ -10,6 +10,10 @@ namespace CyvoVia.Gourmania.Model.User
     {
         private IDictionary<int, UserFairData> mData;
 
+        public UserFairs(UserData pUserData)
+            : base(pUserData)
+        {}
+
         public MobileUserData UserData
         {
             get { return (MobileUserData) base.UserData; }
