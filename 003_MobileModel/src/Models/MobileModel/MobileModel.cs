@@ -77,6 +77,8 @@ namespace CyvoVia.Gourmania.Model
 
         public string DocumentsPath { get; set; }
 
+        public string ServerAddress { get; set; } = "https://game-api.example/";
+
         public string Language { get; set; }
 
         internal bool IsAlive { get; private set; }

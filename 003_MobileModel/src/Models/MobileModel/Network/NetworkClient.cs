@@ -50,12 +50,12 @@ namespace CyvoVia.Gourmania.Model.Network
             Log.Debug(MobileModel.LogTag, string.Format("{0}\n\n{1}{2}", pOperation.GetType().Name, requestMessage, answerMessage));
         }
 
-        private static string GetRequestUri(Operation pOperation)
+        private string GetRequestUri(Operation pOperation)
         {
             pOperation.Parameters.Add("sig", Signature(pOperation.Parameters, "secret"));
 
             var parameters = Utils.GetParametersString(pOperation.Parameters);
-            return string.Format("{0}{1}?{2}", "https://game-api.example/", pOperation.Entry, parameters);
+            return string.Format("{0}{1}?{2}", Model.ServerAddress, pOperation.Entry, parameters);
         }
 
         private static string Signature(System.Collections.Specialized.NameValueCollection pParameters, string pSolt)
