@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using CyvoVia.Core;
 using CyvoVia.Core.Serialization;
 using Xunit;
 
@@ -47,7 +48,7 @@ namespace Gourmania.Tests.Core
         }
 
         [Fact]
-        public void ReadsHandWrittenBytesFromDeflateStream()
+        public void ReadsHandWrittenBytesThroughProgressAndDeflateStreams()
         {
             var amf = new byte[]
             {
@@ -70,8 +71,13 @@ namespace Gourmania.Tests.Core
             packed.Position = 0;
 
             object value;
-            using (var inflate = new DeflateStream(packed, CompressionMode.Decompress))
-                value = AmfSerializer.Deserialize(inflate);
+            var progress = new List<float>();
+            using (var progressStream = new ProgressStream(packed))
+            {
+                progressStream.BytesRead += (sender, args) => progress.Add((float)args.StreamPosition / args.StreamLength);
+                using (var inflate = new DeflateStream(progressStream, CompressionMode.Decompress))
+                    value = AmfSerializer.Deserialize(inflate);
+            }
 
             var root = (IDictionary<string, object>)value;
             Assert.Equal(128, root["a"]);
@@ -83,6 +89,24 @@ namespace Gourmania.Tests.Core
             Assert.Equal(true, ((IDictionary<string, object>)e[1])["x"]);
             Assert.Same(e, root["f"]);
             Assert.Equal(new Dictionary<string, object> { { "k", false }, { "0", 7 } }, root["g"]);
+            Assert.Equal(1f, progress[progress.Count - 1]);
+        }
+
+        [Fact]
+        public void WritesStringObjectAndTraitReferences()
+        {
+            var a = new Dictionary<string, object> { { "a", 1 } };
+            var b = new Dictionary<string, object> { { "a", "a" } };
+
+            AmfSerializer.Serialize(new List<object> { a, a, b }, out var bytes);
+
+            Assert.Equal(new byte[]
+            {
+                0x09, 0x07, 0x01,                               // dense array of 3
+                0x0A, 0x0B, 0x01, 0x03, 0x61, 0x04, 0x01, 0x01, // { a: 1 }, traits inline
+                0x0A, 0x02,                                     // object reference 1
+                0x0A, 0x01, 0x00, 0x06, 0x00, 0x01,             // traits reference 0, { a: "a" } by string references
+            }, bytes);
         }
 
         [Fact]
