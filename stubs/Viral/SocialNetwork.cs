@@ -1,0 +1,131 @@
+// Stands in for the social network's sign-in SDK (IViral): logs in to the profile its settings give, with the friends
+// they name, and records the requests, invites and posts it is asked for.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CyvoVia.Gourmania.Model.Viral;
+
+namespace CyvoVia.Gourmania.Stubs
+{
+    public sealed class SocialNetwork : IViral
+    {
+        private readonly string mKey;
+        private readonly SocialProfile mProfile;
+        private readonly SocialProfile[] mFriendProfiles;
+        private readonly SocialProfile mMe = new SocialProfile();
+        private readonly Dictionary<string, IProfile> mProfiles = new Dictionary<string, IProfile>();
+        private IDictionary<string, IProfile> mFriends = new Dictionary<string, IProfile>();
+
+        /// <summary>
+        /// pKey is the access token the sign-in gives, pProfile the player (null: the player does not sign in),
+        /// pFriends the player's friends in the game.
+        /// </summary>
+        public SocialNetwork(string pKey, SocialProfile pProfile, params SocialProfile[] pFriends)
+        {
+            mKey = pKey;
+            mProfile = pProfile;
+            mFriendProfiles = pFriends;
+            foreach (var lFriend in pFriends)
+                mProfiles[lFriend.Id] = lFriend;
+            Invitees = new List<string>();
+            Requested = new List<KeyValuePair<string, string[]>>();
+            Invited = new List<string>();
+            Published = new List<string>();
+        }
+
+        public event Action Logged;
+
+        /// <summary>
+        /// The people outside the game whom the invite dialog would invite.
+        /// </summary>
+        public IList<string> Invitees { get; private set; }
+
+        public IList<KeyValuePair<string, string[]>> Requested { get; private set; }
+
+        public IList<string> Invited { get; private set; }
+
+        public IList<string> Published { get; private set; }
+
+        public bool IsLogged { get; private set; }
+
+        public IProfile Me
+        {
+            get { return mMe; }
+        }
+
+        public string Id
+        {
+            get { return IsLogged ? mProfile.Id : null; }
+        }
+
+        public string Key
+        {
+            get { return IsLogged ? mKey : null; }
+        }
+
+        public IDictionary<string, IProfile> Friends
+        {
+            get { return mFriends; }
+        }
+
+        public bool Login()
+        {
+            if (mProfile == null)
+                return false;
+
+            if (!IsLogged)
+            {
+                IsLogged = true;
+                if (Logged != null)
+                    Logged();
+            }
+            return true;
+        }
+
+        public void InfoUpdate()
+        {
+            if (!IsLogged)
+                return;
+
+            mMe.Id = mProfile.Id;
+            mMe.Name = mProfile.Name;
+            mMe.FirstName = mProfile.FirstName;
+            mMe.Picture = mProfile.Picture;
+            mMe.Gender = mProfile.Gender;
+            mFriends = mFriendProfiles.ToDictionary(i => i.Id, i => (IProfile)i);
+        }
+
+        public IProfile GetProfile(string pId)
+        {
+            lock (mProfiles)
+            {
+                IProfile lProfile;
+                if (!mProfiles.TryGetValue(pId, out lProfile))
+                    mProfiles.Add(pId, lProfile = new SocialProfile { Id = pId });
+                return lProfile;
+            }
+        }
+
+        public bool Request(string pMessage, string[] pFriends)
+        {
+            Requested.Add(new KeyValuePair<string, string[]>(pMessage, pFriends));
+            return IsLogged && pFriends.Length > 0 && pFriends.All(i => mFriends.ContainsKey(i));
+        }
+
+        public int Invite(string pMessage)
+        {
+            Invited.Add(pMessage);
+            return IsLogged ? Invitees.Count : 0;
+        }
+
+        public void PublishDailyAward(int pDay)
+        {
+            Published.Add(string.Format("DailyAward {0}", pDay));
+        }
+
+        public void PublishOpenBoost(int pItemId)
+        {
+            Published.Add(string.Format("OpenBoost {0}", pItemId));
+        }
+    }
+}
