@@ -78,10 +78,17 @@ namespace CyvoVia.Gourmania.Stubs
 
                 byte[] lData;
                 AmfSerializer.Serialize(lAnswer, out lData);
-                lContext.Response.ContentType = "application/x-amf";
-                lContext.Response.ContentLength64 = lData.Length;
-                lContext.Response.OutputStream.Write(lData, 0, lData.Length);
-                lContext.Response.Close();
+                try
+                {
+                    lContext.Response.ContentType = "application/x-amf";
+                    lContext.Response.ContentLength64 = lData.Length;
+                    lContext.Response.OutputStream.Write(lData, 0, lData.Length);
+                    lContext.Response.Close();
+                }
+                catch (HttpListenerException)
+                {
+                    // The client has gone; the next one is still served.
+                }
             }
         }
 
