@@ -9,6 +9,7 @@ using CyvoVia.Gourmania.Model.User.Episodes;
 using CyvoVia.Gourmania.Model.User.Items;
 using CyvoVia.Gourmania.Model.User.Levels;
 using CyvoVia.Gourmania.Model.User.Requests;
+using CyvoVia.Gourmania.View;
 
 namespace CyvoVia.Gourmania
 {
@@ -20,6 +21,10 @@ namespace CyvoVia.Gourmania
     UserData UserData { set; }
 
     void OnGameLoaded();
+
+    void OnWindowOpen(IWindow pWindow);
+
+    void OnWindowClose(IWindow pWindow);
 
     void OnLevelStart(UserLevel pLevel, int pBossHelp);
 

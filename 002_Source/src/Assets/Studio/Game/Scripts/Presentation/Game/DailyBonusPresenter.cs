@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using CyvoVia.Gourmania.Model;
 using CyvoVia.Gourmania.Model.Static.Drops;
 using CyvoVia.Gourmania.Presentation.Viral;
 using CyvoVia.Gourmania.View.Game;

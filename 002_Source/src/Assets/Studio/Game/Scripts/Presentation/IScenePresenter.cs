@@ -1,0 +1,7 @@
+namespace CyvoVia.Gourmania.Presentation
+{
+    internal interface IScenePresenter
+    {
+        void Play();
+    }
+}

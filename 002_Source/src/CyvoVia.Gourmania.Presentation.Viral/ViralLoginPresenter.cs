@@ -1,0 +1,94 @@
+using CyvoVia.Gourmania.Model;
+using CyvoVia.Gourmania.View.Viral;
+
+namespace CyvoVia.Gourmania.Presentation.Viral
+{
+    // A view with the social network's login and logout buttons
+    internal abstract class ViralLoginPresenter<TView> : Presenter<TView> where TView : class, IViralLoginView
+    {
+        #region Methods
+
+        protected override void OnCreate()
+        {
+            base.OnCreate();
+
+            Game.Viral.Logged += OnLogged;
+        }
+
+        protected override void OnDestroy()
+        {
+            Game.Viral.Logged -= OnLogged;
+
+            base.OnDestroy();
+        }
+
+        protected override void OnCreateView()
+        {
+            base.OnCreateView();
+
+            View.Login += OnLogin;
+            View.Logout += OnLogout;
+            View.UpdateLogged(Game.Viral.IsLogged);
+        }
+
+        protected virtual void OnLogin()
+        {
+            if (!Alive)
+                return;
+
+            if (!Parent<GamePresenter>().CheckInternet())
+                return;
+
+            Model.Run(() =>
+            {
+                if (!Alive)
+                    return;
+
+                if (!Game.Viral.IsLogged)
+                {
+                    IModel lModel = Model;
+                    if (Game.Viral.Login())
+                        lModel.Run(lModel.UserData.Login);
+                }
+            });
+        }
+
+        protected virtual void OnLogout()
+        {
+            if (!Alive)
+                return;
+
+            Model.Run(() =>
+            {
+                if (!Alive)
+                    return;
+
+                UserData.Logout();
+
+                Game.View.Run(() =>
+                {
+                    if (!Alive)
+                        return;
+
+                    View.UpdateLogged(false);
+                });
+            });
+        }
+
+        private void OnLogged()
+        {
+            if (!Alive)
+                return;
+
+            Game.View.Run(() =>
+            {
+                if (!Alive)
+                    return;
+
+                View.UpdateLogged(Game.Viral.IsLogged);
+            });
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,6 @@
+namespace CyvoVia.Gourmania.View.Area
+{
+    public interface IAreaFairsPanelView : IView
+    {
+    }
+}

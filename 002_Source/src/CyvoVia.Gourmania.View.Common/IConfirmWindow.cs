@@ -1,0 +1,11 @@
+using System;
+
+namespace CyvoVia.Gourmania.View.Common
+{
+    public interface IConfirmWindow : IWindow
+    {
+        event Action Apply;
+
+        ConfirmType Type { set; }
+    }
+}

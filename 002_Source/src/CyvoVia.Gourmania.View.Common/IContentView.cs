@@ -1,0 +1,7 @@
+namespace CyvoVia.Gourmania.View.Common
+{
+    public interface IContentView
+    {
+        void InitializeContainer(IView pContainer);
+    }
+}

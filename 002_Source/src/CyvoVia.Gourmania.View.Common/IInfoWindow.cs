@@ -1,0 +1,7 @@
+namespace CyvoVia.Gourmania.View.Common
+{
+    public interface IInfoWindow : IWindow
+    {
+        InfoType Type { set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyvoVia.Gourmania.View.Common
+{
+    public interface ISceneView : IView
+    {
+        void Play();
+    }
+}

@@ -1,0 +1,8 @@
+namespace CyvoVia.Gourmania.View.Common
+{
+    public enum InfoType
+    {
+        Message,
+        NoInternet
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using CyvoVia.Gourmania.Model.Play.Boosts;
+using CyvoVia.Gourmania.Model.User.Items;
+
+namespace CyvoVia.Gourmania.View.Level.Panels
+{
+    public interface ILevelBoostsPanelView : IView
+    {
+        event Action<UserItem> Boost;
+        event Action BoostApply;
+        event Action BoostCancel;
+
+        IList<UserItem> Boosts { set; }
+
+        void SetLock(bool pLock);
+        void UpdateBoosts();
+        void ShowBoost(PlayBoost pBoost);
+        void HideBoost();
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace CyvoVia.Gourmania.View.Level.Panels
+{
+    public interface ILevelPausePanelView : IView
+    {
+        event Action Leave;
+        event Action Bank;
+        event Action LivesAdd;
+
+        int Currency { set; }
+        int Lives { set; }
+        long LifeTime { set; }
+
+        void SetLock(bool pLock);
+        void UpdateValues();
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using CyvoVia.Gourmania.Model.Play.Field;
+using CyvoVia.Gourmania.Model.Play.Objects;
+
+namespace CyvoVia.Gourmania.View.Level.Panels
+{
+    public interface ILevelTargetsPanelView : IView
+    {
+        event Action MoveCheat;
+        event Action<int> TargetCheat;
+
+        IDictionary<int, int> Collected { get; }
+        int CollectedObjects { get; }
+        int AddedMegabooms { get; }
+        bool IsTest { set; }
+        PlayFieldStatistics Statistics { set; }
+
+        void SetLock(bool pLock);
+        void OnCollect(PlayObject pObject);
+        void OnAdded(PlayObject pObject);
+        void OnBossHelpUse(int pHelp);
+        void UpdateStatistics();
+    }
+}

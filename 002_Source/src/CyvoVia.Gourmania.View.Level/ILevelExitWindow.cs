@@ -1,0 +1,9 @@
+using System;
+
+namespace CyvoVia.Gourmania.View.Level
+{
+    public interface ILevelExitWindow : IWindow
+    {
+        event Action Exit;
+    }
+}

@@ -1,0 +1,6 @@
+namespace CyvoVia.Gourmania.View.Level
+{
+    public interface ILevelWinWindow : IWindow
+    {
+    }
+}

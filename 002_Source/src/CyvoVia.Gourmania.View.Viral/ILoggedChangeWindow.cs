@@ -1,0 +1,7 @@
+namespace CyvoVia.Gourmania.View.Viral
+{
+    public interface ILoggedChangeWindow : IWindow
+    {
+        void UpdateLogged(bool pIsLogged);
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyvoVia.Gourmania.View.Viral
+{
+    public interface IViralEpisodeCompleteWindow : IWindow
+    {
+        int Episode { set; }
+    }
+}

@@ -1,0 +1,11 @@
+using CyvoVia.Gourmania.Model.Viral;
+
+namespace CyvoVia.Gourmania.View.Viral
+{
+    public interface IViralFriendPassWindow : IWindow
+    {
+        IProfile Me { set; }
+        IProfile Friend { set; }
+        int Level { set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace CyvoVia.Gourmania.View.Viral
+{
+    public interface IViralNewRecordWindow : IWindow
+    {
+    }
+}
