@@ -41,6 +41,11 @@ namespace CyvoVia.Gourmania.Model.Viral
         bool Login();
 
         /// <summary>
+        /// Signs out.
+        /// </summary>
+        void Logout();
+
+        /// <summary>
         /// Refreshes Me and Friends, blocking.
         /// </summary>
         void InfoUpdate();

@@ -63,15 +63,8 @@ namespace CyvoVia.Gourmania.Presentation.Viral
                 if (!Alive)
                     return;
 
+                Game.Viral.Logout();
                 UserData.Logout();
-
-                Game.View.Run(() =>
-                {
-                    if (!Alive)
-                        return;
-
-                    View.UpdateLogged(false);
-                });
             });
         }
 
