@@ -82,6 +82,11 @@ namespace CyvoVia.Gourmania.Stubs
             return true;
         }
 
+        public void Logout()
+        {
+            IsLogged = false;
+        }
+
         public void InfoUpdate()
         {
             if (!IsLogged)

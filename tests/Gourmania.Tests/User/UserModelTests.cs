@@ -276,6 +276,7 @@ namespace Gourmania.Tests.User
             public IDictionary<string, IProfile> Friends { get { return new Dictionary<string, IProfile>(); } }
             public event Action Logged { add { } remove { } }
             public bool Login() { return IsLogged; }
+            public void Logout() { }
             public void InfoUpdate() { }
             public void PublishDailyAward(int pDay) { }
             public void PublishOpenBoost(int pItemId) { }
