@@ -11,7 +11,12 @@ namespace CyvoVia.Core.Unit.View.Unity.UGUI
         /// </summary>
         public static Tweener DONormalizedPosition(this ScrollRect pScroll, Transform pTarget, float pDuration, bool pSnapping)
         {
-            return pScroll.DONormalizedPos(UnityUtils.GetNormalizedPosition(pScroll, pTarget), pDuration, pSnapping);
+            Vector2 lEnd = UnityUtils.GetNormalizedPosition(pScroll, pTarget);
+
+            return DOTween.To(() => pScroll.normalizedPosition, i =>
+            {
+                pScroll.normalizedPosition = pSnapping ? new Vector2((float)System.Math.Round(i.x), (float)System.Math.Round(i.y)) : i;
+            }, lEnd, pDuration).SetTarget(pScroll);
         }
     }
 }

@@ -114,7 +114,7 @@ namespace CyvoVia.Core
             float lX = (lPosition.x - lContent.xMin - lView.width / 2) / (lContent.width - lView.width);
             float lY = (lPosition.y - lContent.yMin - lView.height / 2) / (lContent.height - lView.height);
 
-            return new Vector2(Mathf.Clamp01(lX), Mathf.Clamp01(lY));
+            return new Vector2(Mathf.Max(0, Mathf.Min(1, lX)), Mathf.Max(0, Mathf.Min(1, lY)));
         }
 
         public static Tweener DOValue(TextValue pTarget, int pEndValue, float pDuration)
