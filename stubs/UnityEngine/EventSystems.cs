@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems: UIBehaviour and the pointer handler interfaces.
+// Stand-in for UnityEngine.EventSystems: UIBehaviour, the pointer and drag handler interfaces and the pointer's data.
 namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
@@ -28,7 +28,20 @@ namespace UnityEngine.EventSystems
         void OnPointerEnter(PointerEventData eventData);
     }
 
+    public interface IBeginDragHandler : IEventSystemHandler
+    {
+        void OnBeginDrag(PointerEventData eventData);
+    }
+
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+
+    // Where the pointer is and where it went down, in screen pixels.
     public class PointerEventData
     {
+        public Vector2 position { get; set; }
+        public Vector2 pressPosition { get; set; }
     }
 }

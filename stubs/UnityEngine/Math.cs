@@ -217,6 +217,8 @@ namespace UnityEngine
         public float width { get { return mWidth; } }
         public float height { get { return mHeight; } }
         public Vector2 size { get { return new Vector2(mWidth, mHeight); } }
+        public float xMin { get { return mX; } }
+        public float yMin { get { return mY; } }
     }
 
     [Serializable]

@@ -124,7 +124,7 @@ namespace UnityEngine
             return mParent == null ? lPoint : mParent.TransformPoint(lPoint);
         }
 
-        internal Vector3 InverseTransformPoint(Vector3 pPosition)
+        public Vector3 InverseTransformPoint(Vector3 pPosition)
         {
             var lPoint = Quaternion.Inverse(mLocalRotation) * ((mParent == null ? pPosition : mParent.InverseTransformPoint(pPosition)) - mLocalPosition);
             return new Vector3(Divide(lPoint.x, mLocalScale.x), Divide(lPoint.y, mLocalScale.y), Divide(lPoint.z, mLocalScale.z));

@@ -128,12 +128,17 @@ namespace CyvoVia.Core
             Vector2 lAnchorMax = pTarget.anchorMax;
             float lTime = 0;
 
-            return DOTween.To(() => lTime, i =>
+            return DOTween.To(() => lTime, (float i) =>
             {
                 lTime = i;
-                pTarget.anchorMin = Vector2.Lerp(lAnchorMin, pAnchorMin, i);
-                pTarget.anchorMax = Vector2.Lerp(lAnchorMax, pAnchorMax, i);
+                pTarget.anchorMin = Lerp(lAnchorMin, pAnchorMin, i);
+                pTarget.anchorMax = Lerp(lAnchorMax, pAnchorMax, i);
             }, 1f, pDuration).SetTarget(pTarget);
+        }
+
+        private static Vector2 Lerp(Vector2 pFrom, Vector2 pTo, float pTime)
+        {
+            return new Vector2(pFrom.x + (pTo.x - pFrom.x) * pTime, pFrom.y + (pTo.y - pFrom.y) * pTime);
         }
 
         private sealed class ClickListener : MonoBehaviour, IPointerClickHandler

@@ -36,14 +36,14 @@ namespace CyvoVia.Gourmania.View.Level.Objects
 			float lX = pEventData.position.x - pEventData.pressPosition.x;
 			float lY = pEventData.position.y - pEventData.pressPosition.y;
 
-			if (Mathf.Max(Mathf.Abs(lX), Mathf.Abs(lY)) < DragDistance)
+			if (Mathf.Max(Math.Abs(lX), Math.Abs(lY)) < DragDistance)
 				return;
 
 			this.mDragged = true;
 
 			// the field's y grows downwards, the screen's upwards
-			int lDx = Mathf.Abs(lX) >= Mathf.Abs(lY) ? Math.Sign(lX) : 0;
-			int lDy = Mathf.Abs(lX) >= Mathf.Abs(lY) ? 0 : -Math.Sign(lY);
+			int lDx = Math.Abs(lX) >= Math.Abs(lY) ? Math.Sign(lX) : 0;
+			int lDy = Math.Abs(lX) >= Math.Abs(lY) ? 0 : -Math.Sign(lY);
 			int lToX = this.Object.Position.x + lDx;
 			int lToY = this.Object.Position.y + lDy;
 
