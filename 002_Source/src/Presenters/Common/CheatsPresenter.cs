@@ -62,7 +62,7 @@ namespace CyvoVia.Gourmania.Presentation.Common
 
         protected override void OnClose()
         {
-            if (!Alive && mDisposing)
+            if (!Alive || mDisposing)
                 return;
 
             Dispose();

@@ -82,6 +82,8 @@ namespace CyvoVia.Gourmania.Presentation.Common
             if (Game == null || !Game.IsAlive)
                 return;
 
+            Create(new ErrorPresenter(pError));
+
             Game.View.Run(() =>
             {
                 if (!Alive)

@@ -91,7 +91,7 @@ namespace CyvoVia.Gourmania.Presentation
                     if (!Alive) return;
 
                     InfoPresenter lPresenter = Child<InfoPresenter>();
-                    if (lPresenter == null || lPresenter.Type != InfoType.Message)
+                    if (lPresenter == null || lPresenter.Type != InfoType.NoInternet)
                         Create(new InfoPresenter(InfoType.NoInternet));
                 });
             }

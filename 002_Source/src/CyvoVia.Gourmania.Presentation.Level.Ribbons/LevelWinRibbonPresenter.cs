@@ -1,0 +1,27 @@
+using CyvoVia.Gourmania.View.Level.Ribbons;
+
+namespace CyvoVia.Gourmania.Presentation.Level.Ribbons
+{
+    internal sealed class LevelWinRibbonPresenter : Presenter<ILevelWinRibbon>
+    {
+        #region Properties
+
+        private LevelPresenter Level
+        {
+            get { return Base as LevelPresenter; }
+        }
+
+        #endregion
+
+        #region Methods
+
+        protected override void OnCreateView()
+        {
+            base.OnCreateView();
+
+            View.Level = Level.Level.Level;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.Linq;
+using CyvoVia.Gourmania.Model.User.Friends;
+using CyvoVia.Gourmania.Model.User.Levels;
+using CyvoVia.Gourmania.Presentation.Area;
+using CyvoVia.Gourmania.Presentation.Viral;
+using CyvoVia.Gourmania.View.Level;
+
+namespace CyvoVia.Gourmania.Presentation.Level
+{
+    internal sealed class LevelWinPresenter : Presenter<ILevelWinWindow>
+    {
+        private readonly UserLevel mNextLevel;
+        private readonly IList<UserLevelScore> mLevelRating;
+
+        /// <param name="pNextLevel"> The current level before the win. </param>
+        /// <param name="pLevelRating"> The friends' rating of the level before the win. </param>
+        public LevelWinPresenter(UserLevel pNextLevel, IList<UserLevelScore> pLevelRating)
+        {
+            mNextLevel = pNextLevel;
+            mLevelRating = pLevelRating;
+        }
+
+        private LevelPresenter Level
+        {
+            get
+            {
+                return Base as LevelPresenter;
+            }
+        }
+
+        protected override void OnCreate()
+        {
+            base.OnCreate();
+
+            Model.Run(CheckFriendBeat);
+        }
+
+        protected override void OnCreateView()
+        {
+            base.OnCreateView();
+
+            Game.View.Run(
+                () =>
+                    {
+                        if (!Alive)
+                            return;
+
+                        var lView = View.RatingView;
+                        if (lView != null)
+                            Create(new ViralRatingPresenter(Level.Level)
+                                   {
+                                       View = lView
+                                   });
+                    });
+
+            View.Statistics = Level.Field.Statistics;
+        }
+
+        protected override void OnClose()
+        {
+            if (!Alive)
+                return;
+
+            Model.Run(
+                () =>
+                    {
+                        if (!Alive)
+                            return;
+
+                        var lGame = Parent<GamePresenter>();
+                        if (lGame.Child<AreaPresenter>() != null)
+                            return;
+
+                        if (Level.Level.Fair != null)
+                        {
+                            lGame.SwitchSceneAfterClose(this, new AreaFairPresenter(Level.Level.Fair));
+                        }
+                        else
+                        {
+                            var lArea = new AreaPresenter();
+                            lArea.IsProgress = UserData.Levels.Current != mNextLevel;
+                            lGame.SwitchSceneAfterClose(this, lArea);
+                        }
+                    });
+        }
+
+        /// <summary>
+        ///     The best friend that was above the player on this level before the win and is below now.
+        /// </summary>
+        private void CheckFriendBeat()
+        {
+            if (!Alive || mLevelRating == null)
+                return;
+
+            var lMe = UserData.Friends.GetLevelRating(Level.Level.Id).First(i => i.Profile == Game.Viral.Me);
+            var lMeBefore = mLevelRating.First(i => i.Profile == Game.Viral.Me);
+            var lFriend = mLevelRating.Where(i => i.BestScore > lMeBefore.BestScore && i.BestScore < lMe.BestScore)
+                .OrderByDescending(i => i.BestScore)
+                .FirstOrDefault();
+
+            if (lFriend != null)
+                Create(new ViralFriendBeatPresenter(lMe, lFriend, Level.Level.Id));
+        }
+    }
+}
