@@ -34,6 +34,7 @@ namespace CyvoVia.Gourmania.Presentation.Level
             base.OnCreate();
 
             Model.Run(CheckFriendBeat);
+            Model.Run(CheckEpisodeComplete);
         }
 
         protected override void OnCreateView()
@@ -101,6 +102,18 @@ namespace CyvoVia.Gourmania.Presentation.Level
 
             if (lFriend != null)
                 Create(new ViralFriendBeatPresenter(lMe, lFriend, Level.Level.Id));
+        }
+
+        /// <summary>
+        ///     The win of the current level that moved it to the next episode.
+        /// </summary>
+        private void CheckEpisodeComplete()
+        {
+            if (!Alive || mNextLevel == null)
+                return;
+
+            if (UserData.Levels.Current.Episode != mNextLevel.Episode)
+                Create(new ViralEpisodeCompletePresenter(mNextLevel.Episode.Id));
         }
     }
 }
