@@ -8,6 +8,7 @@ namespace CyvoVia.Gourmania.View.Game
         Boost,
         BossHelp,
         EpisodeLock,
-        Lives
+        Lives,
+        Panel
     }
 }

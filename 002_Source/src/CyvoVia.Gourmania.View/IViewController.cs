@@ -9,5 +9,6 @@ namespace CyvoVia.Gourmania.View
 
         void Run(Action pAction);
         IView CreateView(Type pType, object pVariant);
+        void Quit();
     }
 }

@@ -21,6 +21,10 @@ namespace Gourmania.Tests.Presentation
 
         public void Run(Action pAction) => mActions.Enqueue(pAction);
 
+        public bool Quitted;
+
+        public void Quit() => Quitted = true;
+
         public IView CreateView(Type pType, object pVariant)
         {
             var lView = (IView)DispatchProxy.Create(pType, typeof(Fake));
