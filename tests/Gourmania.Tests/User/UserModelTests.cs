@@ -198,7 +198,7 @@ namespace Gourmania.Tests.User
 
             var lBoost = Data.Items.All[40];
             Run(() => Data.TakeAdvertisingGift(GiftAdvertisingType.Boost, lBoost));
-            Assert.Equal(lBoost.Item.AdvertisingCount, lBoost.Count);
+            Assert.Equal(1, lBoost.Count);
             Assert.Equal(39, Data.Currency);
         }
 
