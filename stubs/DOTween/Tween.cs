@@ -56,7 +56,6 @@ namespace DG.Tweening
         internal bool mActive = true;
         internal bool mStarted;
         internal bool mComplete;
-        internal bool mNested;
         float mTime;
         int mLoop = -1;
 
@@ -258,7 +257,6 @@ namespace DG.Tweening
 
         public Sequence Insert(float atPosition, Tween t)
         {
-            t.mNested = true;
             DOTween.sTweens.Remove(t);
             mEntries.Add(new Entry { mAt = atPosition, mTween = t });
             mLastAt = atPosition;

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public sealed class GameObject : Object
     {
-        internal string mName;
         internal bool mActiveSelf = true;
         internal bool mDontDestroyOnLoad;
         internal readonly List<Component> mComponents = new List<Component>();

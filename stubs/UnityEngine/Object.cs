@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        string mName = string.Empty;
+        internal string mName = string.Empty;
         internal bool mDestroyed;
 
         public string name
