@@ -1,0 +1,29 @@
+// Stands in for the ad network (IAdvertising): always has a rewarded ad and reports it watched to the end as soon as it is
+// shown; it has no "more games" page.
+using System;
+using CyvoVia.Gourmania.Model;
+
+namespace CyvoVia.Gourmania.Stubs
+{
+    public sealed class AdNetwork : IAdvertising
+    {
+        public bool IsNeedGiftAdvertising(GiftAdvertisingType pType)
+        {
+            return true;
+        }
+
+        public void ShowGiftAdvertising(GiftAdvertisingType pType, Action pReward)
+        {
+            pReward();
+        }
+
+        public bool IsNeedMoreGames()
+        {
+            return false;
+        }
+
+        public void ShowMoreGames()
+        {
+        }
+    }
+}

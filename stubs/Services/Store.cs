@@ -1,0 +1,53 @@
+// Stands in for the platform's in-app store (IBilling): lists the coin packs and the day of infinite lives that the bank
+// and lives windows offer, with prices. No purchase is paid, unless a test's own call to Pay says the next one is.
+using System.Collections.Generic;
+
+namespace CyvoVia.Gourmania.Stubs
+{
+    public sealed class Store : IBilling
+    {
+        // Store product ids in the form BankProduct reads: "{type}_{item id}_{count}".
+        private static readonly Dictionary<string, string> mPrices = new Dictionary<string, string>
+        {
+            { "life_3_10", "$0.99" },
+            { "life_3_25", "$1.99" },
+            { "life_3_60", "$3.99" },
+            { "life_3_150", "$7.99" },
+            { "days_32_1", "$2.99" }
+        };
+
+        private readonly HashSet<string> mPaid = new HashSet<string>();
+
+        public bool IsLoaded { get; private set; }
+
+        public IEnumerable<string> Products
+        {
+            get { return mPrices.Keys; }
+        }
+
+        public void Initialize()
+        {
+            IsLoaded = true;
+        }
+
+        public string GetPrice(string pProduct)
+        {
+            return mPrices[pProduct];
+        }
+
+        public bool Purchase(string pProduct)
+        {
+            lock (mPaid)
+                return mPaid.Remove(pProduct);
+        }
+
+        /// <summary>
+        /// The next purchase of pProduct is paid.
+        /// </summary>
+        public void Pay(string pProduct)
+        {
+            lock (mPaid)
+                mPaid.Add(pProduct);
+        }
+    }
+}
