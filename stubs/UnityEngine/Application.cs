@@ -89,9 +89,20 @@ namespace UnityEngine
             Console.Error.WriteLine(exception);
         }
 
-        internal static void LogError(string pMessage)
+        // The player's log: the standard error.
+        public static void Log(object message)
         {
-            Console.Error.WriteLine(pMessage);
+            Console.Error.WriteLine(message);
+        }
+
+        public static void LogWarning(object message)
+        {
+            Console.Error.WriteLine(message);
+        }
+
+        public static void LogError(object message)
+        {
+            Console.Error.WriteLine(message);
         }
     }
 
