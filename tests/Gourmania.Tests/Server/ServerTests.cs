@@ -48,7 +48,7 @@ namespace Gourmania.Tests.Server
         // A device of the player with a fresh database, made and loaded as the start and the preloader do.
         private MobileUserData Open(string pId, params string[] pFriends)
         {
-            var lModel = new MobileModel { DataStorage = new Storage(), NetworkStorage = new HttpNetworkStorage(), ServerAddress = mServer.Address, Language = "en" };
+            var lModel = new MobileModel { DataStorage = new Storage(), NetworkStorage = new CyvoVia.Gourmania.View.NetworkStorage(), ServerAddress = mServer.Address, Language = "en" };
             lModel.DocumentsPath = Directory.CreateDirectory(Path.Combine(mFolder, mModels.Count.ToString())).FullName;
             mModels.Add(lModel);
             lModel.UserData.Viral = new SocialNetwork("token-" + pId, Profile(pId), pFriends.Select(Profile).ToArray());
