@@ -75,6 +75,13 @@ namespace Gourmania.Tests.Jobs
             pView.GetType().GetMethod(pHandler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pView, pArguments);
         }
 
+        // A tap as the event system delivers it: what the handler throws is logged and the frame goes on.
+        private static void Tap(Action pHandler)
+        {
+            try { pHandler(); }
+            catch (Exception e) { UnityEngine.Debug.LogException(e); }
+        }
+
         private void LoseAllLives()
         {
             mHost.Model(() =>
@@ -134,6 +141,111 @@ namespace Gourmania.Tests.Jobs
             Assert.Equal(lCoins - 20, Coins);
             mHost.RunUntil<LevelTargetsRibbon>();
             Assert.Equal(15, mHost.Presenter.Child<LevelPresenter>().Level.Id);
+        }
+
+        // What the moves' animation ends in: the moves are spent and the finish checked.
+        private static void SpendMoves(LevelPresenter pLevel)
+        {
+            while (pLevel.Field.Statistics.MovesLeft > 0)
+                pLevel.Field.Statistics.OnMove();
+            pLevel.CheckFinish();
+        }
+
+        [Fact]
+        public void TargetsRibbonStartsTheGameWhereASwapMakesAMove()
+        {
+            var lLevel = Play(Enter(4));
+            var lStatistics = lLevel.Field.Statistics;
+            var lMoves = lStatistics.MovesLeft;
+
+            Assert.True((bool)typeof(LevelView).GetProperty("GameStarted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mHost.View<LevelView>()));
+            // the idle hint's candidate; the hint's timer starts with the scene
+            Assert.NotNull(lLevel.Field.GetCandidate());
+            // the view's Swap, as a drag of a piece onto its neighbour raises it, until one makes a move
+            foreach (var i in lLevel.Field.Matrix.Objects.ToList())
+                foreach (var j in lLevel.Field.Matrix.GetNearObjects(i).ToList())
+                    if (lStatistics.MovesLeft == lMoves)
+                        Press(lLevel, "OnSwap", i, j);
+
+            Assert.Equal(lMoves - 1, lStatistics.MovesLeft);
+        }
+
+        [Fact]
+        public void PanelsApplyAnOwnedBoostAndInTestModeGiveAMove()
+        {
+            var lLevel = Play(Enter(7, 40));
+            var lBoost = mHost.UserData.Items.All[40];
+            var lBoosts = mHost.View<LevelBoostsPanelView>();
+
+            // the boost's preview on the field needs the scene's pieces
+            Tap(() => lBoosts.OnBoost(lBoost));
+            Assert.Equal(40, lLevel.Boost.Item.Id);
+            Assert.NotNull(lLevel.Boost.Affected);
+            lBoosts.OnBoostApply();
+            mHost.RunUntil(() => lBoost.Count == 0, "boost applied");
+
+            var lMoves = lLevel.Field.Statistics.MovesLeft;
+            mHost.View<LevelTargetsPanelView>().OnMoveCheat();
+            Assert.Equal(lMoves + 5, lLevel.Field.Statistics.MovesLeft);
+        }
+
+        [Fact]
+        public void LeavingFromThePauseLosesALifeAndRetryReopensTheEnterWindow()
+        {
+            var lEnter = Enter(4);
+            var lLives = mHost.UserData.Resources.Lives;
+            Play(lEnter);
+
+            mHost.View<LevelPausePanelView>().OnLeave();
+            mHost.RunUntil<LevelExitWindow>().OnExit();
+            var lLose = mHost.RunUntil<LevelLoseWindow>();
+            Assert.Equal(lLives - 1, mHost.UserData.Resources.Lives);
+
+            lLose.OnRetry();
+            mHost.SceneLoaded();
+            Assert.Equal(4, mHost.RunUntil<LevelEnterWindow>().Level.Id);
+        }
+
+        [Fact]
+        public void OutOfMovesSellsMovesAndClosedLosesTheLevel()
+        {
+            var lLevel = Play(Enter(4));
+            var lCoins = Coins;
+
+            SpendMoves(lLevel);
+            Press(mHost.RunUntil<LevelTargetsFailWindow>(), "OnBuy", mHost.Game.Model.StaticData.Items[13]);
+            mHost.RunUntil(() => mHost.View<LevelTargetsFailWindow>() == null, "moves bought");
+            Assert.Equal(5, lLevel.Field.Statistics.MovesLeft);
+            Assert.Equal(lCoins - 9, Coins);
+
+            SpendMoves(lLevel);
+            mHost.RunUntil<LevelTargetsFailWindow>().OnClose();
+            mHost.RunUntil<LevelLoseWindow>();
+            Assert.False(Level(4).IsFinished);
+        }
+
+        [Fact]
+        public void MetTargetsShowTheWinRibbonThenTheWinWindowThenTheMapsProgress()
+        {
+            var lLevel = Play(Enter(4));
+            var lTargets = mHost.View<LevelTargetsPanelView>();
+
+            // the test mode's collect of a target, as often as it is needed
+            foreach (var i in lLevel.Field.Level.Targets.NeedObjects)
+                for (var j = 0; j < i.Value; j++)
+                    lTargets.OnTargetCheat(i.Key);
+            var lRibbon = mHost.RunUntil<LevelWinRibbon>();
+            lRibbon.OnClose();
+            mHost.RunUntil(() => !lRibbon.Alive, "win ribbon");
+            // the mega booms' and the collect's animation end in the finish
+            Press(lLevel, "OnFinish", true);
+
+            var lWin = mHost.RunUntil<LevelWinWindow>();
+            Assert.True(Level(4).IsFinished);
+            Assert.Equal(5, mHost.UserData.Levels.Current.Id);
+            lWin.OnClose();
+            mHost.SceneLoaded();
+            Assert.True(mHost.Presenter.Child<AreaPresenter>().IsProgress);
         }
     }
 }

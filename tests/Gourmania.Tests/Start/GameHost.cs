@@ -8,6 +8,7 @@ using CyvoVia.Gourmania.Model.User;
 using CyvoVia.Gourmania.Presentation;
 using CyvoVia.Gourmania.View;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -22,7 +23,7 @@ namespace Gourmania.Tests.Start
     }
 
     /// <summary>
-    /// The scene's root object as the editor sets it up: ViewController with a blank placeholder in each prefab slot,
+    /// The scene's root object as the editor sets it up: ViewController with a blank placeholder in each prefab slot (a canvas for the level's panels),
     /// ViewUtils with no art, and the start (test mode, no server), on the shipped data and a user folder of its own.
     /// </summary>
     public sealed class GameHost : IDisposable
@@ -42,6 +43,9 @@ namespace Gourmania.Tests.Start
             lPrefabs.transform.SetParent(Root.transform, false);
             var lController = Root.AddComponent<ViewController>();
             lController.Views = (ViewController.PrefabViews)Fill(typeof(ViewController.PrefabViews), lPrefabs.transform);
+            // the level's panels are canvases: their lock turns the raycaster off
+            foreach (var lPanel in new[] { lController.Views.Level.PausePanel, lController.Views.Level.TargetsPanel, lController.Views.Level.BoostsPanel })
+                lPanel.AddComponent<GraphicRaycaster>();
             lController.InterfaceRoot = new GameObject("Interface");
             lController.InterfaceRoot.transform.SetParent(Root.transform, false);
             var lUtils = Root.AddComponent<ViewUtils>();
