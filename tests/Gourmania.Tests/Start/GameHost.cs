@@ -112,14 +112,23 @@ namespace Gourmania.Tests.Start
             return lView;
         }
 
-        // Runs frames until the model thread has done what was queued; three rounds, as model work queues view work and back.
+        // Runs frames until the model thread has done what was queued; a few rounds, as model work queues view work and back.
         public void Settle()
         {
-            for (var lRound = 0; lRound < 3; lRound++)
+            for (var lRound = 0; lRound < 6; lRound++)
             {
                 Run(Game.Model, () => { }, () => Engine.RunFrame());
                 Engine.RunFrame();
             }
+        }
+
+        // The scenes are not written: a scene view's activation stops where it looks for the scene's content, and the view
+        // queue it held while loading goes on as it would after the load.
+        public void SceneLoaded()
+        {
+            Settle();
+            ViewController.LockQueue = false;
+            Settle();
         }
 
         // Runs pAction on pModel's thread while the frames go on (the model may wait for the view), and waits for it.

@@ -1,0 +1,119 @@
+using System;
+using CyvoVia.Gourmania;
+using CyvoVia.Gourmania.Model;
+using CyvoVia.Gourmania.Model.User;
+using CyvoVia.Gourmania.Presentation.Area;
+using CyvoVia.Gourmania.View.Common;
+using CyvoVia.Gourmania.View.Game;
+using Gourmania.Tests.Start;
+using Xunit;
+
+namespace Gourmania.Tests.Jobs
+{
+    /// <summary>
+    /// The main menu's jobs, on the game booted to the menu as the start joins it.
+    /// </summary>
+    [Collection("Engine")]
+    public sealed class MenuJobTests : IDisposable
+    {
+        private readonly GameHost mHost = new GameHost();
+
+        public MenuJobTests()
+        {
+            mHost.RunUntil<MenuView>();
+            mHost.Settle();
+        }
+
+        public void Dispose()
+        {
+            mHost.Dispose();
+        }
+
+        private MobileUserData Data
+        {
+            get { return (MobileUserData)mHost.Game.Model.UserData; }
+        }
+
+        [Fact]
+        public void PlayPastTheFirstLevelGoesToTheMap()
+        {
+            mHost.Run(() => Data.GainLevel(1));
+
+            mHost.Press<MenuView>("OnPlay");
+            mHost.SceneLoaded();
+
+            Assert.NotNull(mHost.Presenter.Child<AreaPresenter>());
+            Assert.Null(mHost.Find<MenuView>());
+        }
+
+        [Fact]
+        public void LogoutAndLoginThroughTheServer()
+        {
+            // a session the network kept, past the first level
+            mHost.Run(() => { mHost.Game.Viral.Login(); Data.Login(); Data.GainLevel(1); });
+            Assert.True(Data.IsLogged);
+
+            mHost.Press<MenuView>("OnLogout");
+            Assert.False(mHost.Game.Viral.IsLogged);
+            Assert.False(Data.IsLogged);
+
+            mHost.Press<MenuView>("OnLogin");
+            Assert.True(Data.IsLogged);
+            Assert.False(string.IsNullOrEmpty(Data.AuthKey));
+            Assert.NotNull(mHost.Presenter.Child<AreaPresenter>());
+        }
+
+        [Fact]
+        public void LoginOfflineTellsThereIsNoInternet()
+        {
+            mHost.Internet.IsReachable = false;
+
+            mHost.Press<MenuView>("OnLogin");
+
+            var lInfo = mHost.Find<InfoWindow>();
+            Assert.Equal(InfoType.NoInternet, lInfo.Type);
+            Assert.True(mHost.Game.WindowQueue.IsTopWindow(lInfo));
+            Assert.False(mHost.Game.Viral.IsLogged);
+            Assert.NotNull(mHost.Find<MenuView>());
+        }
+
+        [Fact]
+        public void MoreGamesShowsTheAdNetworksPage()
+        {
+            var lAds = new MoreGamesAds();
+            mHost.Game.Advertising = lAds;
+
+            mHost.Press<MenuView>("OnMoreGames");
+
+            Assert.Equal(1, lAds.Shown);
+        }
+
+        [Fact]
+        public void CheatsGiveCoinsAndLevelsAndReset()
+        {
+            mHost.Press<MenuView>("OnCheats");
+            mHost.Press<CheatsView>("OnApply", "money 100");
+            Assert.Equal(138, Data.Currency);
+            Assert.Null(mHost.Find<CheatsView>());
+
+            mHost.Press<MenuView>("OnCheats");
+            mHost.Press<CheatsView>("OnApply", "levels 3");
+            Assert.Equal(4, Data.Levels.Current.Id);
+
+            mHost.Press<MenuView>("OnCheats");
+            mHost.Press<CheatsView>("OnApply", "reset");
+            Assert.Equal(38, Data.Currency);
+            Assert.Equal(1, Data.Levels.Current.Id);
+        }
+
+        private sealed class MoreGamesAds : IAdvertising
+        {
+            public int Shown;
+
+            public bool IsNeedGiftAdvertising(GiftAdvertisingType pType) { return false; }
+            public void ShowGiftAdvertising(GiftAdvertisingType pType, Action pReward) { }
+            public bool IsNeedMoreGames() { return true; }
+            public void ShowMoreGames() { Shown++; }
+        }
+    }
+}
