@@ -19,6 +19,7 @@ namespace Gourmania.Tests.Start
 {
     /// <summary>
     /// The scene's root object as the host example sets it up: ViewController with a blank placeholder in each prefab slot,
+    /// ViewUtils without sprites,
     /// the start beside it, pointed at the game-server stand-in on a loopback port; a user folder of its own.
     /// Tests on it share the engine stand-in's frames, so they run one at a time.
     /// </summary>
@@ -52,6 +53,8 @@ namespace Gourmania.Tests.Start
             Controller.Views = (ViewController.PrefabViews)Fill(typeof(ViewController.PrefabViews), lPrefabs.transform);
             Controller.InterfaceRoot = new GameObject("Interface");
             Controller.InterfaceRoot.transform.SetParent(Root.transform, false);
+            var lUtils = Root.AddComponent<ViewUtils>();
+            lUtils.ObjectSprites = lUtils.CollectionSprites = lUtils.BoostSprites = lUtils.FairSprites = new ViewUtils.ObjectSprite[0];
             Start = Root.AddComponent<GameStart>();
             Start.ServerAddress = Server.Address;
             Start.IsTest = true;
@@ -108,7 +111,8 @@ namespace Gourmania.Tests.Start
             Assert.True(lView != null, typeof(T).Name + " is not shown");
             typeof(T).GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Single(i => i.Name == pHandler && i.GetParameters().Length == pArguments.Length).Invoke(lView, pArguments);
-            Settle();
+            if (Game.IsAlive)
+                Settle();
             return lView;
         }
 
