@@ -13,6 +13,7 @@ namespace Gourmania.Tests.Start
     /// <summary>
     /// The start on the scene's root object, on the engine stand-in with the shipped data and a user folder of its own.
     /// </summary>
+    [Collection("Engine")]
     public sealed class StartTests : IDisposable
     {
         private readonly string mFolder = Path.Combine(Path.GetTempPath(), "gourmania-start-" + Guid.NewGuid().ToString("N"));
@@ -53,7 +54,7 @@ namespace Gourmania.Tests.Start
             for (var i = 0; i < 500; i++)
             {
                 Engine.RunFrame();
-                var lView = Object.FindObjectOfType<T>();
+                var lView = mRoot.GetComponentInChildren<T>();
                 if (lView != null && lView.Alive)
                     return lView;
                 Thread.Sleep(10);

@@ -13,6 +13,7 @@ namespace Gourmania.Tests.View
     /// <summary>
     /// ViewController set up as the host does it: a blank placeholder object in each prefab slot.
     /// </summary>
+    [Collection("Engine")]
     public class ViewControllerTests
     {
         [Fact]
