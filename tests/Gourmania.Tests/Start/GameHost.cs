@@ -19,8 +19,7 @@ namespace Gourmania.Tests.Start
 {
     /// <summary>
     /// The scene's root object as the host example sets it up: ViewController with a blank placeholder in each prefab slot,
-    /// ViewUtils without sprites,
-    /// the start beside it, pointed at the game-server stand-in on a loopback port; a user folder of its own.
+    /// ViewUtils without art, the start beside it, pointed at the game-server stand-in on a loopback port; a user folder.
     /// Tests on it share the engine stand-in's frames, so they run one at a time.
     /// </summary>
     public sealed class GameHost : IDisposable
