@@ -45,6 +45,9 @@ static class Program
         lController.Views = (ViewController.PrefabViews)Placeholders(typeof(ViewController.PrefabViews), lPrefabs.transform);
         lController.InterfaceRoot = new GameObject("Interface");
         lController.InterfaceRoot.transform.SetParent(lRoot.transform, false);
+        // the scene's sprite lists, without art
+        var lUtils = lRoot.AddComponent<ViewUtils>();
+        lUtils.ObjectSprites = lUtils.CollectionSprites = lUtils.BoostSprites = lUtils.FairSprites = new ViewUtils.ObjectSprite[0];
         var lStart = lRoot.AddComponent<GameStart>();
         lStart.ServerAddress = lServer.Address;
         lStart.IsTest = pArgs.Contains("--test");
