@@ -32,12 +32,6 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
-        [Serializable]
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
     }
 
     public class Toggle : Selectable
