@@ -1,171 +1,202 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using CyvoVia.Gourmania;
-using CyvoVia.Gourmania.Model.User;
+using CyvoVia.Gourmania.Model;
+using CyvoVia.Gourmania.Model.Storage;
 using CyvoVia.Gourmania.Presentation;
+using CyvoVia.Gourmania.Stubs;
 using CyvoVia.Gourmania.View;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
 namespace Gourmania.Tests.Start
 {
     /// <summary>
-    /// The engine stand-in's objects and frames are shared: the tests that run them run one at a time.
-    /// </summary>
-    [CollectionDefinition("Engine", DisableParallelization = true)]
-    public sealed class EngineCollection
-    {
-    }
-
-    /// <summary>
-    /// The scene's root object as the editor sets it up: ViewController with a blank placeholder in each prefab slot (a canvas for the level's panels),
-    /// ViewUtils with no art, and the start (test mode, no server), on the shipped data and a user folder of its own.
+    /// The scene's root object as the host example sets it up: ViewController with a blank placeholder in each prefab slot,
+    /// ViewUtils without art, the start beside it, pointed at the game-server stand-in on a loopback port; a user folder.
+    /// Tests on it share the engine stand-in's frames, so they run one at a time.
     /// </summary>
     public sealed class GameHost : IDisposable
     {
-        private readonly string mFolder = Path.Combine(Path.GetTempPath(), "gourmania-game-" + Guid.NewGuid().ToString("N"));
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "gourmania-game-" + Guid.NewGuid().ToString("N"));
+        public readonly GameObject Root = new GameObject("Game");
+        public readonly ViewController Controller;
+        public readonly GameStart Start;
+        public readonly GameServer Server;
+        public readonly Network Internet = new Network();
 
         public GameHost()
         {
-            Directory.CreateDirectory(mFolder);
-            Application.persistentDataPath = mFolder;
+            Directory.CreateDirectory(Folder);
+            Application.persistentDataPath = Folder;
             ViewController.LockQueue = false;
+            var lListener = new TcpListener(IPAddress.Loopback, 0);
+            lListener.Start();
+            var lPort = ((IPEndPoint)lListener.LocalEndpoint).Port;
+            lListener.Stop();
+            // The social network's tokens are "token-<player id>".
+            Server = new GameServer(lPort, pToken => pToken.StartsWith("token-") ? pToken.Substring(6) : null);
 
+            // prefabs are assets: kept under an inactive object, they wake only as clones
             Root.SetActive(false);
-            // prefabs are assets: under an inactive object they never start
             var lPrefabs = new GameObject("Prefabs");
             lPrefabs.SetActive(false);
             lPrefabs.transform.SetParent(Root.transform, false);
-            var lController = Root.AddComponent<ViewController>();
-            lController.Views = (ViewController.PrefabViews)Fill(typeof(ViewController.PrefabViews), lPrefabs.transform);
-            // the level's panels are canvases: their lock turns the raycaster off
-            foreach (var lPanel in new[] { lController.Views.Level.PausePanel, lController.Views.Level.TargetsPanel, lController.Views.Level.BoostsPanel })
-                lPanel.AddComponent<GraphicRaycaster>();
-            lController.InterfaceRoot = new GameObject("Interface");
-            lController.InterfaceRoot.transform.SetParent(Root.transform, false);
+            Controller = Root.AddComponent<ViewController>();
+            Controller.Views = (ViewController.PrefabViews)Fill(typeof(ViewController.PrefabViews), lPrefabs.transform);
+            Controller.InterfaceRoot = new GameObject("Interface");
+            Controller.InterfaceRoot.transform.SetParent(Root.transform, false);
             var lUtils = Root.AddComponent<ViewUtils>();
             lUtils.ObjectSprites = lUtils.CollectionSprites = lUtils.BoostSprites = lUtils.FairSprites = new ViewUtils.ObjectSprite[0];
             Start = Root.AddComponent<GameStart>();
-            Start.ServerAddress = "http://127.0.0.1:1/";
+            Start.ServerAddress = Server.Address;
             Start.IsTest = true;
+            Root.SetActive(true);
+            Engine.RunFrame();
+            // whether the device is online is the test's to say
+            Internet.Storage = ((MobileModel)Game.Model).NetworkStorage;
+            ((MobileModel)Game.Model).NetworkStorage = Internet;
         }
 
-        public GameObject Root { get; } = new GameObject("Game");
-
-        public GameStart Start { get; }
-
-        public Game Game
+        public CyvoVia.Gourmania.Game Game
         {
             get { return Start.Game; }
         }
 
-        public UserData UserData
-        {
-            get { return Game.Model.UserData; }
-        }
-
         internal GamePresenter Presenter
         {
-            get { return (GamePresenter)typeof(Game).GetField("mGamePresenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game); }
-        }
-
-        /// <summary>
-        /// Starts the game and runs frames until the view T of this game is up.
-        /// </summary>
-        internal T Boot<T>() where T : CyvoVia.Gourmania.View.View
-        {
-            Root.SetActive(true);
-            return RunUntil<T>();
+            get { return (GamePresenter)typeof(CyvoVia.Gourmania.Game).GetField("mGamePresenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game); }
         }
 
         public void Dispose()
         {
-            Game.Dispose();
+            if (Game.IsAlive)
+                Game.Dispose();
             Object.DestroyImmediate(Root);
             ViewController.LockQueue = false;
-            Directory.Delete(mFolder, true);
+            Server.Dispose();
+            Directory.Delete(Folder, true);
         }
 
-        /// <summary>
-        /// The active view T of this game that has started and is not destroyed, else null.
-        /// </summary>
-        internal T View<T>() where T : CyvoVia.Gourmania.View.View
+        // The live view of type T under the root, or null.
+        public T Find<T>() where T : Component
         {
-            return Root.GetComponentsInChildren<T>().FirstOrDefault(i => i.Alive);
+            return Root.GetComponentsInChildren<T>().FirstOrDefault(i => !(i is CyvoVia.Gourmania.View.View) || ((CyvoVia.Gourmania.View.View)(object)i).Alive);
         }
 
-        internal T RunUntil<T>() where T : CyvoVia.Gourmania.View.View
+        public T RunUntil<T>() where T : Component
         {
-            RunUntil(() => View<T>() != null, typeof(T).Name);
-            return View<T>();
-        }
-
-        /// <summary>
-        /// Runs frames, the model thread working meanwhile, until pDone holds (at most 10 seconds).
-        /// </summary>
-        public void RunUntil(Func<bool> pDone, string pWhat)
-        {
-            for (var i = 0; i < 1000; i++)
+            for (var i = 0; i < 500; i++)
             {
-                if (pDone())
-                    return;
                 Engine.RunFrame();
+                var lView = Find<T>();
+                if (lView != null)
+                    return lView;
                 Thread.Sleep(10);
             }
-            throw new TimeoutException(pWhat);
+            throw new TimeoutException(typeof(T).Name);
         }
 
-        /// <summary>
-        /// Runs pAction on the model thread, as presenters do, and waits for it.
-        /// </summary>
-        public void Model(Action pAction)
+        // As a button wired in the editor: calls the handler on the live view of type T, then lets the game settle.
+        public T Press<T>(string pHandler, params object[] pArguments) where T : Component
         {
-            var lDone = new ManualResetEventSlim();
-            Game.Model.Run(() =>
-            {
-                try { pAction(); }
-                finally { lDone.Set(); }
-            });
-            Assert.True(lDone.Wait(TimeSpan.FromSeconds(10)), "model thread");
+            var lView = Find<T>();
+            Assert.True(lView != null, typeof(T).Name + " is not shown");
+            typeof(T).GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Single(i => i.Name == pHandler && i.GetParameters().Length == pArguments.Length).Invoke(lView, pArguments);
+            if (Game.IsAlive)
+                Settle();
+            return lView;
         }
 
-        /// <summary>
-        /// The scenes are not written: a scene view's activation stops where it looks for the scene's objects and
-        /// leaves the view queue locked. This runs the frames of the load and lets the queue go on.
-        /// </summary>
+        // Runs frames until the model thread has done what was queued; a few rounds, as model work queues view work and back.
+        public void Settle()
+        {
+            for (var lRound = 0; lRound < 6; lRound++)
+            {
+                Run(Game.Model, () => { }, () => Engine.RunFrame());
+                Engine.RunFrame();
+            }
+        }
+
+        // The scenes are not written: a scene view's activation stops where it looks for the scene's content, and the view
+        // queue it held while loading goes on as it would after the load.
         public void SceneLoaded()
         {
-            RunUntil(() => ViewController.LockQueue, "scene load");
-            Engine.RunFrame();
+            Settle();
             ViewController.LockQueue = false;
+            Settle();
         }
 
-        // Each GameObject slot gets a blank object, each array two of them.
-        private static object Fill(Type pType, Transform pParent)
+        // Runs pAction on pModel's thread while the frames go on (the model may wait for the view), and waits for it.
+        public static void Run(IModel pModel, Action pAction, Action pFrame = null)
+        {
+            var lDone = new ManualResetEventSlim();
+            Exception lError = null;
+            pModel.Run(() =>
+            {
+                try { pAction(); }
+                catch (Exception e) { lError = e; }
+                lDone.Set();
+            });
+            for (var i = 0; !lDone.Wait(1); i++)
+            {
+                if (i > 5000)
+                    throw new TimeoutException("model thread");
+                if (pFrame != null)
+                    pFrame();
+            }
+            if (lError != null)
+                throw lError;
+        }
+
+        public void Run(Action pAction)
+        {
+            Run(Game.Model, pAction, () => Engine.RunFrame());
+        }
+
+        private static object Fill(Type pType, Transform pPrefabs)
         {
             var lResult = Activator.CreateInstance(pType);
             foreach (var lField in pType.GetFields())
             {
                 if (lField.FieldType == typeof(GameObject))
-                    lField.SetValue(lResult, Blank(lField.Name, pParent));
+                    lField.SetValue(lResult, Placeholder(lField.Name, pPrefabs));
                 else if (lField.FieldType == typeof(GameObject[]))
-                    lField.SetValue(lResult, new[] { Blank(lField.Name + " 1", pParent), Blank(lField.Name + " 2", pParent) });
+                    lField.SetValue(lResult, new[] { Placeholder(lField.Name + " 1", pPrefabs), Placeholder(lField.Name + " 2", pPrefabs) });
                 else
-                    lField.SetValue(lResult, Fill(lField.FieldType, pParent));
+                    lField.SetValue(lResult, Fill(lField.FieldType, pPrefabs));
             }
             return lResult;
         }
 
-        private static GameObject Blank(string pName, Transform pParent)
+        private static GameObject Placeholder(string pName, Transform pPrefabs)
         {
             var lObject = new GameObject(pName);
-            lObject.transform.SetParent(pParent, false);
+            lObject.transform.SetParent(pPrefabs, false);
             return lObject;
+        }
+
+        public sealed class Network : INetworkStorage
+        {
+            public INetworkStorage Storage;
+            public bool IsReachable = true;
+
+            public bool IsInternetReachable
+            {
+                get { return IsReachable; }
+            }
+
+            public byte[] Request(string pUri, byte[] pData)
+            {
+                return Storage.Request(pUri, pData);
+            }
         }
     }
 }

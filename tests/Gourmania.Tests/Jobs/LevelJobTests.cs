@@ -1,0 +1,250 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using CyvoVia.Gourmania.Model.User;
+using CyvoVia.Gourmania.Model.User.Levels;
+using CyvoVia.Gourmania.Presentation.Area;
+using CyvoVia.Gourmania.Presentation.Level;
+using CyvoVia.Gourmania.View.Area;
+using CyvoVia.Gourmania.View.Game;
+using CyvoVia.Gourmania.View.Level;
+using CyvoVia.Gourmania.View.Level.Panels;
+using CyvoVia.Gourmania.View.Level.Ribbons;
+using Gourmania.Tests.Start;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Gourmania.Tests.Jobs
+{
+    /// <summary>
+    /// The level's jobs, from its enter window on the map to its end. The level's scene is not written: the level is
+    /// the presenter its enter window makes, with the real views; where a result waits for the field's animation on the
+    /// scene, the test does what the animation's end does (the field's own rules are the play field tests').
+    /// </summary>
+    [Collection("Engine")]
+    public sealed class LevelJobTests : IDisposable
+    {
+        private readonly GameHost mHost = new GameHost();
+
+        public LevelJobTests()
+        {
+            // the level's panels are canvases: their lock turns the raycaster off
+            var lLevel = mHost.Controller.Views.Level;
+            foreach (var i in new[] { lLevel.PausePanel, lLevel.TargetsPanel, lLevel.BoostsPanel })
+                i.AddComponent<GraphicRaycaster>();
+            mHost.RunUntil<MenuView>();
+        }
+
+        public void Dispose()
+        {
+            mHost.Dispose();
+        }
+
+        private MobileUserData Data
+        {
+            get { return (MobileUserData)mHost.Game.Model.UserData; }
+        }
+
+        private UserLevel Level(int pId)
+        {
+            return Data.Levels.All[pId];
+        }
+
+        // With pLevel the current one and one of each of pBoosts, the map's tap on pLevel opens its enter window.
+        private LevelEnterWindow Enter(int pLevel, params int[] pBoosts)
+        {
+            mHost.Run(() =>
+            {
+                Data.GainLevel(pLevel - 1);
+                foreach (var i in pBoosts)
+                    Data.GainItem(Data.Items.All[i], 1);
+            });
+            mHost.Press<MenuView>("OnPlay");
+            mHost.SceneLoaded();
+            // not settled: the window may hold the model thread for its tutorial
+            Call(mHost.Find<AreaView>(), "OnPathEntryClick", Level(pLevel));
+            return mHost.RunUntil<LevelEnterWindow>();
+        }
+
+        // Play on the enter window; the targets ribbon's close (what its timer calls) starts the game.
+        private LevelPresenter Play()
+        {
+            mHost.Press<LevelEnterWindow>("OnEnter");
+            mHost.SceneLoaded();
+            mHost.Press<LevelTargetsRibbon>("OnClose");
+            Assert.Null(mHost.Find<LevelTargetsRibbon>());
+            return mHost.Presenter.Child<LevelPresenter>();
+        }
+
+        // What the moves' animation ends in: the moves are spent and the finish checked.
+        private void SpendMoves(LevelPresenter pLevel)
+        {
+            while (pLevel.Field.Statistics.MovesLeft > 0)
+                pLevel.Field.Statistics.OnMove();
+            pLevel.CheckFinish();
+            mHost.Settle();
+        }
+
+        private static void Call(object pTarget, string pMethod, params object[] pArguments)
+        {
+            pTarget.GetType().GetMethod(pMethod, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(pTarget, pArguments);
+        }
+
+        [Fact]
+        public void AStartBoostBoughtOnTheEnterWindowIsUsedWhenTheLevelStarts()
+        {
+            Enter(5);
+            var lBoost = Data.Items.All[43];
+            var lCoins = Data.Currency;
+
+            // the boost's entry raises the window's boost handler
+            mHost.Press<LevelEnterWindow>("OnBoost", lBoost);
+            mHost.Press<BoostAddWindow>("OnBuy");
+            Assert.Equal(1, lBoost.Count);
+            Assert.Equal(lCoins - 6, Data.Currency);
+
+            var lLevel = Play();
+            Assert.Equal(5, lLevel.Level.Id);
+            Assert.Equal(Level(5).Level.Moves + 3, lLevel.Field.Statistics.MovesLeft);
+            Assert.Equal(0, lBoost.Count);
+        }
+
+        [Fact]
+        public void TheEnterWindowsTutorialHoldsTheGameAndWithoutLivesPlayOffersLives()
+        {
+            Enter(23, 42);
+
+            // the boost tutorial holds the model thread until it is dismissed
+            mHost.RunUntil<TutorialView>();
+            mHost.Press<TutorialView>("OnContinue");
+            Assert.Null(mHost.Find<TutorialView>());
+            mHost.Run(() =>
+            {
+                while (Data.IsEnoughLives())
+                {
+                    Data.StartLevel(Level(1), null);
+                    Data.StopLevel(Level(1), null, false);
+                }
+            });
+
+            mHost.Press<LevelEnterWindow>("OnEnter");
+            Assert.NotNull(mHost.Find<LivesAddWindow>());
+            Assert.Null(mHost.Presenter.Child<LevelPresenter>());
+        }
+
+        [Fact]
+        public void ABossLevelStartsWithTheHelpBought()
+        {
+            Enter(15);
+            var lCoins = Data.Currency;
+
+            mHost.Press<LevelEnterWindow>("OnEnter");
+            mHost.Press<BossHelpWindow>("OnBuy");
+            mHost.SceneLoaded();
+
+            Assert.Equal(lCoins - 20, Data.Currency);
+            Assert.NotNull(mHost.Find<LevelTargetsRibbon>());
+            Assert.Equal(15, mHost.Presenter.Child<LevelPresenter>().Level.Id);
+        }
+
+        [Fact]
+        public void AfterTheTargetsRibbonASwapMakesAMove()
+        {
+            Enter(4);
+            var lLevel = Play();
+            var lStatistics = lLevel.Field.Statistics;
+            var lMoves = lStatistics.MovesLeft;
+
+            Assert.True((bool)typeof(LevelView).GetProperty("GameStarted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mHost.Find<LevelView>()));
+            // the idle hint's candidate (the hint's timer starts on the scene)
+            Assert.NotNull(lLevel.Field.GetCandidate());
+            // the view's Swap, as a piece's drag onto its neighbour raises it, until one makes a move
+            foreach (var i in lLevel.Field.Matrix.Objects.ToList())
+                foreach (var j in lLevel.Field.Matrix.GetNearObjects(i).ToList())
+                    if (lStatistics.MovesLeft == lMoves)
+                        Call(lLevel, "OnSwap", i, j);
+
+            Assert.Equal(lMoves - 1, lStatistics.MovesLeft);
+        }
+
+        [Fact]
+        public void ThePanelsApplyAnOwnedBoostAndInTestModeGiveAMove()
+        {
+            Enter(7, 40);
+            var lLevel = Play();
+            var lBoost = Data.Items.All[40];
+
+            // the boost's preview on the field needs the scene's pieces: as the event system does, the error is logged
+            try { mHost.Press<LevelBoostsPanelView>("OnBoost", lBoost); }
+            catch (TargetInvocationException e) { UnityEngine.Debug.LogException(e.InnerException); }
+            Assert.Equal(40, lLevel.Boost.Item.Id);
+            Assert.NotNull(lLevel.Boost.Affected);
+            mHost.Press<LevelBoostsPanelView>("OnBoostApply");
+            Assert.Equal(0, lBoost.Count);
+
+            var lMoves = lLevel.Field.Statistics.MovesLeft;
+            mHost.Press<LevelTargetsPanelView>("OnMoveCheat");
+            Assert.Equal(lMoves + 5, lLevel.Field.Statistics.MovesLeft);
+        }
+
+        [Fact]
+        public void LeavingFromThePauseLosesALifeAndRetryReopensTheEnterWindow()
+        {
+            Enter(4);
+            var lLives = Data.Resources.Lives;
+            Play();
+
+            mHost.Press<LevelPausePanelView>("OnLeave");
+            mHost.Press<LevelExitWindow>("OnExit");
+            Assert.NotNull(mHost.Find<LevelLoseWindow>());
+            Assert.Equal(lLives - 1, Data.Resources.Lives);
+
+            mHost.Press<LevelLoseWindow>("OnRetry");
+            mHost.SceneLoaded();
+            Assert.Equal(4, mHost.Find<LevelEnterWindow>().Level.Id);
+        }
+
+        [Fact]
+        public void OutOfMovesSellsMovesAndClosedLosesTheLevel()
+        {
+            Enter(4);
+            var lLevel = Play();
+            var lCoins = Data.Currency;
+
+            SpendMoves(lLevel);
+            // the product's entry raises the window's buy handler
+            mHost.Press<LevelTargetsFailWindow>("OnBuy", mHost.Game.Model.StaticData.Items[13]);
+            Assert.Null(mHost.Find<LevelTargetsFailWindow>());
+            Assert.Equal(5, lLevel.Field.Statistics.MovesLeft);
+            Assert.Equal(lCoins - 9, Data.Currency);
+
+            SpendMoves(lLevel);
+            mHost.Press<LevelTargetsFailWindow>("OnClose");
+            Assert.NotNull(mHost.Find<LevelLoseWindow>());
+            Assert.False(Level(4).IsFinished);
+        }
+
+        [Fact]
+        public void MetTargetsShowTheWinRibbonThenTheWinWindowThenTheMapsProgress()
+        {
+            Enter(4);
+            var lLevel = Play();
+
+            // the test mode's collect of a target, as often as the level needs it
+            foreach (var i in lLevel.Field.Level.Targets.NeedObjects)
+                for (var j = 0; j < i.Value; j++)
+                    mHost.Press<LevelTargetsPanelView>("OnTargetCheat", i.Key);
+            mHost.Press<LevelWinRibbon>("OnClose");
+            Assert.Null(mHost.Find<LevelWinRibbon>());
+            // the mega booms' and the collect's animation end in the finish
+            Call(lLevel, "OnFinish", true);
+            mHost.Settle();
+
+            Assert.True(Level(4).IsFinished);
+            Assert.Equal(5, Data.Levels.Current.Id);
+            mHost.Press<LevelWinWindow>("OnClose");
+            mHost.SceneLoaded();
+            Assert.True(mHost.Presenter.Child<AreaPresenter>().IsProgress);
+        }
+    }
+}
