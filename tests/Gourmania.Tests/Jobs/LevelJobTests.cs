@@ -11,6 +11,7 @@ using CyvoVia.Gourmania.View.Level;
 using CyvoVia.Gourmania.View.Level.Panels;
 using CyvoVia.Gourmania.View.Level.Ribbons;
 using Gourmania.Tests.Start;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -32,6 +33,15 @@ namespace Gourmania.Tests.Jobs
             var lLevel = mHost.Controller.Views.Level;
             foreach (var i in new[] { lLevel.PausePanel, lLevel.TargetsPanel, lLevel.BoostsPanel })
                 i.AddComponent<GraphicRaycaster>();
+            // the ribbons' prefabs as the editor wires them: a container for a normal level, one for the boss, a title
+            var lTargets = lLevel.TargetsRibbon.AddComponent<LevelTargetsRibbon>();
+            lTargets.ContainerNormal = Child(lLevel.TargetsRibbon, "Normal");
+            lTargets.ContainerFox = Child(lLevel.TargetsRibbon, "Fox");
+            lTargets.BossFox = Child(lTargets.ContainerFox, "Boss").transform;
+            lTargets.BossTitleText = Child(lTargets.ContainerFox, "Title").AddComponent<Text>();
+            var lWin = lLevel.WinRibbon.AddComponent<LevelWinRibbon>();
+            lWin.ContainerNormal = Child(lLevel.WinRibbon, "Normal");
+            lWin.ContainerFox = Child(lLevel.WinRibbon, "Fox");
             mHost.RunUntil<MenuView>();
         }
 
@@ -51,7 +61,7 @@ namespace Gourmania.Tests.Jobs
         }
 
         // With pLevel the current one and one of each of pBoosts, the map's tap on pLevel opens its enter window.
-        private LevelEnterWindow Enter(int pLevel, params int[] pBoosts)
+        private void Enter(int pLevel, params int[] pBoosts)
         {
             mHost.Run(() =>
             {
@@ -63,17 +73,28 @@ namespace Gourmania.Tests.Jobs
             mHost.SceneLoaded();
             // not settled: the window may hold the model thread for its tutorial
             Call(mHost.Find<AreaView>(), "OnPathEntryClick", Level(pLevel));
-            return mHost.RunUntil<LevelEnterWindow>();
+            mHost.RunUntil<LevelEnterWindow>();
         }
 
-        // Play on the enter window; the targets ribbon's close (what its timer calls) starts the game.
+        // Play on the enter window; the targets ribbon closes itself and the game starts.
         private LevelPresenter Play()
         {
             mHost.Press<LevelEnterWindow>("OnEnter");
             mHost.SceneLoaded();
-            mHost.Press<LevelTargetsRibbon>("OnClose");
-            Assert.Null(mHost.Find<LevelTargetsRibbon>());
+            RunWhileShown<LevelTargetsRibbon>();
             return mHost.Presenter.Child<LevelPresenter>();
+        }
+
+        // Frames while the view T is shown (a ribbon's timer runs a few seconds).
+        private void RunWhileShown<T>() where T : Component
+        {
+            Assert.NotNull(mHost.Find<T>());
+            for (var i = 0; mHost.Find<T>() != null; i++)
+            {
+                Assert.True(i < 300, typeof(T).Name + " stays");
+                Engine.RunFrame();
+            }
+            mHost.Settle();
         }
 
         // What the moves' animation ends in: the moves are spent and the finish checked.
@@ -83,6 +104,13 @@ namespace Gourmania.Tests.Jobs
                 pLevel.Field.Statistics.OnMove();
             pLevel.CheckFinish();
             mHost.Settle();
+        }
+
+        private static GameObject Child(GameObject pParent, string pName)
+        {
+            var lChild = new GameObject(pName);
+            lChild.transform.SetParent(pParent.transform, false);
+            return lChild;
         }
 
         private static void Call(object pTarget, string pMethod, params object[] pArguments)
@@ -176,7 +204,7 @@ namespace Gourmania.Tests.Jobs
 
             // the boost's preview on the field needs the scene's pieces: as the event system does, the error is logged
             try { mHost.Press<LevelBoostsPanelView>("OnBoost", lBoost); }
-            catch (TargetInvocationException e) { UnityEngine.Debug.LogException(e.InnerException); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             Assert.Equal(40, lLevel.Boost.Item.Id);
             Assert.NotNull(lLevel.Boost.Affected);
             mHost.Press<LevelBoostsPanelView>("OnBoostApply");
@@ -234,8 +262,7 @@ namespace Gourmania.Tests.Jobs
             foreach (var i in lLevel.Field.Level.Targets.NeedObjects)
                 for (var j = 0; j < i.Value; j++)
                     mHost.Press<LevelTargetsPanelView>("OnTargetCheat", i.Key);
-            mHost.Press<LevelWinRibbon>("OnClose");
-            Assert.Null(mHost.Find<LevelWinRibbon>());
+            RunWhileShown<LevelWinRibbon>();
             // the mega booms' and the collect's animation end in the finish
             Call(lLevel, "OnFinish", true);
             mHost.Settle();
