@@ -20,7 +20,6 @@ namespace CyvoVia.Gourmania.View.Area
 
         void ShowProgress(bool pProgress);
         void UpdateLevels();
-        void UpdateEpisodes();
         void UpdateFriendLevels(IDictionary<int, UserFriend> pFriendLevels);
     }
 }

@@ -2,7 +2,6 @@ namespace CyvoVia.Gourmania.View.Common
 {
     public interface IErrorView : IView
     {
-        int ErrorCode { set; }
         string Message { set; }
     }
 }

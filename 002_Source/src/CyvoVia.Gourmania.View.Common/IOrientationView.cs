@@ -1,9 +1,6 @@
-using System;
-
 namespace CyvoVia.Gourmania.View.Common
 {
     public interface IOrientationView
     {
-        event Action ChangeContent;
     }
 }

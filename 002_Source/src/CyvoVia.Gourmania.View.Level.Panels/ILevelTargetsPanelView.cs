@@ -12,13 +12,11 @@ namespace CyvoVia.Gourmania.View.Level.Panels
 
         IDictionary<int, int> Collected { get; }
         int CollectedObjects { get; }
-        int AddedMegabooms { get; }
         bool IsTest { set; }
         PlayFieldStatistics Statistics { set; }
 
         void SetLock(bool pLock);
         void OnCollect(PlayObject pObject);
-        void OnAdded(PlayObject pObject);
         void OnBossHelpUse(int pHelp);
         void UpdateStatistics();
     }

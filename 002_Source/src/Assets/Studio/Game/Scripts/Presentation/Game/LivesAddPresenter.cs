@@ -99,7 +99,7 @@ namespace CyvoVia.Gourmania.Presentation.Game
         {
             if (!Alive)
                 return;
-            if (!Game.Billing.IsLoaded || mLivesInfinityProduct == null)
+            if (!Game.Billing.IsLoaded)
                 return;
 
             GamePresenter gameContainer = Parent<GamePresenter>();
