@@ -108,6 +108,7 @@ namespace CyvoVia.Gourmania.Model
 
         public void LoadUserData(Action<float> pProgress)
         {
+            mUniqueIdentifier = GetUniqueIdentifier();
             mUserData.Load();
         }
 
@@ -137,6 +138,15 @@ namespace CyvoVia.Gourmania.Model
                 using (var compressionStream = new DeflateStream(progressStream, CompressionMode.Decompress))
                     return AmfSerializer.Deserialize(compressionStream);
             }
+        }
+
+        // The key of this install's user data: made once, kept beside it.
+        private string GetUniqueIdentifier()
+        {
+            var path = Path.Combine(DocumentsPath, "unique_identifier");
+            if (!File.Exists(path))
+                File.WriteAllText(path, Guid.NewGuid().ToString("N"));
+            return File.ReadAllText(path);
         }
 
         private void CatchException(Exception pException)

@@ -99,7 +99,7 @@ namespace CyvoVia.Gourmania.Presentation.Game
         {
             if (!Alive)
                 return;
-            if (!Game.Billing.IsLoaded)
+            if (!Game.Billing.IsLoaded || mLivesInfinityProduct == null)
                 return;
 
             GamePresenter gameContainer = Parent<GamePresenter>();
