@@ -21,9 +21,7 @@ namespace Gourmania.Tests.Presentation
 
         public void Run(Action pAction) => mActions.Enqueue(pAction);
 
-        public bool Quitted;
-
-        public void Quit() => Quitted = true;
+        public void Quit() { }
 
         public IView CreateView(Type pType, object pVariant)
         {

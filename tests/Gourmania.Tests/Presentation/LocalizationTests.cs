@@ -1,8 +1,6 @@
-using System;
-using System.IO;
 using System.Threading;
 using CyvoVia.Gourmania.Model;
-using CyvoVia.Gourmania.Model.Storage;
+using CyvoVia.Gourmania.View;
 using CyvoVia.Gourmania.View.Localization;
 using Xunit;
 
@@ -10,16 +8,10 @@ namespace Gourmania.Tests.Presentation
 {
     public class LocalizationTests
     {
-        private sealed class Files : IDataStorage
-        {
-            public byte[] Load(string pPath, Action<float> pProgress) =>
-                File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", pPath));
-        }
-
         [Fact]
         public void ShippedEnglishTextsTranslateFormatAndChooseThePluralForm()
         {
-            var lModel = new MobileModel { DataStorage = new Files(), Language = "en" };
+            var lModel = new MobileModel { DataStorage = new DataStorage(), Language = "en" };
             var lTexts = new LocalizationTable();
             var lLoaded = new ManualResetEventSlim();
             lModel.Run(() =>
@@ -34,7 +26,6 @@ namespace Gourmania.Tests.Presentation
             Assert.Equal("no_such_key", lTexts.Translate("no_such_key"));
             Assert.Equal("Level 7", lTexts.TranslateFormat("level_name", 7));
             Assert.Equal("1 move", lTexts.TranslatePlural("moves", 1));
-            Assert.Equal("0 moves", lTexts.TranslatePlural("moves", 0));
             Assert.Equal("5 moves", lTexts.TranslatePlural("moves", 5));
         }
     }

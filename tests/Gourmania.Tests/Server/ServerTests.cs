@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using CyvoVia.Gourmania.Model;
 using CyvoVia.Gourmania.Model.Play.Field;
 using CyvoVia.Gourmania.Model.Static.Levels.Elements;
-using CyvoVia.Gourmania.Model.Storage;
 using CyvoVia.Gourmania.Model.User;
 using CyvoVia.Gourmania.Model.User.Friends;
 using CyvoVia.Gourmania.Model.User.Requests;
@@ -48,7 +47,7 @@ namespace Gourmania.Tests.Server
         // A device of the player with a fresh database, made and loaded as the start and the preloader do.
         private MobileUserData Open(string pId, params string[] pFriends)
         {
-            var lModel = new MobileModel { DataStorage = new Storage(), NetworkStorage = new CyvoVia.Gourmania.View.NetworkStorage(), ServerAddress = mServer.Address, Language = "en" };
+            var lModel = new MobileModel { DataStorage = new CyvoVia.Gourmania.View.DataStorage(), NetworkStorage = new CyvoVia.Gourmania.View.NetworkStorage(), ServerAddress = mServer.Address, Language = "en" };
             lModel.DocumentsPath = Directory.CreateDirectory(Path.Combine(mFolder, mModels.Count.ToString())).FullName;
             mModels.Add(lModel);
             lModel.UserData.Viral = new SocialNetwork("token-" + pId, Profile(pId), pFriends.Select(Profile).ToArray());
@@ -150,6 +149,7 @@ namespace Gourmania.Tests.Server
             var lLevel = lData.Levels.Current;
             Run(lData.Model, () => { lData.StartLevel(lLevel, null); lData.StopLevel(lLevel, null, false); });
             Run(lData.Model, () => lData.Requests.Request(UserRequest.CreateLife(), "b"));
+            Assert.False(lData.Requests.IsSendAvalible(UserRequest.CreateLife(), lData.Viral.Friends["b"]));
 
             Login(lFriend);
             var lRequest = lFriend.Requests.Requests.Single();
@@ -181,14 +181,6 @@ namespace Gourmania.Tests.Server
             Login(lStranger);
             Assert.False(lStranger.IsLogged);
             Assert.Null(lStranger.AuthKey);
-        }
-
-        private sealed class Storage : IDataStorage
-        {
-            public byte[] Load(string pPath, Action<float> pProgress)
-            {
-                return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", pPath));
-            }
         }
     }
 }

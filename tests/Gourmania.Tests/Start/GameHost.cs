@@ -161,7 +161,8 @@ namespace Gourmania.Tests.Start
             Run(Game.Model, pAction, () => Engine.RunFrame());
         }
 
-        private static object Fill(Type pType, Transform pPrefabs)
+        // Each GameObject slot gets a blank object under pPrefabs, each array two of them.
+        internal static object Fill(Type pType, Transform pPrefabs)
         {
             var lResult = Activator.CreateInstance(pType);
             foreach (var lField in pType.GetFields())

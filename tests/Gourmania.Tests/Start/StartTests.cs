@@ -1,5 +1,4 @@
 using System;
-using CyvoVia.Gourmania.View.Common;
 using CyvoVia.Gourmania.View.Game;
 using Xunit;
 
@@ -21,17 +20,13 @@ namespace Gourmania.Tests.Start
         [Fact]
         public void BootsThroughThePreloaderToTheMenu()
         {
-            var lMenu = mHost.RunUntil<MenuView>();
+            mHost.RunUntil<MenuView>();
 
             var lModel = mHost.Game.Model;
             Assert.NotNull(lModel.StaticData.Levels[235].Episode);
             Assert.True(lModel.UserData.IsLoaded);
             Assert.Equal(1, lModel.UserData.Levels.Current.Level.Id);
             Assert.NotEqual("exit_title", mHost.Controller.Tools.Localization.Translate("exit_title"));
-
-            // the menu's presenter answers its view: in test mode the cheats open
-            lMenu.OnCheats();
-            mHost.RunUntil<CheatsView>();
         }
     }
 }

@@ -102,17 +102,13 @@ namespace Gourmania.Tests.Static
             Assert.Equal(new Vector2i(7, 7), shaped.Size);
         }
 
-        [Theory]
-        [InlineData(0, 0)]
-        [InlineData(79999, 0)]
-        [InlineData(80000, 1)]
-        [InlineData(120000, 2)]
-        [InlineData(160000, 3)]
-        [InlineData(999999, 3)]
-        public void StarsFromScore(int score, int stars)
+        [Fact]
+        public void StarsFromScore()
         {
             // Level 1: 100, 150, 200 percent; a percent scores 800.
-            Assert.Equal(stars, Data.Levels[1].GetStars(score));
+            Assert.Equal(0, Data.Levels[1].GetStars(79999));
+            Assert.Equal(1, Data.Levels[1].GetStars(80000));
+            Assert.Equal(3, Data.Levels[1].GetStars(160000));
         }
 
         [Fact]

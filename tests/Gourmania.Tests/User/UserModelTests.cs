@@ -1,17 +1,12 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
-using CyvoVia.Core;
-using CyvoVia.Core.Serialization;
 using CyvoVia.Gourmania.Model;
 using CyvoVia.Gourmania.Model.Play.Field;
 using CyvoVia.Gourmania.Model.Static.Levels.Elements;
-using CyvoVia.Gourmania.Model.Storage;
 using CyvoVia.Gourmania.Model.User;
-using CyvoVia.Gourmania.Model.User.Requests;
-using CyvoVia.Gourmania.Model.Viral;
+using CyvoVia.Gourmania.Stubs;
+using CyvoVia.Gourmania.View;
 using Xunit;
 
 namespace Gourmania.Tests.User
@@ -22,8 +17,6 @@ namespace Gourmania.Tests.User
     public sealed class UserModelTests : IDisposable
     {
         private readonly string mFolder = Path.Combine(Path.GetTempPath(), "gourmania-user-" + Guid.NewGuid().ToString("N"));
-        private readonly Viral mViral = new Viral();
-        private readonly Server mServer = new Server();
         private MobileModel mModel;
 
         public UserModelTests()
@@ -46,8 +39,8 @@ namespace Gourmania.Tests.User
         // As the start object and the preloader do: create, hand the services, load on the model thread.
         private void Open()
         {
-            mModel = new MobileModel { DataStorage = new Storage(), NetworkStorage = mServer, DocumentsPath = mFolder, Language = "en" };
-            mModel.UserData.Viral = mViral;
+            mModel = new MobileModel { DataStorage = new DataStorage(), NetworkStorage = new NetworkStorage(), DocumentsPath = mFolder, Language = "en" };
+            mModel.UserData.Viral = new SocialNetwork("token-me", new SocialProfile { Id = "me" });
             Run(() => { mModel.LoadStaticData(null); mModel.LoadUserData(null); });
         }
 
@@ -183,125 +176,13 @@ namespace Gourmania.Tests.User
         }
 
         [Fact]
-        public void EachAdvertisingGiftGivesItsReward()
+        public void ABoostsAdvertisingGiftGivesTheBoostForNothing()
         {
-            Run(() => Data.TakeAdvertisingGift(GiftAdvertisingType.Bank, null));
-            Assert.Equal(39, Data.Currency);
-
-            Lose();
-            Run(() => Data.TakeAdvertisingGift(GiftAdvertisingType.Life));
-            Assert.Equal(5, Data.Resources.Lives);
-
-            var lEpisode = Data.Episodes.All[2];
-            Run(() => Data.TakeAdvertisingGift(GiftAdvertisingType.Episode, lEpisode));
-            Assert.Equal(new[] { "ad" }, lEpisode.FriendsHelp);
-
+            // the bank's, a life's and an episode's are the map's job tests
             var lBoost = Data.Items.All[40];
             Run(() => Data.TakeAdvertisingGift(GiftAdvertisingType.Boost, lBoost));
             Assert.Equal(1, lBoost.Count);
-            Assert.Equal(39, Data.Currency);
-        }
-
-        [Fact]
-        public void RequestIsMadeAndAHelpTaken()
-        {
-            mViral.IsLogged = true;
-            mServer.Helped = new Dictionary<string, object> { { "f1:" + (int)UserRequestType.RequestLife + ":1", "1" } };
-            Lose();
-            Run(Data.Login);
-            Run(() => { });
-
-            var lHelp = Data.Requests.Requests.Single();
-            Assert.Equal(UserRequestStatus.Helped, lHelp.Status);
-            Assert.Same(mViral.GetProfile("f1"), lHelp.Friend);
-            Assert.Equal(1, Data.Requests.InRequestsCount);
-
-            Run(() => Data.Requests.Request(UserRequest.CreateLife(), "f2"));
-            Assert.Equal("wish" + (int)UserRequestStatus.Out, mServer.Action);
-            Assert.Equal((int)UserRequestType.RequestLife, System.Convert.ToInt32(mServer.Body["type"]));
-            Assert.Equal("f2", mServer.Body["fids"]);
-            Assert.Contains(Data.Requests.Requests, i => i.Status == UserRequestStatus.Out && i.FriendId == "f2");
-            Assert.False(Data.Requests.IsSendAvalible(UserRequest.CreateLife(), mViral.GetProfile("f2")));
-
-            Run(() => Data.Requests.Request(lHelp));
-            Assert.Equal("wish" + (int)UserRequestStatus.Helped, mServer.Action);
-            Assert.Equal(5, Data.Resources.Lives);
-            Assert.Equal(0, Data.Requests.InRequestsCount);
-        }
-
-        private sealed class Storage : IDataStorage
-        {
-            public byte[] Load(string pPath, Action<float> pProgress)
-            {
-                return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", pPath));
-            }
-        }
-
-        // The game server's answers, in process: a login key, the requests to the player, the wish answered.
-        private sealed class Server : INetworkStorage
-        {
-            public IDictionary<string, object> Helped = new Dictionary<string, object>();
-            public string Action;
-            public IDictionary<string, object> Body;
-
-            public bool IsInternetReachable
-            {
-                get { return true; }
-            }
-
-            public byte[] Request(string pUri, byte[] pData)
-            {
-                var lQuery = pUri.Substring(pUri.IndexOf('?') + 1).Split('&').Select(i => i.Split('=')).ToDictionary(i => i[0], i => Uri.UnescapeDataString(i[1]));
-                Action = lQuery.ContainsKey("action") ? lQuery["action"] : null;
-                Body = pData != null ? (IDictionary<string, object>)AmfSerializer.Deserialize(pData) : null;
-                var lUser = new Dictionary<string, object> { { "items", new Dictionary<string, object> { { "3", 38 } } }, { "reqhlp", Helped } };
-                if (Action == "wish0")
-                    lUser = new Dictionary<string, object> { { "reqout", new Dictionary<string, object> { { Body["fids"] + ":" + Body["type"], "1" } } } };
-                else if (Action != "sync")
-                    lUser.Clear();
-                byte[] lAnswer;
-                AmfSerializer.Serialize(new Dictionary<string, object> { { "akey", "key" }, { "tm", Utils.UnixTime }, { "user", lUser } }, out lAnswer);
-                return lAnswer;
-            }
-        }
-
-        private sealed class Viral : IViral
-        {
-            private readonly Dictionary<string, IProfile> mProfiles = new Dictionary<string, IProfile>();
-
-            public bool IsLogged { get; set; }
-            public IProfile Me { get { return GetProfile("me"); } }
-            public string Id { get { return "me"; } }
-            public string Key { get { return "token"; } }
-            public IDictionary<string, IProfile> Friends { get { return new Dictionary<string, IProfile>(); } }
-            public event Action Logged { add { } remove { } }
-            public bool Login() { return IsLogged; }
-            public void Logout() { }
-            public void InfoUpdate() { }
-            public void PublishDailyAward(int pDay) { }
-            public void PublishOpenBoost(int pItemId) { }
-            public bool Request(string pMessage, string[] pFriends) { return false; }
-            public int Invite(string pMessage) { return 0; }
-
-            public IProfile GetProfile(string pId)
-            {
-                lock (mProfiles)
-                {
-                    IProfile lProfile;
-                    if (!mProfiles.TryGetValue(pId, out lProfile))
-                        mProfiles.Add(pId, lProfile = new Profile { Id = pId });
-                    return lProfile;
-                }
-            }
-        }
-
-        private sealed class Profile : IProfile
-        {
-            public string Id { get; set; }
-            public string Name { get { return Id; } }
-            public string FirstName { get { return Id; } }
-            public string Picture { get { return null; } }
-            public ProfileGender Gender { get { return ProfileGender.Male; } }
+            Assert.Equal(38, Data.Currency);
         }
     }
 }

@@ -5,13 +5,14 @@ using CyvoVia.Gourmania.Model.Static.Fairs;
 using CyvoVia.Gourmania.Model.Static.Items;
 using CyvoVia.Gourmania.View;
 using CyvoVia.Gourmania.View.Game;
+using Gourmania.Tests.Start;
 using UnityEngine;
 using Xunit;
 
 namespace Gourmania.Tests.View
 {
     /// <summary>
-    /// ViewController set up as the host does it: a blank placeholder object in each prefab slot.
+    /// ViewController set up as the host does it: a blank placeholder object in each prefab slot (GameHost's).
     /// </summary>
     [Collection("Engine")]
     public class ViewControllerTests
@@ -22,7 +23,7 @@ namespace Gourmania.Tests.View
             var lRoot = new GameObject("Root");
             lRoot.SetActive(false);
             var lController = lRoot.AddComponent<ViewController>();
-            lController.Views = (ViewController.PrefabViews)Fill(typeof(ViewController.PrefabViews));
+            lController.Views = (ViewController.PrefabViews)GameHost.Fill(typeof(ViewController.PrefabViews), lRoot.transform);
             lController.InterfaceRoot = new GameObject("Interface");
             lRoot.SetActive(true);
 
@@ -52,7 +53,7 @@ namespace Gourmania.Tests.View
             var lRoot = new GameObject("Root");
             lRoot.SetActive(false);
             var lController = lRoot.AddComponent<ViewController>();
-            lController.Views = (ViewController.PrefabViews)Fill(typeof(ViewController.PrefabViews));
+            lController.Views = (ViewController.PrefabViews)GameHost.Fill(typeof(ViewController.PrefabViews), lRoot.transform);
             lController.Views.Game.Bank = null;
             lController.Views.Game.Menu = null;
             lController.InterfaceRoot = new GameObject("Interface");
@@ -60,22 +61,6 @@ namespace Gourmania.Tests.View
 
             Assert.Throws<Exception>(() => lController.CreateView(typeof(IBankWindow), null));
             Assert.IsAssignableFrom<IMenuView>(lController.CreateView(typeof(IMenuView), null));
-        }
-
-        // Each GameObject slot gets a blank object, each array two of them.
-        private static object Fill(Type pType)
-        {
-            var lResult = Activator.CreateInstance(pType);
-            foreach (var lField in pType.GetFields())
-            {
-                if (lField.FieldType == typeof(GameObject))
-                    lField.SetValue(lResult, new GameObject(lField.Name));
-                else if (lField.FieldType == typeof(GameObject[]))
-                    lField.SetValue(lResult, new[] { new GameObject(lField.Name + " 1"), new GameObject(lField.Name + " 2") });
-                else
-                    lField.SetValue(lResult, Fill(lField.FieldType));
-            }
-            return lResult;
         }
     }
 }
