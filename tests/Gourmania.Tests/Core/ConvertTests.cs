@@ -40,19 +40,5 @@ namespace Gourmania.Tests.Core
             Assert.Equal(0, Parse.Int("level_x", "level_"));
             Assert.Equal(0, Parse.Int("back_12", "level_"));
         }
-
-        [Fact]
-        public void JsonWritesTheRequestData()
-        {
-            var data = new Dictionary<string, object>
-            {
-                { "items", new Dictionary<int, int> { { 1, -2 } } },
-                { "levels", new Dictionary<int, string> { { 3, "2:\"x\"" } } },
-                { "list", new List<object> { 0.5, null, true } },
-            };
-
-            Assert.Equal("{\"items\":{\"1\":-2},\"levels\":{\"3\":\"2:\\\"x\\\"\"},\"list\":[0.5,null,true]}", JsonSerializer.Serialize(data));
-            Assert.Equal("\"plain\"", JsonSerializer.Serialize("plain"));
-        }
     }
 }

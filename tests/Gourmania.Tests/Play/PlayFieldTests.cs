@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using CyvoVia.Core.Math;
-using CyvoVia.Core.Serialization;
 using CyvoVia.Gourmania.Model.Play.Boosts;
 using CyvoVia.Gourmania.Model.Play.Combinations;
 using CyvoVia.Gourmania.Model.Play.Field;
@@ -26,14 +23,8 @@ namespace Gourmania.Tests.Play
     /// </summary>
     public class PlayFieldTests
     {
-        private static readonly Lazy<StaticData> Data = new Lazy<StaticData>(() =>
-        {
-            var data = new StaticData();
-            using (var stream = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "data", "data.amf.z")))
-            using (var deflate = new DeflateStream(stream, CompressionMode.Decompress))
-                data.Load(AmfSerializer.Deserialize(deflate));
-            return data;
-        });
+        // the shipped data, loaded once for both classes
+        private static readonly Lazy<StaticData> Data = Static.StaticDataTests.Shipped;
 
         private const string Reserve = " aaba";
         private const string Kinds = "wSTMOXW";

@@ -18,7 +18,7 @@ namespace Gourmania.Tests.Static
     /// </summary>
     public class StaticDataTests
     {
-        private static readonly Lazy<StaticData> Shipped = new Lazy<StaticData>(() =>
+        internal static readonly Lazy<StaticData> Shipped = new Lazy<StaticData>(() =>
         {
             var data = new StaticData();
             data.Load(Read("data.amf.z"));
