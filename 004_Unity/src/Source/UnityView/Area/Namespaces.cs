@@ -6,3 +6,7 @@ namespace CyvoVia.Gourmania.Model.User.Save
 namespace CyvoVia.Gourmania.Model.User.Payments
 {
 }
+
+namespace CyvoVia.Gourmania.Model.Static.Payments
+{
+}

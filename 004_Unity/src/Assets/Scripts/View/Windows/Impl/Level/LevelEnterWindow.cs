@@ -9,7 +9,7 @@ using CyvoVia.Gourmania.Model.User.Items;
 using CyvoVia.Gourmania.Model.User.Levels;
 using CyvoVia.Gourmania.Model.User.Payments;
 using CyvoVia.Gourmania.View.Level.Panels;
-using CyvoVia.Gourmania.Model.Static.Bank;
+using CyvoVia.Gourmania.Model.Static.Payments;
 using CyvoVia.Gourmania.View.Viral;
 using DG.Tweening;
 using System.Collections.Generic;
