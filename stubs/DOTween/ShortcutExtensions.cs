@@ -41,39 +41,34 @@ namespace DG.Tweening
             return DOTween.To(() => target.position, v => target.position = v, endValue, duration).SetTarget(target);
         }
 
-        // Fast takes each angle the short way; FastBeyond360 goes to the end angles as given, full turns included.
-        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        // FastBeyond360 goes to the end angles as given, full turns included.
+        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
             return DOTween.To(() =>
             {
                 var lStart = target.localEulerAngles;
-                var lEnd = mode == RotateMode.Fast
-                    ? lStart + new Vector3(Mathf.DeltaAngle(lStart.x, endValue.x), Mathf.DeltaAngle(lStart.y, endValue.y), Mathf.DeltaAngle(lStart.z, endValue.z))
-                    : endValue;
-                return (Action<float>)(t => target.localEulerAngles = Vector3.Lerp(lStart, lEnd, t));
+                return (Action<float>)(t => target.localEulerAngles = Vector3.Lerp(lStart, endValue, t));
             }, duration, target);
         }
 
-        // Moves the world position from where it is through the waypoints, in equal time per segment.
-        public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear, PathMode pathMode = PathMode.Full3D)
+        // Moves the world position from where it is through the waypoints on a Catmull-Rom curve, in equal time per segment.
+        public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType, PathMode pathMode)
         {
             return DOTween.To(() =>
             {
                 var lPoints = new Vector3[path.Length + 1];
                 lPoints[0] = target.position;
                 path.CopyTo(lPoints, 1);
-                return (Action<float>)(t => target.position = PathPoint(lPoints, pathType, t));
+                return (Action<float>)(t => target.position = PathPoint(lPoints, t));
             }, duration, target);
         }
 
-        static Vector3 PathPoint(Vector3[] pPoints, PathType pType, float t)
+        static Vector3 PathPoint(Vector3[] pPoints, float pTime)
         {
             int lSegments = pPoints.Length - 1;
-            var lAt = Mathf.Clamp(t, 0f, 1f) * lSegments;
+            var lAt = Mathf.Clamp(pTime, 0f, 1f) * lSegments;
             int i = Math.Min((int)lAt, lSegments - 1);
             var u = lAt - i;
-            if (pType == PathType.Linear)
-                return Vector3.Lerp(pPoints[i], pPoints[i + 1], u);
             var p0 = pPoints[Math.Max(i - 1, 0)];
             var p1 = pPoints[i];
             var p2 = pPoints[i + 1];

@@ -28,19 +28,16 @@ namespace DG.Tweening
 
     public enum RotateMode
     {
-        Fast,
         FastBeyond360
     }
 
     public enum PathType
     {
-        Linear,
         CatmullRom
     }
 
     public enum PathMode
     {
-        Ignore,
         Full3D
     }
 
@@ -87,11 +84,11 @@ namespace DG.Tweening
         }
 
         // A completing kill puts the tween at its end and fires OnComplete first.
-        public void Kill(bool complete = false)
+        internal void Kill(bool pComplete = false)
         {
             if (!mActive)
                 return;
-            if (complete && !mComplete)
+            if (pComplete && !mComplete)
                 Finish();
             mActive = false;
             DOTween.sTweens.Remove(this);

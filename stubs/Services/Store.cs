@@ -7,7 +7,7 @@ namespace CyvoVia.Gourmania.Stubs
     public sealed class Store : IBilling
     {
         // Store product ids in the form BankProduct reads: "{type}_{item id}_{count}".
-        private static readonly Dictionary<string, string> mPrices = new Dictionary<string, string>
+        private static readonly Dictionary<string, string> Prices = new Dictionary<string, string>
         {
             { "life_3_10", "$0.99" },
             { "life_3_25", "$1.99" },
@@ -22,7 +22,7 @@ namespace CyvoVia.Gourmania.Stubs
 
         public IEnumerable<string> Products
         {
-            get { return mPrices.Keys; }
+            get { return Prices.Keys; }
         }
 
         public void Initialize()
@@ -32,7 +32,7 @@ namespace CyvoVia.Gourmania.Stubs
 
         public string GetPrice(string pProduct)
         {
-            return mPrices[pProduct];
+            return Prices[pProduct];
         }
 
         public bool Purchase(string pProduct)

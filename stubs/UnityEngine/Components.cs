@@ -33,25 +33,19 @@ namespace UnityEngine
         }
     }
 
+    // Nothing is animated, so its parameters go nowhere.
     public sealed class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> mBools = new Dictionary<string, bool>();
-        readonly Dictionary<string, int> mIntegers = new Dictionary<string, int>();
-        readonly HashSet<string> mTriggers = new HashSet<string>();
-
         public void SetBool(string name, bool value)
         {
-            mBools[name] = value;
         }
 
         public void SetInteger(string name, int value)
         {
-            mIntegers[name] = value;
         }
 
         public void SetTrigger(string name)
         {
-            mTriggers.Add(name);
         }
     }
 

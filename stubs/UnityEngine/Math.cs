@@ -115,11 +115,11 @@ namespace UnityEngine
             return Axis(y, 0, 1, 0) * Axis(x, 1, 0, 0) * Axis(z, 0, 0, 1);
         }
 
-        static Quaternion Axis(float pDegrees, float ax, float ay, float az)
+        static Quaternion Axis(float pDegrees, float pX, float pY, float pZ)
         {
             var lHalf = pDegrees * Mathf.Deg2Rad / 2f;
             var lSin = (float)Math.Sin(lHalf);
-            return new Quaternion(ax * lSin, ay * lSin, az * lSin, (float)Math.Cos(lHalf));
+            return new Quaternion(pX * lSin, pY * lSin, pZ * lSin, (float)Math.Cos(lHalf));
         }
 
         internal Vector3 eulerAngles

@@ -44,7 +44,6 @@ namespace UnityEngine.UI
         public enum Direction
         {
             LeftToRight,
-            RightToLeft,
             BottomToTop,
             TopToBottom
         }
@@ -102,8 +101,6 @@ namespace UnityEngine.UI
         Vector2 mNormalizedPosition;
 
         public RectTransform content { get; set; }
-
-        public RectTransform viewport { get; set; }
 
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 

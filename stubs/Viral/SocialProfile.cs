@@ -21,10 +21,5 @@ namespace CyvoVia.Gourmania.Stubs
         public string Picture { get; set; }
 
         public ProfileGender Gender { get; set; }
-
-        public override string ToString()
-        {
-            return string.Format("{0} ({1})", Name, Id);
-        }
     }
 }
