@@ -46,12 +46,7 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
-            return To(getter, setter, endValue, duration, Vector3Lerp);
-        }
-
-        static Vector3 Vector3Lerp(Vector3 a, Vector3 b, float t)
-        {
-            return a + (b - a) * t;
+            return To(getter, setter, endValue, duration, Vector3.Lerp);
         }
 
         // The start value is read when the tween starts (after its delay).

@@ -30,10 +30,6 @@ namespace UnityEngine.UI
     {
     }
 
-    public class Button : Selectable
-    {
-    }
-
     public class Toggle : Selectable
     {
         public bool isOn { get; set; }
