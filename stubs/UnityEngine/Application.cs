@@ -20,11 +20,11 @@ namespace UnityEngine
         static readonly List<string> sLevels = new List<string> { string.Empty };
         internal static int mLoadedLevel;
 
-        // Set by the host; the folders of the shipped data and of the user's documents.
-        public static string streamingAssetsPath { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets");
+        // The folders of the shipped data (beside the program) and of the user's documents (the host may set it).
+        public static string streamingAssetsPath { get; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets");
         public static string persistentDataPath { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PersistentData");
 
-        public static string version { get; set; } = (Assembly.GetEntryAssembly() ?? typeof(Application).Assembly).GetName().Version.ToString();
+        public static string version { get; } = (Assembly.GetEntryAssembly() ?? typeof(Application).Assembly).GetName().Version.ToString();
 
         // Raised by Quit, after OnApplicationQuit has been sent: the host ends its frames.
         public static event Action quitting;

@@ -53,8 +53,8 @@ namespace UnityEngine
     {
         public float orthographicSize { get; set; } = 5f;
 
-        // The screen's width over its height; a landscape screen until the host sets it.
-        public float aspect { get; set; } = 16f / 9f;
+        // The screen's width over its height: a landscape screen.
+        public float aspect { get; } = 16f / 9f;
 
         // The first enabled camera of an active object tagged "MainCamera".
         public static Camera main

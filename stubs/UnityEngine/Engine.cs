@@ -1,4 +1,5 @@
-// The frame driver of the UnityEngine stand-in (the player loop), with Time, Input, coroutines and their yield instructions.
+// Stand-in for Unity's player loop (Engine: the frame driver that the host calls), Time, Input, coroutines and their
+// yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
