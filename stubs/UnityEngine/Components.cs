@@ -33,25 +33,19 @@ namespace UnityEngine
         }
     }
 
+    // Nothing is animated, so its parameters go nowhere.
     public sealed class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> mBools = new Dictionary<string, bool>();
-        readonly Dictionary<string, int> mIntegers = new Dictionary<string, int>();
-        readonly HashSet<string> mTriggers = new HashSet<string>();
-
         public void SetBool(string name, bool value)
         {
-            mBools[name] = value;
         }
 
         public void SetInteger(string name, int value)
         {
-            mIntegers[name] = value;
         }
 
         public void SetTrigger(string name)
         {
-            mTriggers.Add(name);
         }
     }
 
@@ -59,8 +53,8 @@ namespace UnityEngine
     {
         public float orthographicSize { get; set; } = 5f;
 
-        // The screen's width over its height; a landscape screen until the host sets it.
-        public float aspect { get; set; } = 16f / 9f;
+        // The screen's width over its height: a landscape screen.
+        public float aspect { get; } = 16f / 9f;
 
         // The first enabled camera of an active object tagged "MainCamera".
         public static Camera main

@@ -30,10 +30,6 @@ namespace UnityEngine.UI
     {
     }
 
-    public class Button : Selectable
-    {
-    }
-
     public class Toggle : Selectable
     {
         public bool isOn { get; set; }
@@ -44,7 +40,6 @@ namespace UnityEngine.UI
         public enum Direction
         {
             LeftToRight,
-            RightToLeft,
             BottomToTop,
             TopToBottom
         }
@@ -102,8 +97,6 @@ namespace UnityEngine.UI
         Vector2 mNormalizedPosition;
 
         public RectTransform content { get; set; }
-
-        public RectTransform viewport { get; set; }
 
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
