@@ -1,5 +1,5 @@
 // Stands in for the social network's sign-in SDK (IViral): logs in to the profile its settings give, with the friends
-// they name, and records the posts it is asked for.
+// they name, and records the requests, invites and posts it is asked for.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,6 +28,8 @@ namespace CyvoVia.Gourmania.Stubs
             foreach (var lFriend in pFriends)
                 mProfiles[lFriend.Id] = lFriend;
             Invitees = new List<string>();
+            Requested = new List<KeyValuePair<string, string[]>>();
+            Invited = new List<string>();
             Published = new List<string>();
         }
 
@@ -37,6 +39,10 @@ namespace CyvoVia.Gourmania.Stubs
         /// The people outside the game whom the invite dialog would invite.
         /// </summary>
         public IList<string> Invitees { get; private set; }
+
+        public IList<KeyValuePair<string, string[]>> Requested { get; private set; }
+
+        public IList<string> Invited { get; private set; }
 
         public IList<string> Published { get; private set; }
 
@@ -107,11 +113,13 @@ namespace CyvoVia.Gourmania.Stubs
 
         public bool Request(string pMessage, string[] pFriends)
         {
+            Requested.Add(new KeyValuePair<string, string[]>(pMessage, pFriends));
             return IsLogged && pFriends.Length > 0 && pFriends.All(i => mFriends.ContainsKey(i));
         }
 
         public int Invite(string pMessage)
         {
+            Invited.Add(pMessage);
             return IsLogged ? Invitees.Count : 0;
         }
 
