@@ -8,24 +8,14 @@ namespace CyvoVia.Gourmania.Presentation.Level.Panels
     /// <summary>
     ///     The boosts used in the level: choice, apply and cancel through the level presenter.
     /// </summary>
-    internal sealed class LevelBoostsPanelPresenter : Presenter<ILevelBoostsPanelView>
+    internal sealed class LevelBoostsPanelPresenter : LevelPanelPresenter<ILevelBoostsPanelView>
     {
-        #region Properties
-
-        private LevelPresenter Level
-        {
-            get { return Base as LevelPresenter; }
-        }
-
-        #endregion
-
         #region Methods
 
         protected override void OnCreate()
         {
             base.OnCreate();
 
-            Level.Lock += OnLock;
             Level.ShowBoost += OnShowBoost;
             Level.HideBoost += OnHideBoost;
             UserData.Items.Change += OnItemsChange;
@@ -33,7 +23,6 @@ namespace CyvoVia.Gourmania.Presentation.Level.Panels
 
         protected override void OnDestroy()
         {
-            Level.Lock -= OnLock;
             Level.ShowBoost -= OnShowBoost;
             Level.HideBoost -= OnHideBoost;
             UserData.Items.Change -= OnItemsChange;
@@ -100,17 +89,6 @@ namespace CyvoVia.Gourmania.Presentation.Level.Panels
                     return;
 
                 View.HideBoost();
-            });
-        }
-
-        private void OnLock(bool pLock)
-        {
-            Game.View.Run(() =>
-            {
-                if (!Alive)
-                    return;
-
-                View.SetLock(pLock);
             });
         }
 

@@ -7,31 +7,20 @@ namespace CyvoVia.Gourmania.Presentation.Level.Panels
     /// <summary>
     ///     The level's pause panel: leave, bank, lives.
     /// </summary>
-    internal sealed class LevelPausePanelPresenter : Presenter<ILevelPausePanelView>
+    internal sealed class LevelPausePanelPresenter : LevelPanelPresenter<ILevelPausePanelView>
     {
-        #region Properties
-
-        private LevelPresenter Level
-        {
-            get { return Base as LevelPresenter; }
-        }
-
-        #endregion
-
         #region Methods
 
         protected override void OnCreate()
         {
             base.OnCreate();
 
-            Level.Lock += OnLock;
             UserData.Items.Change += OnChange;
             UserData.Resources.Change += OnChange;
         }
 
         protected override void OnDestroy()
         {
-            Level.Lock -= OnLock;
             UserData.Items.Change -= OnChange;
             UserData.Resources.Change -= OnChange;
 
@@ -88,17 +77,6 @@ namespace CyvoVia.Gourmania.Presentation.Level.Panels
                     return;
 
                 Create(new LivesAddPresenter());
-            });
-        }
-
-        private void OnLock(bool pLock)
-        {
-            Game.View.Run(() =>
-            {
-                if (!Alive)
-                    return;
-
-                View.SetLock(pLock);
             });
         }
 

@@ -6,30 +6,19 @@ namespace CyvoVia.Gourmania.Presentation.Level.Panels
     /// <summary>
     ///     The level's moves, score and targets; in test mode a move and a target for free.
     /// </summary>
-    internal sealed class LevelTargetsPanelPresenter : Presenter<ILevelTargetsPanelView>
+    internal sealed class LevelTargetsPanelPresenter : LevelPanelPresenter<ILevelTargetsPanelView>
     {
-        #region Properties
-
-        private LevelPresenter Level
-        {
-            get { return Base as LevelPresenter; }
-        }
-
-        #endregion
-
         #region Methods
 
         protected override void OnCreate()
         {
             base.OnCreate();
 
-            Level.Lock += OnLock;
             Level.Field.Statistics.Change += OnStatisticsChange;
         }
 
         protected override void OnDestroy()
         {
-            Level.Lock -= OnLock;
             Level.Field.Statistics.Change -= OnStatisticsChange;
 
             base.OnDestroy();
@@ -76,17 +65,6 @@ namespace CyvoVia.Gourmania.Presentation.Level.Panels
 
             Level.Field.Statistics.OnCollect((LevelElementType)pType, 1);
             Level.CheckFinish();
-        }
-
-        private void OnLock(bool pLock)
-        {
-            Game.View.Run(() =>
-            {
-                if (!Alive)
-                    return;
-
-                View.SetLock(pLock);
-            });
         }
 
         private void OnStatisticsChange()

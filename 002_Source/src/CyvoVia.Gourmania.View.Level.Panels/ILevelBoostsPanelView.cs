@@ -5,7 +5,7 @@ using CyvoVia.Gourmania.Model.User.Items;
 
 namespace CyvoVia.Gourmania.View.Level.Panels
 {
-    public interface ILevelBoostsPanelView : IView
+    public interface ILevelBoostsPanelView : ILevelPanelView
     {
         event Action<UserItem> Boost;
         event Action BoostApply;
@@ -13,7 +13,6 @@ namespace CyvoVia.Gourmania.View.Level.Panels
 
         IList<UserItem> Boosts { set; }
 
-        void SetLock(bool pLock);
         void UpdateBoosts();
         void ShowBoost(PlayBoost pBoost);
         void HideBoost();

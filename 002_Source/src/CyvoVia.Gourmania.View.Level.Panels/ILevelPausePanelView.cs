@@ -2,7 +2,7 @@ using System;
 
 namespace CyvoVia.Gourmania.View.Level.Panels
 {
-    public interface ILevelPausePanelView : IView
+    public interface ILevelPausePanelView : ILevelPanelView
     {
         event Action Leave;
         event Action Bank;
@@ -12,7 +12,6 @@ namespace CyvoVia.Gourmania.View.Level.Panels
         int Lives { set; }
         long LifeTime { set; }
 
-        void SetLock(bool pLock);
         void UpdateValues();
     }
 }

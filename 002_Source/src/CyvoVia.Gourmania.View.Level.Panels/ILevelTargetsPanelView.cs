@@ -5,7 +5,7 @@ using CyvoVia.Gourmania.Model.Play.Objects;
 
 namespace CyvoVia.Gourmania.View.Level.Panels
 {
-    public interface ILevelTargetsPanelView : IView
+    public interface ILevelTargetsPanelView : ILevelPanelView
     {
         event Action MoveCheat;
         event Action<int> TargetCheat;
@@ -15,7 +15,6 @@ namespace CyvoVia.Gourmania.View.Level.Panels
         bool IsTest { set; }
         PlayFieldStatistics Statistics { set; }
 
-        void SetLock(bool pLock);
         void OnCollect(PlayObject pObject);
         void OnBossHelpUse(int pHelp);
         void UpdateStatistics();
