@@ -113,14 +113,7 @@ namespace CyvoVia.Gourmania.View.Game
 
         private void SetProfile(Text pName, RawImage pAvatar, IProfile pProfile)
         {
-            if (pAvatar != null && !string.IsNullOrEmpty(pProfile.Picture))
-                TextureManager.LoadTexture(pProfile.Picture, delegate(Texture pTexture)
-                {
-                    if (pTexture != null && pAvatar != null)
-                    {
-                        pAvatar.texture = pTexture;
-                    }
-                });
+            ViralRatingView.SetAvatar(pAvatar, pProfile);
             if (pName != null)
             {
                 pName.text = pProfile.Name;

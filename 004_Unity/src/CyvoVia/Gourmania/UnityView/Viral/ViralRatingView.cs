@@ -57,7 +57,7 @@ namespace CyvoVia.Gourmania.View.Viral
             }
         }
 
-        private void SetAvatar(RawImage pAvatar, IProfile pProfile)
+        internal static void SetAvatar(RawImage pAvatar, IProfile pProfile)
         {
             if (pAvatar != null && pProfile != null && !string.IsNullOrEmpty(pProfile.Picture))
                 TextureManager.LoadTexture(pProfile.Picture, delegate(Texture pTexture)
