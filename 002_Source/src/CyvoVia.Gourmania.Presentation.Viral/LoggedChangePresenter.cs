@@ -2,8 +2,8 @@ using CyvoVia.Gourmania.View.Viral;
 
 namespace CyvoVia.Gourmania.Presentation.Viral
 {
-    // A window that shows whether the player is logged in to the social network, kept up to date
-    internal abstract class LoggedChangePresenter<TView> : Presenter<TView> where TView : class, ILoggedChangeWindow
+    // A view that shows whether the player is logged in to the social network, kept up to date
+    internal abstract class LoggedChangePresenter<TView> : Presenter<TView> where TView : class, ILoggedChangeView
     {
         #region Methods
 

@@ -4,23 +4,9 @@ using CyvoVia.Gourmania.View.Viral;
 namespace CyvoVia.Gourmania.Presentation.Viral
 {
     // A view with the social network's login and logout buttons
-    internal abstract class ViralLoginPresenter<TView> : Presenter<TView> where TView : class, IViralLoginView
+    internal abstract class ViralLoginPresenter<TView> : LoggedChangePresenter<TView> where TView : class, IViralLoginView
     {
         #region Methods
-
-        protected override void OnCreate()
-        {
-            base.OnCreate();
-
-            Game.Viral.Logged += OnLogged;
-        }
-
-        protected override void OnDestroy()
-        {
-            Game.Viral.Logged -= OnLogged;
-
-            base.OnDestroy();
-        }
 
         protected override void OnCreateView()
         {
@@ -28,7 +14,6 @@ namespace CyvoVia.Gourmania.Presentation.Viral
 
             View.Login += OnLogin;
             View.Logout += OnLogout;
-            View.UpdateLogged(Game.Viral.IsLogged);
         }
 
         protected virtual void OnLogin()
@@ -65,20 +50,6 @@ namespace CyvoVia.Gourmania.Presentation.Viral
 
                 Game.Viral.Logout();
                 UserData.Logout();
-            });
-        }
-
-        private void OnLogged()
-        {
-            if (!Alive)
-                return;
-
-            Game.View.Run(() =>
-            {
-                if (!Alive)
-                    return;
-
-                View.UpdateLogged(Game.Viral.IsLogged);
             });
         }
 

@@ -1,7 +1,6 @@
 namespace CyvoVia.Gourmania.View.Viral
 {
-    public interface ILoggedChangeWindow : IWindow
+    public interface ILoggedChangeWindow : IWindow, ILoggedChangeView
     {
-        void UpdateLogged(bool pIsLogged);
     }
 }

@@ -2,11 +2,9 @@ using System;
 
 namespace CyvoVia.Gourmania.View.Viral
 {
-    public interface IViralLoginView : IView
+    public interface IViralLoginView : ILoggedChangeView
     {
         event Action Login;
         event Action Logout;
-
-        void UpdateLogged(bool pIsLogged);
     }
 }

@@ -1,0 +1,7 @@
+namespace CyvoVia.Gourmania.View.Viral
+{
+    public interface ILoggedChangeView : IView
+    {
+        void UpdateLogged(bool pIsLogged);
+    }
+}
