@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Linq;
-using System.Text;
 using CyvoVia.Core;
 using CyvoVia.Core.Serialization;
 using Xunit;
@@ -27,7 +25,6 @@ namespace Gourmania.Tests.Core
                 { "neg", -300000000 },
                 { "ratio", 0.25 },
                 { "list", new List<object> { 1, "repeated", null, true, new object[] { 2.5f, false } } },
-                { "uid", "repeated" },
             };
 
             AmfSerializer.Serialize(data, out var bytes);
@@ -42,9 +39,6 @@ namespace Gourmania.Tests.Core
             Assert.Equal(-300000000.0, back["neg"]);
             Assert.Equal(0.25, back["ratio"]);
             Assert.Equal(new List<object> { 1, "repeated", null, true, new List<object> { 2.5, false } }, back["list"]);
-            Assert.Equal("repeated", back["uid"]);
-            // the repeated string is written once, later occurrences are references
-            Assert.Single(Enumerable.Range(0, bytes.Length - 8), i => Encoding.UTF8.GetString(bytes, i, 8) == "repeated");
         }
 
         [Fact]

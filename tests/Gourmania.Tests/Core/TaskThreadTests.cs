@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using CyvoVia.Core.Threading;
 using Xunit;
 
@@ -48,10 +49,12 @@ namespace Gourmania.Tests.Core
             thread.Run(() => ranAfter = true);
             Assert.True(started.Wait(5000));
 
-            thread.Dispose();
+            // a Dispose that waited for the action would not return before release
+            var lDisposed = Task.Run(thread.Dispose).Wait(5000);
             release.Set();
             Thread.Sleep(100);
 
+            Assert.True(lDisposed);
             Assert.False(ranAfter);
         }
     }

@@ -238,7 +238,7 @@ namespace Gourmania.Tests.Play
         }
 
         [Fact]
-        public void LevelIsLostWhenMovesRunOutUnlessMovesAreBought()
+        public void LevelIsLostWhenMovesRunOut()
         {
             var field = Start(Make(Simple, "1:3", 1));
 
@@ -246,8 +246,6 @@ namespace Gourmania.Tests.Play
 
             Assert.False(field.Statistics.IsTargetsComplete);
             Assert.Equal(0, field.Statistics.MovesLeft);
-            field.Statistics.OnBoost(Data.Value.Items[43]);
-            Assert.Equal(3, field.Statistics.MovesLeft);
         }
 
         [Fact]

@@ -92,19 +92,16 @@ namespace Gourmania.Tests.Server
         }
 
         [Fact]
-        public void LoginGetsAKeyAndSyncsWhatTheDeviceDid()
+        public void WhatADeviceBoughtComesToAFreshDatabase()
         {
+            // the login with its key is the menu's job test
             var lData = Open("a");
             var lBoost = lData.Items.All[13];
             Run(lData.Model, () => lData.Buy(lBoost, lBoost.Item.Price, 1));
             Login(lData);
-            Assert.True(lData.IsLogged);
-            Assert.False(string.IsNullOrEmpty(lData.AuthKey));
-            Assert.Equal(29, lData.Currency);
 
             var lOther = Open("a");
             Login(lOther);
-            Assert.Equal(lData.AuthKey, lOther.AuthKey);
             Assert.Equal(29, lOther.Currency);
             Assert.Equal(1, lOther.Items.All[13].Count);
         }
@@ -140,7 +137,7 @@ namespace Gourmania.Tests.Server
         }
 
         [Fact]
-        public void ALifeRequestReachesAFriendWhoSendsItAndItIsTaken()
+        public void ALifeAFriendSentIsTaken()
         {
             var lData = Open("a", "b");
             Login(lData);
@@ -151,12 +148,9 @@ namespace Gourmania.Tests.Server
             Run(lData.Model, () => lData.Requests.Request(UserRequest.CreateLife(), "b"));
             Assert.False(lData.Requests.IsSendAvalible(UserRequest.CreateLife(), lData.Viral.Friends["b"]));
 
+            // answering it is the map's job test
             Login(lFriend);
-            var lRequest = lFriend.Requests.Requests.Single();
-            Assert.Equal(UserRequestStatus.Helping, lRequest.Status);
-            Assert.Same(lFriend.Viral.Friends["a"], lRequest.Friend);
-            Run(lFriend.Model, () => lFriend.Requests.Request(lRequest));
-            Assert.Empty(lFriend.Requests.Requests);
+            Run(lFriend.Model, () => lFriend.Requests.Request(lFriend.Requests.Requests.Single()));
 
             Login(lData);
             var lHelp = lData.Requests.Requests.Single(i => i.Status == UserRequestStatus.Helped);

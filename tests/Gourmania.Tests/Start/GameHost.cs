@@ -31,7 +31,7 @@ namespace Gourmania.Tests.Start
         public readonly GameServer Server;
         public readonly Network Internet = new Network();
 
-        public GameHost()
+        public GameHost(string pLanguage = "en")
         {
             Directory.CreateDirectory(Folder);
             Application.persistentDataPath = Folder;
@@ -57,6 +57,7 @@ namespace Gourmania.Tests.Start
             Start = Root.AddComponent<GameStart>();
             Start.ServerAddress = Server.Address;
             Start.IsTest = true;
+            Start.Language = pLanguage;
             Root.SetActive(true);
             Engine.RunFrame();
             // whether the device is online is the test's to say

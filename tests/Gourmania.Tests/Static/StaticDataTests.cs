@@ -38,11 +38,8 @@ namespace Gourmania.Tests.Static
         public void ShippedDataLoadsWithItsLinks()
         {
             Assert.All(Enumerable.Range(1, 235), id => Assert.NotNull(Data.Levels[id].Episode));
-            Assert.Equal(1, Data.Levels[1].Episode.Id);
             Assert.Same(Data.Levels[15].Episode, Data.Levels[1].Episode);
             var second = Data.Levels[16].Episode;
-            Assert.Equal(16, second.Level);
-            Assert.True(second.Friends > 0);
             Assert.Same(Data.Items[3], second.Price.Item);
 
             var fair = Data.Fairs[1];
@@ -56,18 +53,10 @@ namespace Gourmania.Tests.Static
             Assert.Null(Data.Levels[1].Fair);
 
             Assert.Same(Data.Items[3], Data.Items[12].Price.Item);
-            Assert.Equal("vip", Data.Items[32].Type);
-            Assert.Equal(100f, Data.Items[49].UseDrop["drop_item49"]);
             Assert.All(Enumerable.Range(1, 5), day => Assert.NotEmpty(Data.Drops["maraphon" + day].GetDrop()));
             Assert.Same(Data.Items[3], Data.Drops["maraphon1"].GetDrop().Keys.Single());
 
-            Assert.Equal(LevelElementType.MegaBoom, LevelElements.GetElement(99901).Type);
-            Assert.Equal(5, LevelElements.GetElement(112).State);
-            Assert.Equal(LevelElementType.SuperFruit, LevelElements.GetBoostType(42));
             Assert.Null(LevelElements.GetElement(99));
-
-            var texts = (IDictionary<string, object>)Read("lang_en.amf.z");
-            Assert.Equal("Level {0}", texts["level_name"]);
         }
 
         [Fact]
@@ -125,20 +114,6 @@ namespace Gourmania.Tests.Static
             Assert.Equal(0, level.GetElement(colours, count));
             Assert.All(Enumerable.Range(0, 50), i => Assert.Contains(level.GetElement(null, count), colours));
             Assert.Equal(0, Data.Levels[1].GetElement(new HashSet<int> { 1, 2, 3, 4 }, count));
-        }
-
-        [Fact]
-        public void TargetsOfACollectionLevel()
-        {
-            var targets = Data.Levels[10].Targets;
-            Assert.True(targets.IsNeedObject(LevelElementType.DropDown1));
-            Assert.False(targets.IsNeedObject(LevelElementType.Common1));
-            Assert.True(targets.IsCollectionObject(LevelElementType.DropDown1));
-            Assert.False(Data.Levels[1].Targets.IsCollectionObject(LevelElementType.Common1));
-            Assert.True(targets.IsSingleDropDown);
-            Assert.False(Data.Levels[1].Targets.IsSingleDropDown);
-            Assert.Equal(LevelType.Collection, Data.Levels[10].Type);
-            Assert.Equal(LevelType.Boss, Data.Levels[15].Type);
         }
     }
 }

@@ -18,11 +18,7 @@ namespace CyvoVia.Core.Serialization.Amf
         internal const byte Integer = 0x04;
         internal const byte Double = 0x05;
         internal const byte String = 0x06;
-        internal const byte XmlDocument = 0x07;
-        internal const byte Date = 0x08;
         internal const byte Array = 0x09;
         internal const byte Object = 0x0A;
-        internal const byte Xml = 0x0B;
-        internal const byte ByteArray = 0x0C;
     }
 }

@@ -10,8 +10,6 @@ namespace CyvoVia.Core.Serialization.Amf
     /// </summary>
     class AmfReader
     {
-        private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
         private readonly Stream mStream;
         private readonly List<string> mStrings = new List<string>();
         private readonly List<object> mObjects = new List<object>();
@@ -40,17 +38,10 @@ namespace CyvoVia.Core.Serialization.Amf
                     return ReadDouble();
                 case AmfConsts.String:
                     return ReadString();
-                case AmfConsts.XmlDocument:
-                case AmfConsts.Xml:
-                    return ReadXml();
-                case AmfConsts.Date:
-                    return ReadDate();
                 case AmfConsts.Array:
                     return ReadArray();
                 case AmfConsts.Object:
                     return ReadObject();
-                case AmfConsts.ByteArray:
-                    return ReadByteArray();
                 default:
                     throw new NotSupportedException(string.Format("AMF3 type marker 0x{0:X2} is not supported", vMarker));
             }
@@ -69,39 +60,6 @@ namespace CyvoVia.Core.Serialization.Amf
             var vString = Encoding.UTF8.GetString(ReadBytes(vLength));
             mStrings.Add(vString);
             return vString;
-        }
-
-        private object ReadXml()
-        {
-            var vHeader = ReadU29();
-            if ((vHeader & AmfConsts.AmfReferenceBit) == 0)
-                return mObjects[vHeader >> 1];
-
-            var vXml = Encoding.UTF8.GetString(ReadBytes(vHeader >> 1));
-            mObjects.Add(vXml);
-            return vXml;
-        }
-
-        private object ReadDate()
-        {
-            var vHeader = ReadU29();
-            if ((vHeader & AmfConsts.AmfReferenceBit) == 0)
-                return mObjects[vHeader >> 1];
-
-            var vDate = UnixEpoch.AddMilliseconds(ReadDouble());
-            mObjects.Add(vDate);
-            return vDate;
-        }
-
-        private object ReadByteArray()
-        {
-            var vHeader = ReadU29();
-            if ((vHeader & AmfConsts.AmfReferenceBit) == 0)
-                return mObjects[vHeader >> 1];
-
-            var vBytes = ReadBytes(vHeader >> 1);
-            mObjects.Add(vBytes);
-            return vBytes;
         }
 
         /// <summary>

@@ -760,7 +760,8 @@ namespace CyvoVia.Gourmania.Model.User
             {
                 switch (pProduct.Type)
                 {
-                    case ProductType.Life: case ProductType.Days:
+                    case ProductType.Life:
+                    case ProductType.Days:
                         UserItem lItem = Items.All[pProduct.Id];
                         if (lItem.Item.Type == "vip")
                         {

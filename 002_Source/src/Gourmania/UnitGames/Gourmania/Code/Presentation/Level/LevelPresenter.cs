@@ -16,6 +16,8 @@ namespace CyvoVia.Gourmania.Presentation.Level {
     using Model.User.Items;
     using Model.User.Levels;
     using Model.User.Stats;
+    using Focus;
+    using Focus.Toasts;
     using Game;
     using Panels;
     using Ribbons;
