@@ -12,13 +12,13 @@ namespace Gourmania.Tests.Core
         [Fact]
         public void RequestShapesRoundTripWithReferences()
         {
-            var shared = new Dictionary<string, string> { { "1", "repeated" } };
-            var data = new Dictionary<string, object>
+            var lShared = new Dictionary<string, string> { { "1", "repeated" } };
+            var lData = new Dictionary<string, object>
             {
                 { "items", new Dictionary<int, int> { { 12, 5 }, { 13, -1 } } },
                 { "levels", new Dictionary<int, string> { { 3, "repeated" } } },
-                { "reqout", shared },
-                { "reqin", shared },
+                { "reqout", lShared },
+                { "reqin", lShared },
                 { "tm", 1700000000L },
                 { "big", 0x10000000 },
                 { "small", -0x10000000 },
@@ -27,24 +27,25 @@ namespace Gourmania.Tests.Core
                 { "list", new List<object> { 1, "repeated", null, true, new object[] { 2.5f, false } } },
             };
 
-            AmfSerializer.Serialize(data, out var bytes);
-            var back = (IDictionary<string, object>)AmfSerializer.Deserialize(bytes);
+            byte[] lBytes;
+            AmfSerializer.Serialize(lData, out lBytes);
+            var lBack = (IDictionary<string, object>)AmfSerializer.Deserialize(lBytes);
 
-            Assert.Equal(new Dictionary<string, object> { { "12", 5 }, { "13", -1 } }, back["items"]);
-            Assert.Equal("repeated", ((IDictionary<string, object>)back["levels"])["3"]);
-            Assert.Same(back["reqout"], back["reqin"]);
-            Assert.Equal(1700000000.0, back["tm"]);
-            Assert.Equal(268435456.0, back["big"]);
-            Assert.Equal(-268435456, back["small"]);
-            Assert.Equal(-300000000.0, back["neg"]);
-            Assert.Equal(0.25, back["ratio"]);
-            Assert.Equal(new List<object> { 1, "repeated", null, true, new List<object> { 2.5, false } }, back["list"]);
+            Assert.Equal(new Dictionary<string, object> { { "12", 5 }, { "13", -1 } }, lBack["items"]);
+            Assert.Equal("repeated", ((IDictionary<string, object>)lBack["levels"])["3"]);
+            Assert.Same(lBack["reqout"], lBack["reqin"]);
+            Assert.Equal(1700000000.0, lBack["tm"]);
+            Assert.Equal(268435456.0, lBack["big"]);
+            Assert.Equal(-268435456, lBack["small"]);
+            Assert.Equal(-300000000.0, lBack["neg"]);
+            Assert.Equal(0.25, lBack["ratio"]);
+            Assert.Equal(new List<object> { 1, "repeated", null, true, new List<object> { 2.5, false } }, lBack["list"]);
         }
 
         [Fact]
         public void ReadsHandWrittenBytesThroughProgressAndDeflateStreams()
         {
-            var amf = new byte[]
+            var lAmf = new byte[]
             {
                 0x0A, 0x0B, 0x01,                   // anonymous dynamic object, class ""
                 0x03, 0x61, 0x04, 0x81, 0x00,       // a: int 128
@@ -59,40 +60,41 @@ namespace Gourmania.Tests.Core
                 0x03, 0x67, 0x09, 0x03, 0x03, 0x6B, 0x02, 0x01, 0x04, 0x07, // g: [ k: false, 7 ]
                 0x01,
             };
-            var packed = new MemoryStream();
-            using (var deflate = new DeflateStream(packed, CompressionMode.Compress, true))
-                deflate.Write(amf, 0, amf.Length);
-            packed.Position = 0;
+            var lPacked = new MemoryStream();
+            using (var lDeflate = new DeflateStream(lPacked, CompressionMode.Compress, true))
+                lDeflate.Write(lAmf, 0, lAmf.Length);
+            lPacked.Position = 0;
 
-            object value;
-            var progress = new List<float>();
-            using (var progressStream = new ProgressStream(packed))
+            object lValue;
+            var lProgress = new List<float>();
+            using (var lProgressStream = new ProgressStream(lPacked))
             {
-                progressStream.BytesRead += (sender, args) => progress.Add((float)args.StreamPosition / args.StreamLength);
-                using (var inflate = new DeflateStream(progressStream, CompressionMode.Decompress))
-                    value = AmfSerializer.Deserialize(inflate);
+                lProgressStream.BytesRead += (sender, args) => lProgress.Add((float)args.StreamPosition / args.StreamLength);
+                using (var lInflate = new DeflateStream(lProgressStream, CompressionMode.Decompress))
+                    lValue = AmfSerializer.Deserialize(lInflate);
             }
 
-            var root = (IDictionary<string, object>)value;
-            Assert.Equal(128, root["a"]);
-            Assert.Equal("hi", root["b"]);
-            Assert.Equal("hi", root["c"]);
-            Assert.Equal(-1, root["d"]);
-            var e = (List<object>)root["e"];
-            Assert.Equal(1.5, e[0]);
-            Assert.Equal(true, ((IDictionary<string, object>)e[1])["x"]);
-            Assert.Same(e, root["f"]);
-            Assert.Equal(new Dictionary<string, object> { { "k", false }, { "0", 7 } }, root["g"]);
-            Assert.Equal(1f, progress[progress.Count - 1]);
+            var lRoot = (IDictionary<string, object>)lValue;
+            Assert.Equal(128, lRoot["a"]);
+            Assert.Equal("hi", lRoot["b"]);
+            Assert.Equal("hi", lRoot["c"]);
+            Assert.Equal(-1, lRoot["d"]);
+            var lE = (List<object>)lRoot["e"];
+            Assert.Equal(1.5, lE[0]);
+            Assert.Equal(true, ((IDictionary<string, object>)lE[1])["x"]);
+            Assert.Same(lE, lRoot["f"]);
+            Assert.Equal(new Dictionary<string, object> { { "k", false }, { "0", 7 } }, lRoot["g"]);
+            Assert.Equal(1f, lProgress[lProgress.Count - 1]);
         }
 
         [Fact]
         public void WritesStringObjectAndTraitReferences()
         {
-            var a = new Dictionary<string, object> { { "a", 1 } };
-            var b = new Dictionary<string, object> { { "a", "a" } };
+            var lA = new Dictionary<string, object> { { "a", 1 } };
+            var lB = new Dictionary<string, object> { { "a", "a" } };
 
-            AmfSerializer.Serialize(new List<object> { a, a, b }, out var bytes);
+            byte[] lBytes;
+            AmfSerializer.Serialize(new List<object> { lA, lA, lB }, out lBytes);
 
             Assert.Equal(new byte[]
             {
@@ -100,7 +102,7 @@ namespace Gourmania.Tests.Core
                 0x0A, 0x0B, 0x01, 0x03, 0x61, 0x04, 0x01, 0x01, // { a: 1 }, traits inline
                 0x0A, 0x02,                                     // object reference 1
                 0x0A, 0x01, 0x00, 0x06, 0x00, 0x01,             // traits reference 0, { a: "a" } by string references
-            }, bytes);
+            }, lBytes);
         }
 
         [Fact]

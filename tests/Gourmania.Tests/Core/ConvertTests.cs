@@ -9,7 +9,7 @@ namespace Gourmania.Tests.Core
         [Fact]
         public void ReadsAnAnswerAsTheOperationsDo()
         {
-            var sent = new Dictionary<string, object>
+            var lSent = new Dictionary<string, object>
             {
                 { "tm", 1700000000L },
                 { "user", new Dictionary<string, object>
@@ -19,17 +19,18 @@ namespace Gourmania.Tests.Core
                         { "reqout", new List<object>() },
                     } },
             };
-            AmfSerializer.Serialize(sent, out var bytes);
-            var answer = (IDictionary<string, object>)AmfSerializer.Deserialize(bytes);
-            var user = answer.ToDictionary("user");
+            byte[] lBytes;
+            AmfSerializer.Serialize(lSent, out lBytes);
+            var lAnswer = (IDictionary<string, object>)AmfSerializer.Deserialize(lBytes);
+            var lUser = lAnswer.ToDictionary("user");
 
-            Assert.Equal(1700000000L, answer.ToLong("tm"));
-            Assert.Equal(new Dictionary<int, int> { { 12, 5 }, { 13, 7 } }, user.ToDictionary<int, int>("items"));
-            Assert.Equal(new Dictionary<string, string> { { "2", "1" }, { "2:tm", "1700000000" } }, user.ToDictionary<string, string>("episodes"));
-            Assert.Empty(user.ToDictionary<string, string>("reqout"));
-            Assert.Null(user.ToDictionary<string, string>("reqin"));
+            Assert.Equal(1700000000L, lAnswer.ToLong("tm"));
+            Assert.Equal(new Dictionary<int, int> { { 12, 5 }, { 13, 7 } }, lUser.ToDictionary<int, int>("items"));
+            Assert.Equal(new Dictionary<string, string> { { "2", "1" }, { "2:tm", "1700000000" } }, lUser.ToDictionary<string, string>("episodes"));
+            Assert.Empty(lUser.ToDictionary<string, string>("reqout"));
+            Assert.Null(lUser.ToDictionary<string, string>("reqin"));
             Assert.Null(Convert.ToDictionary(null, "levels"));
-            Assert.Null(Convert.ToString(answer, "akey"));
+            Assert.Null(Convert.ToString(lAnswer, "akey"));
             Assert.Equal(0L, Convert.ToLong(null, "tm"));
         }
 

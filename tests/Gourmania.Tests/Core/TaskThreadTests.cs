@@ -12,50 +12,50 @@ namespace Gourmania.Tests.Core
         [Fact]
         public void RunsInOrderAndSurvivesAnException()
         {
-            var order = new List<string>();
-            var caught = new List<Exception>();
-            var queued = new ManualResetEventSlim();
-            var done = new ManualResetEventSlim();
-            using (var thread = new TaskThread("Test Thread"))
+            var lOrder = new List<string>();
+            var lCaught = new List<Exception>();
+            var lQueued = new ManualResetEventSlim();
+            var lDone = new ManualResetEventSlim();
+            using (var lThread = new TaskThread("Test Thread"))
             {
-                thread.CatchException += caught.Add;
-                thread.Run(() =>
+                lThread.CatchException += lCaught.Add;
+                lThread.Run(() =>
                 {
-                    queued.Wait();
-                    order.Add("first:" + thread.IsCurrent);
+                    lQueued.Wait();
+                    lOrder.Add("first:" + lThread.IsCurrent);
                     // queued from the worker itself: runs after what is already queued
-                    thread.Run(() => { order.Add("queued by first"); done.Set(); });
+                    lThread.Run(() => { lOrder.Add("queued by first"); lDone.Set(); });
                 });
-                thread.Run(() => throw new InvalidOperationException("boom"));
-                thread.Run(() => order.Add("after exception"));
-                queued.Set();
+                lThread.Run(() => throw new InvalidOperationException("boom"));
+                lThread.Run(() => lOrder.Add("after exception"));
+                lQueued.Set();
 
-                Assert.False(thread.IsCurrent);
-                Assert.True(done.Wait(5000));
+                Assert.False(lThread.IsCurrent);
+                Assert.True(lDone.Wait(5000));
             }
 
-            Assert.Equal(new[] { "first:True", "after exception", "queued by first" }, order);
-            Assert.Equal("boom", Assert.Single(caught).Message);
+            Assert.Equal(new[] { "first:True", "after exception", "queued by first" }, lOrder);
+            Assert.Equal("boom", Assert.Single(lCaught).Message);
         }
 
         [Fact]
         public void DisposeDoesNotWaitForARunningAction()
         {
-            var started = new ManualResetEventSlim();
-            var release = new ManualResetEventSlim();
-            var ranAfter = false;
-            var thread = new TaskThread("Test Thread");
-            thread.Run(() => { started.Set(); release.Wait(); });
-            thread.Run(() => ranAfter = true);
-            Assert.True(started.Wait(5000));
+            var lStarted = new ManualResetEventSlim();
+            var lRelease = new ManualResetEventSlim();
+            var lRanAfter = false;
+            var lThread = new TaskThread("Test Thread");
+            lThread.Run(() => { lStarted.Set(); lRelease.Wait(); });
+            lThread.Run(() => lRanAfter = true);
+            Assert.True(lStarted.Wait(5000));
 
             // a Dispose that waited for the action would not return before release
-            var lDisposed = Task.Run(thread.Dispose).Wait(5000);
-            release.Set();
+            var lDisposed = Task.Run(lThread.Dispose).Wait(5000);
+            lRelease.Set();
             Thread.Sleep(100);
 
             Assert.True(lDisposed);
-            Assert.False(ranAfter);
+            Assert.False(lRanAfter);
         }
     }
 }

@@ -35,35 +35,35 @@ namespace Gourmania.Tests.Play
         };
         private static readonly int[] KindIds = { 21, 17, 18, 20 };
 
-        private static LevelElement Element(char c)
+        private static LevelElement Element(char pC)
         {
-            if (c >= '1' && c <= '6') return LevelElements.GetElement(c - '0');
-            if (c == 'd') return new LevelElement { Id = 1, Type = LevelElementType.Common1, IsDirty = true };
-            if (c >= 'a' && c <= 'c') return new LevelElement { Type = LevelElementType.Egg, State = c - 'a', MaxState = 3 };
-            var i = Kinds.IndexOf(c);
-            return i < KindIds.Length ? LevelElements.GetElement(KindIds[i]) : new LevelElement { Type = KindTypes[i] };
+            if (pC >= '1' && pC <= '6') return LevelElements.GetElement(pC - '0');
+            if (pC == 'd') return new LevelElement { Id = 1, Type = LevelElementType.Common1, IsDirty = true };
+            if (pC >= 'a' && pC <= 'c') return new LevelElement { Type = LevelElementType.Egg, State = pC - 'a', MaxState = 3 };
+            var lI = Kinds.IndexOf(pC);
+            return lI < KindIds.Length ? LevelElements.GetElement(KindIds[lI]) : new LevelElement { Type = KindTypes[lI] };
         }
 
-        private static Level Make(string board, string targets = "5:9", int moves = 10, bool reserve = true, int refill = 0)
+        private static Level Make(string pBoard, string pTargets = "5:9", int pMoves = 10, bool pReserve = true, int pRefill = 0)
         {
-            var data = Data.Value;
-            var rows = board.Split('|').Select((r, y) => reserve ? r + (y == 0 ? Reserve : new string(' ', Reserve.Length)) : r).ToArray();
-            var cells = new LevelCell[rows[0].Length, rows.Length];
-            for (var y = 0; y < rows.Length; y++)
-                for (var x = 0; x < rows[y].Length; x++)
+            var lData = Data.Value;
+            var lRows = pBoard.Split('|').Select((r, y) => pReserve ? r + (y == 0 ? Reserve : new string(' ', Reserve.Length)) : r).ToArray();
+            var lCells = new LevelCell[lRows[0].Length, lRows.Length];
+            for (var y = 0; y < lRows.Length; y++)
+                for (var x = 0; x < lRows[y].Length; x++)
                 {
-                    var c = rows[y][x];
-                    cells[x, y] = c == ' ' ? new LevelCell { IsEmpty = true } : c == '?' ? new LevelCell() : new LevelCell { Object = c, Element = Element(c) };
+                    var lC = lRows[y][x];
+                    lCells[x, y] = lC == ' ' ? new LevelCell { IsEmpty = true } : lC == '?' ? new LevelCell() : new LevelCell { Object = lC, Element = Element(lC) };
                 }
             return new Level
             {
-                Cells = cells,
-                Moves = moves,
-                Random = refill > 0 ? new Dictionary<LevelElement, float> { { LevelElements.GetElement(refill), 1f } } : new Dictionary<LevelElement, float>(),
+                Cells = lCells,
+                Moves = pMoves,
+                Random = pRefill > 0 ? new Dictionary<LevelElement, float> { { LevelElements.GetElement(pRefill), 1f } } : new Dictionary<LevelElement, float>(),
                 Limits = new Dictionary<int, int>(),
                 Targets = new LevelTargets
                 {
-                    NeedObjects = targets.Split(' ').Select(t => t.Split(':')).ToDictionary(t => int.Parse(t[0]), t => int.Parse(t[1])),
+                    NeedObjects = pTargets.Split(' ').Select(t => t.Split(':')).ToDictionary(t => int.Parse(t[0]), t => int.Parse(t[1])),
                     Stars = new List<int> { 30, 60, 90 },
                     CollectionObjects = new HashSet<int>()
                 }
@@ -71,36 +71,36 @@ namespace Gourmania.Tests.Play
         }
 
         // As LevelPresenter.OnCreate/OnPlay: the field, then its start sequence.
-        private static PlayField Start(Level level)
+        private static PlayField Start(Level pLevel)
         {
-            var field = new PlayField(level);
-            field.ApplyStart();
-            return field;
+            var lField = new PlayField(pLevel);
+            lField.ApplyStart();
+            return lField;
         }
 
-        private static PlayFieldChangeSequence Swap(PlayField field, int ax, int ay, int bx, int by)
+        private static PlayFieldChangeSequence Swap(PlayField pField, int pAx, int pAy, int pBx, int pBy)
         {
-            return field.ApplySwap(field.Matrix[ax, ay], field.Matrix[bx, by]);
+            return pField.ApplySwap(pField.Matrix[pAx, pAy], pField.Matrix[pBx, pBy]);
         }
 
-        private static char Char(PlayObject o)
+        private static char Char(PlayObject pO)
         {
-            if (o == null) return '_';
-            if (o.Type.IsCommon()) return o.IsDirty ? 'd' : (char)('0' + (int)o.Type);
-            if (o.Type == LevelElementType.Egg) return (char)('a' + o.State);
-            return Kinds[Array.IndexOf(KindTypes, o.Type)];
+            if (pO == null) return '_';
+            if (pO.Type.IsCommon()) return pO.IsDirty ? 'd' : (char)('0' + (int)pO.Type);
+            if (pO.Type == LevelElementType.Egg) return (char)('a' + pO.State);
+            return Kinds[Array.IndexOf(KindTypes, pO.Type)];
         }
 
-        private static string Board(PlayField field, string like)
+        private static string Board(PlayField pField, string pLike)
         {
-            var rows = like.Split('|');
-            return string.Join("|", rows.Select((r, y) => new string(Enumerable.Range(0, r.Length)
-                .Select(x => field.Matrix.GetCell(x, y) == null ? ' ' : Char(field.Matrix[x, y])).ToArray())));
+            var lRows = pLike.Split('|');
+            return string.Join("|", lRows.Select((r, y) => new string(Enumerable.Range(0, r.Length)
+                .Select(x => pField.Matrix.GetCell(x, y) == null ? ' ' : Char(pField.Matrix[x, y])).ToArray())));
         }
 
-        private static int Increments(PlayField field)
+        private static int Increments(PlayField pField)
         {
-            return field.Matrix.Objects.Sum(i => i.Increment);
+            return pField.Matrix.Objects.Sum(i => i.Increment);
         }
 
         private const string Simple = "23234|32324|11215|23453";
@@ -108,33 +108,33 @@ namespace Gourmania.Tests.Play
         [Fact]
         public void SwapThatMakesALineRemovesItAndTheColumnsFallAndRefill()
         {
-            var level = Make(Simple, "1:10", refill: 5);
-            level.GetCell(new Vector2i(0, 0)).IsObjectGenerator = true;
-            var field = Start(level);
+            var lLevel = Make(Simple, "1:10", pRefill: 5);
+            lLevel.GetCell(new Vector2i(0, 0)).IsObjectGenerator = true;
+            var lField = Start(lLevel);
 
-            var sequence = Swap(field, 3, 2, 2, 2);
+            var lSequence = Swap(lField, 3, 2, 2, 2);
 
-            Assert.True(sequence.IsMove);
-            Assert.Equal("5__34|23224|32325|23453", Board(field, Simple));
-            Assert.Equal(9, field.Statistics.MovesLeft);
-            Assert.Equal(3, field.Statistics.Collected[1]);
-            Assert.Equal(30, field.Statistics.Percent);
-            Assert.Equal(24000, field.Statistics.Score);
-            Assert.Equal(1, field.Statistics.Stars);
+            Assert.True(lSequence.IsMove);
+            Assert.Equal("5__34|23224|32325|23453", Board(lField, Simple));
+            Assert.Equal(9, lField.Statistics.MovesLeft);
+            Assert.Equal(3, lField.Statistics.Collected[1]);
+            Assert.Equal(30, lField.Statistics.Percent);
+            Assert.Equal(24000, lField.Statistics.Score);
+            Assert.Equal(1, lField.Statistics.Stars);
         }
 
         [Fact]
         public void SwapThatMakesNothingIsRefused()
         {
-            var field = Start(Make(Simple));
+            var lField = Start(Make(Simple));
 
-            var sequence = Swap(field, 0, 0, 1, 0);
+            var lSequence = Swap(lField, 0, 0, 1, 0);
 
-            Assert.False(sequence.IsMove);
-            Assert.Equal(2, sequence.FieldChanges.Count);
-            Assert.Equal(Simple, Board(field, Simple));
-            Assert.Equal(10, field.Statistics.MovesLeft);
-            Assert.True(Swap(field, 0, 0, 2, 0).IsEmpty);
+            Assert.False(lSequence.IsMove);
+            Assert.Equal(2, lSequence.FieldChanges.Count);
+            Assert.Equal(Simple, Board(lField, Simple));
+            Assert.Equal(10, lField.Statistics.MovesLeft);
+            Assert.True(Swap(lField, 0, 0, 2, 0).IsEmpty);
         }
 
         [Theory]
@@ -155,26 +155,26 @@ namespace Gourmania.Tests.Play
         [InlineData("1a2a|O1a3|a2a1", 0, 1, 1, 1, "5:9", "1_1a|1aa1|a1a1", 0, 0)]
         // Mixer with a colour 6: its cell and the cells around it give +2 to what stands on them.
         [InlineData("121|2X6|121", 1, 1, 2, 1, "1:9 2:9", "1__|221|121", 6, 0)]
-        public void CombinationsAndSpecialObjectsDoTheirEffect(string board, int ax, int ay, int bx, int by, string targets, string after, int increments, int collected)
+        public void CombinationsAndSpecialObjectsDoTheirEffect(string pBoard, int pAx, int pAy, int pBx, int pBy, string pTargets, string pAfter, int pIncrements, int pCollected)
         {
-            var field = Start(Make(board, targets));
+            var lField = Start(Make(pBoard, pTargets));
 
-            Assert.True(Swap(field, ax, ay, bx, by).IsMove);
+            Assert.True(Swap(lField, pAx, pAy, pBx, pBy).IsMove);
 
-            Assert.Equal(after, Board(field, after));
-            Assert.Equal(increments, Increments(field));
-            Assert.Equal(collected, field.Statistics.CollectedObjects);
+            Assert.Equal(pAfter, Board(lField, pAfter));
+            Assert.Equal(pIncrements, Increments(lField));
+            Assert.Equal(pCollected, lField.Statistics.CollectedObjects);
         }
 
         [Fact]
         public void LineTouchingALineOfFiveMakesNoCross()
         {
             // Lines already on the board go at the start: five in row 0, three in column 2 and three in row 2.
-            var field = new PlayField(Make("2311111|3212323|1113232|2322323"));
+            var lField = new PlayField(Make("2311111|3212323|1113232|2322323"));
 
-            var types = field.ApplyStart().FieldChanges.SelectMany(c => c.Destroyed.Values).Distinct().OrderBy(i => i);
+            var lTypes = lField.ApplyStart().FieldChanges.SelectMany(c => c.Destroyed.Values).Distinct().OrderBy(i => i);
 
-            Assert.Equal(new[] { CombinationType.Unknown, CombinationType.Match3, CombinationType.Match5 }, types);
+            Assert.Equal(new[] { CombinationType.Unknown, CombinationType.Match3, CombinationType.Match5 }, lTypes);
         }
 
         [Theory]
@@ -192,99 +192,99 @@ namespace Gourmania.Tests.Play
         [InlineData("1234|2c41|3412|412a", 46, -1, -1, "13:9", "1_34|2241|3412|412b", 0, 1)]
         // Wafer maker: every wafer.
         [InlineData("1234|2w41|3412|4123", 47, -1, -1, "11:9", "1_34|2241|3412|4123", 0, 1)]
-        public void BoostsDoTheirEffectWithoutAMove(string board, int item, int x, int y, string targets, string after, int increments, int collected)
+        public void BoostsDoTheirEffectWithoutAMove(string pBoard, int pItem, int pX, int pY, string pTargets, string pAfter, int pIncrements, int pCollected)
         {
-            var field = Start(Make(board, targets));
-            var boost = PlayBoostFactory.Create(Data.Value.Items[item]);
-            boost.Field = field;
-            if (!boost.IsGlobal) boost.ChangePosition(new Vector2i(x, y));
+            var lField = Start(Make(pBoard, pTargets));
+            var lBoost = PlayBoostFactory.Create(Data.Value.Items[pItem]);
+            lBoost.Field = lField;
+            if (!lBoost.IsGlobal) lBoost.ChangePosition(new Vector2i(pX, pY));
 
-            Assert.False(field.ApplyBoost(boost).IsEmpty);
+            Assert.False(lField.ApplyBoost(lBoost).IsEmpty);
 
-            Assert.Equal(after, Board(field, after));
-            Assert.Equal(increments, Increments(field));
-            Assert.Equal(collected, field.Statistics.CollectedObjects);
-            Assert.Equal(10, field.Statistics.MovesLeft);
+            Assert.Equal(pAfter, Board(lField, pAfter));
+            Assert.Equal(pIncrements, Increments(lField));
+            Assert.Equal(pCollected, lField.Statistics.CollectedObjects);
+            Assert.Equal(10, lField.Statistics.MovesLeft);
         }
 
         [Fact]
         public void WaffleIronJumpsAndLeavesAWafer()
         {
-            const string board = "34234|43423|1211W";
-            var field = Start(Make(board));
+            const string lBoard = "34234|43423|1211W";
+            var lField = Start(Make(lBoard));
 
-            Assert.True(Swap(field, 0, 2, 1, 2).IsMove);
+            Assert.True(Swap(lField, 0, 2, 1, 2).IsMove);
 
-            Assert.Equal('w', Char(field.Matrix[4, 2]));
-            Assert.Single(field.Matrix.Objects.OfType<PlayObjectWaffleIron>());
+            Assert.Equal('w', Char(lField.Matrix[4, 2]));
+            Assert.Single(lField.Matrix.Objects.OfType<PlayObjectWaffleIron>());
         }
 
         [Fact]
         public void LevelIsWonWhenTargetsAreMetAndItsMovesLeftGoOffAsMegaBooms()
         {
             // The colour 1 on an increment cell starts with its increment and is collected as two.
-            var level = Make(Simple, "1:4", 2);
-            level.GetCell(new Vector2i(0, 2)).Increment = 1;
-            var field = Start(level);
+            var lLevel = Make(Simple, "1:4", 2);
+            lLevel.GetCell(new Vector2i(0, 2)).Increment = 1;
+            var lField = Start(lLevel);
 
-            Swap(field, 3, 2, 2, 2);
+            Swap(lField, 3, 2, 2, 2);
 
-            Assert.True(field.Statistics.IsTargetsComplete);
-            Assert.Equal(4, field.Statistics.Collected[1]);
-            Assert.Equal(1, field.Statistics.MovesLeft);
-            var booms = field.ApplyMegaBoom();
-            Assert.Single(booms.FieldChanges.SelectMany(c => c.CurveAdded.Keys).OfType<PlayObjectMegaBoom>());
-            Assert.True(booms.HasAnimation(PlayFieldAnimation.AnimationType.MegaBoom));
+            Assert.True(lField.Statistics.IsTargetsComplete);
+            Assert.Equal(4, lField.Statistics.Collected[1]);
+            Assert.Equal(1, lField.Statistics.MovesLeft);
+            var lBooms = lField.ApplyMegaBoom();
+            Assert.Single(lBooms.FieldChanges.SelectMany(c => c.CurveAdded.Keys).OfType<PlayObjectMegaBoom>());
+            Assert.True(lBooms.HasAnimation(PlayFieldAnimation.AnimationType.MegaBoom));
         }
 
         [Fact]
         public void LevelIsLostWhenMovesRunOut()
         {
-            var field = Start(Make(Simple, "1:3", 1));
+            var lField = Start(Make(Simple, "1:3", 1));
 
-            Assert.True(Swap(field, 1, 1, 1, 0).IsMove);
+            Assert.True(Swap(lField, 1, 1, 1, 0).IsMove);
 
-            Assert.False(field.Statistics.IsTargetsComplete);
-            Assert.Equal(0, field.Statistics.MovesLeft);
+            Assert.False(lField.Statistics.IsTargetsComplete);
+            Assert.Equal(0, lField.Statistics.MovesLeft);
         }
 
         [Fact]
         public void StartBoostsAddMovesAndPutTheirObjects()
         {
-            var field = new PlayField(Make("123412|234123|341234|412341|123412|234123"));
+            var lField = new PlayField(Make("123412|234123|341234|412341|123412|234123"));
 
-            field.ApplyStartBoosts(new[] { 42, 43, 44, 45 }.Select(i => Data.Value.Items[i]).ToList());
-            field.ApplyStart();
+            lField.ApplyStartBoosts(new[] { 42, 43, 44, 45 }.Select(i => Data.Value.Items[i]).ToList());
+            lField.ApplyStart();
 
-            var types = field.Matrix.Objects.Select(i => i.Type).ToList();
-            Assert.Equal(1, types.Count(i => i == LevelElementType.SuperFruit));
-            Assert.Equal(3, types.Count(i => i == LevelElementType.TurboSplinter));
-            Assert.Equal(1, types.Count(i => i == LevelElementType.MegaBoom));
-            Assert.Equal(13, field.Statistics.MovesLeft);
+            var lTypes = lField.Matrix.Objects.Select(i => i.Type).ToList();
+            Assert.Equal(1, lTypes.Count(i => i == LevelElementType.SuperFruit));
+            Assert.Equal(3, lTypes.Count(i => i == LevelElementType.TurboSplinter));
+            Assert.Equal(1, lTypes.Count(i => i == LevelElementType.MegaBoom));
+            Assert.Equal(13, lField.Statistics.MovesLeft);
         }
 
         [Fact]
         public void RandomCellsAreFilledEvenWhenNoTryAvoidsALine()
         {
-            var field = new PlayField(Make("???|???|???", reserve: false, refill: 1));
+            var lField = new PlayField(Make("???|???|???", pReserve: false, pRefill: 1));
 
-            Assert.Equal(9, field.Matrix.Objects.Count());
+            Assert.Equal(9, lField.Matrix.Objects.Count());
         }
 
         [Fact]
         public void BoardWithNoMoveIsShuffledFromWhereEachObjectStands()
         {
-            var field = new PlayField(Make("232|331|211", reserve: false));
-            Assert.Null(field.GetCandidate());
-            var before = field.Matrix.Objects.ToDictionary(i => i, i => i.Position);
+            var lField = new PlayField(Make("232|331|211", pReserve: false));
+            Assert.Null(lField.GetCandidate());
+            var lBefore = lField.Matrix.Objects.ToDictionary(i => i, i => i.Position);
 
-            var sequence = field.ApplyStart();
+            var lSequence = lField.ApplyStart();
 
-            Assert.NotNull(field.GetCandidate());
-            var shifted = sequence.FieldChanges.Single().Shifted;
-            Assert.Equal(9, shifted.Count);
-            Assert.All(shifted, i => Assert.Equal(before[i.Key], i.Value.First()));
-            Assert.All(shifted, i => Assert.Equal(i.Key.Position, i.Value.Last()));
+            Assert.NotNull(lField.GetCandidate());
+            var lShifted = lSequence.FieldChanges.Single().Shifted;
+            Assert.Equal(9, lShifted.Count);
+            Assert.All(lShifted, i => Assert.Equal(lBefore[i.Key], i.Value.First()));
+            Assert.All(lShifted, i => Assert.Equal(i.Key.Position, i.Value.Last()));
         }
     }
 }

@@ -19,7 +19,10 @@ namespace Gourmania.Tests.Presentation
 
         public IViewTools Tools { get; set; }
 
-        public void Run(Action pAction) => mActions.Enqueue(pAction);
+        public void Run(Action pAction)
+        {
+            mActions.Enqueue(pAction);
+        }
 
         public void Quit() { }
 
@@ -52,25 +55,38 @@ namespace Gourmania.Tests.Presentation
         public readonly Dictionary<string, object> Values = new Dictionary<string, object>();
         public readonly List<string> Calls = new List<string>();
 
-        public static T Of<T>() => DispatchProxy.Create<T, Fake>();
+        public static T Of<T>()
+        {
+            return DispatchProxy.Create<T, Fake>();
+        }
 
-        public static Fake Of(object pObject) => (Fake)pObject;
+        public static Fake Of(object pObject)
+        {
+            return (Fake)pObject;
+        }
 
-        public bool Has(string pName) => Values.ContainsKey(pName);
+        public bool Has(string pName)
+        {
+            return Values.ContainsKey(pName);
+        }
 
-        public void Raise(string pEvent) => (Values.GetValueOrDefault(pEvent) as Delegate)?.DynamicInvoke();
+        public void Raise(string pEvent)
+        {
+            (Values.GetValueOrDefault(pEvent) as Delegate)?.DynamicInvoke();
+        }
 
         protected override object Invoke(MethodInfo pMethod, object[] pArgs)
         {
             var lName = pMethod.Name;
             var lMember = lName.Substring(lName.IndexOf('_') + 1);
+            object lValue;
             if (lName.StartsWith("add_"))
                 Values[lMember] = Delegate.Combine(Values.GetValueOrDefault(lMember) as Delegate, (Delegate)pArgs[0]);
             else if (lName.StartsWith("remove_"))
                 Values[lMember] = Delegate.Remove(Values.GetValueOrDefault(lMember) as Delegate, (Delegate)pArgs[0]);
             else if (lName.StartsWith("set_"))
                 Values[lMember] = pArgs[0];
-            else if (lName.StartsWith("get_") && Values.TryGetValue(lMember, out var lValue))
+            else if (lName.StartsWith("get_") && Values.TryGetValue(lMember, out lValue))
                 return lValue;
             else
                 Calls.Add(lName);

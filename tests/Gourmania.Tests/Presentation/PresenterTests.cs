@@ -27,7 +27,10 @@ namespace Gourmania.Tests.Presentation
             mView.Frame();
         }
 
-        private static Fake ViewOf<T>(Presenter<T> pPresenter) where T : class, IView => Fake.Of(pPresenter.View);
+        private static Fake ViewOf<T>(Presenter<T> pPresenter) where T : class, IView
+        {
+            return Fake.Of(pPresenter.View);
+        }
 
         [Fact]
         public void SwitchingSceneDestroysTheOldSceneChildrenFirst()

@@ -20,36 +20,39 @@ namespace Gourmania.Tests.Static
     {
         internal static readonly Lazy<StaticData> Shipped = new Lazy<StaticData>(() =>
         {
-            var data = new StaticData();
-            data.Load(Read("data.amf.z"));
-            return data;
+            var lData = new StaticData();
+            lData.Load(Read("data.amf.z"));
+            return lData;
         });
 
-        private static object Read(string file)
+        private static object Read(string pFile)
         {
-            using (var stream = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "data", file)))
-            using (var deflate = new DeflateStream(stream, CompressionMode.Decompress))
-                return AmfSerializer.Deserialize(deflate);
+            using (var lStream = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "data", pFile)))
+            using (var lDeflate = new DeflateStream(lStream, CompressionMode.Decompress))
+                return AmfSerializer.Deserialize(lDeflate);
         }
 
-        private static StaticData Data => Shipped.Value;
+        private static StaticData Data
+        {
+            get { return Shipped.Value; }
+        }
 
         [Fact]
         public void ShippedDataLoadsWithItsLinks()
         {
             Assert.All(Enumerable.Range(1, 235), id => Assert.NotNull(Data.Levels[id].Episode));
             Assert.Same(Data.Levels[15].Episode, Data.Levels[1].Episode);
-            var second = Data.Levels[16].Episode;
-            Assert.Same(Data.Items[3], second.Price.Item);
+            var lSecond = Data.Levels[16].Episode;
+            Assert.Same(Data.Items[3], lSecond.Price.Item);
 
-            var fair = Data.Fairs[1];
-            var last = fair.LastLevel;
-            Assert.Same(fair, last.Level.Fair);
-            Assert.Same(last, last.Level.FairLevel);
-            Assert.Same(fair, last.Fair);
-            Assert.Same(Data.Levels[last.Level.Id], last.Level);
-            Assert.Equal(fair.Levels.Count, last.Level.ViewId);
-            Assert.Null(last.Level.Episode);
+            var lFair = Data.Fairs[1];
+            var lLast = lFair.LastLevel;
+            Assert.Same(lFair, lLast.Level.Fair);
+            Assert.Same(lLast, lLast.Level.FairLevel);
+            Assert.Same(lFair, lLast.Fair);
+            Assert.Same(Data.Levels[lLast.Level.Id], lLast.Level);
+            Assert.Equal(lFair.Levels.Count, lLast.Level.ViewId);
+            Assert.Null(lLast.Level.Episode);
             Assert.Null(Data.Levels[1].Fair);
 
             Assert.Same(Data.Items[3], Data.Items[12].Price.Item);
@@ -69,8 +72,8 @@ namespace Gourmania.Tests.Static
                 Assert.True(level.GetElement(null, type => 0) > 0);
                 for (var x = 0; x < level.Size.x; x++)
                 {
-                    var top = Enumerable.Range(0, level.Size.y).Select(y => level.GetCell(new Vector2i(x, y))).FirstOrDefault(c => !c.IsEmpty);
-                    Assert.True(top == null || top.IsObjectGenerator);
+                    var lTop = Enumerable.Range(0, level.Size.y).Select(y => level.GetCell(new Vector2i(x, y))).FirstOrDefault(c => !c.IsEmpty);
+                    Assert.True(lTop == null || lTop.IsObjectGenerator);
                 }
             });
         }
@@ -78,17 +81,17 @@ namespace Gourmania.Tests.Static
         [Fact]
         public void CellsComeFromTheLegend()
         {
-            var first = Data.Levels[1];
-            var fixedCell = first.GetCell(new Vector2i(2, 3));
-            Assert.False(fixedCell.IsRandomGenerate);
-            Assert.Equal(LevelElementType.Common1, fixedCell.Element.Type);
-            Assert.True(first.GetCell(new Vector2i(0, 1)).IsRandomGenerate);
+            var lFirst = Data.Levels[1];
+            var lFixedCell = lFirst.GetCell(new Vector2i(2, 3));
+            Assert.False(lFixedCell.IsRandomGenerate);
+            Assert.Equal(LevelElementType.Common1, lFixedCell.Element.Type);
+            Assert.True(lFirst.GetCell(new Vector2i(0, 1)).IsRandomGenerate);
 
-            var shaped = Data.Levels[3];
-            Assert.True(shaped.GetCell(new Vector2i(0, 0)).IsEmpty);
-            Assert.False(shaped.Back[0, 0]);
-            Assert.True(shaped.Back[1, 0]);
-            Assert.Equal(new Vector2i(7, 7), shaped.Size);
+            var lShaped = Data.Levels[3];
+            Assert.True(lShaped.GetCell(new Vector2i(0, 0)).IsEmpty);
+            Assert.False(lShaped.Back[0, 0]);
+            Assert.True(lShaped.Back[1, 0]);
+            Assert.Equal(new Vector2i(7, 7), lShaped.Size);
         }
 
         [Fact]
@@ -104,16 +107,16 @@ namespace Gourmania.Tests.Static
         public void GeneratedElementRespectsExclusionsAndLimits()
         {
             // Level 10 collects DropDown1 (element 7, at most one on the field) besides colours 1-5.
-            var level = Data.Levels[10];
-            var colours = new HashSet<int> { 1, 2, 3, 4, 5 };
-            var onField = new Dictionary<int, int>();
-            Func<int, int> count = type => onField.TryGetValue(type, out var n) ? n : 0;
+            var lLevel = Data.Levels[10];
+            var lColours = new HashSet<int> { 1, 2, 3, 4, 5 };
+            var lOnField = new Dictionary<int, int>();
+            Func<int, int> lCount = type => { int lN; return lOnField.TryGetValue(type, out lN) ? lN : 0; };
 
-            Assert.Equal(7, level.GetElement(colours, count));
-            onField[(int)LevelElementType.DropDown1] = 1;
-            Assert.Equal(0, level.GetElement(colours, count));
-            Assert.All(Enumerable.Range(0, 50), i => Assert.Contains(level.GetElement(null, count), colours));
-            Assert.Equal(0, Data.Levels[1].GetElement(new HashSet<int> { 1, 2, 3, 4 }, count));
+            Assert.Equal(7, lLevel.GetElement(lColours, lCount));
+            lOnField[(int)LevelElementType.DropDown1] = 1;
+            Assert.Equal(0, lLevel.GetElement(lColours, lCount));
+            Assert.All(Enumerable.Range(0, 50), i => Assert.Contains(lLevel.GetElement(null, lCount), lColours));
+            Assert.Equal(0, Data.Levels[1].GetElement(new HashSet<int> { 1, 2, 3, 4 }, lCount));
         }
     }
 }
