@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using System.Threading.Tasks;
 using CyvoVia.Core.Threading;
 using Xunit;
 
@@ -50,7 +49,9 @@ namespace Gourmania.Tests.Core
             Assert.True(lStarted.Wait(5000));
 
             // a Dispose that waited for the action would not return before release
-            var lDisposed = Task.Run(lThread.Dispose).Wait(5000);
+            var lDisposer = new Thread(lThread.Dispose);
+            lDisposer.Start();
+            var lDisposed = lDisposer.Join(5000);
             lRelease.Set();
             Thread.Sleep(100);
 
