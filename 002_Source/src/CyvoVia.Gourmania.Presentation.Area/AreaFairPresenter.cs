@@ -37,11 +37,23 @@ namespace CyvoVia.Gourmania.Presentation.Area
 
         #region Methods
 
+        protected override void OnCreate()
+        {
+            base.OnCreate();
+
+            // the view's scene is named after the fair: it needs the fair before it is played, not once it has started
+            Game.View.Run(() =>
+            {
+                if (!Alive)
+                    return;
+
+                View.Fair = mFair;
+            });
+        }
+
         protected override void OnCreateView()
         {
             base.OnCreateView();
-
-            View.Fair = mFair;
 
             View.Level += OnLevel;
             View.Quit += OnQuit;

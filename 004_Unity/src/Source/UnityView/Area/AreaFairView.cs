@@ -7,7 +7,8 @@ using Serialization = CyvoVia.Core.Serialization;
 
 namespace CyvoVia.Gourmania.View.Area {
 	/// <summary>
-	/// The map of a fair: its levels on the path, as the area map shows its own.
+	/// The map of a fair: its levels on the path, as the area map shows its own. The fair's scene names its path entries
+	/// "level_N" by the level's place in the fair (the key of Fair.Levels, the number shown to the player), not by its id.
 	/// </summary>
 	internal sealed class AreaFairView : SceneView, IAreaFairView {
 		public UserFair Fair { get; set; }
@@ -32,7 +33,7 @@ namespace CyvoVia.Gourmania.View.Area {
 				UserLevel lUserLevel = null;
 				if (lEntry != null && lLevelId > 0 && Fair.Levels.TryGetValue(lLevelId, out lUserLevel)) {
 					lEntry.Level = lUserLevel;
-					lEntry.Avalible = lUserLevel.IsAvalible;
+					lEntry.Avalible = lLevelId <= Fair.CurrentLevel.Id;
 					lEntry.Click += OnPathEntryClick;
 					lEntry.UpdateState();
 				}
@@ -45,9 +46,13 @@ namespace CyvoVia.Gourmania.View.Area {
 			}
 
 			if (Input.GetKeyUp(KeyCode.Escape)) {
-				if (Quit != null) {
-					Quit();
-				}
+				OnQuit();
+			}
+		}
+
+		public void OnQuit() {
+			if (Quit != null) {
+				Quit();
 			}
 		}
 
