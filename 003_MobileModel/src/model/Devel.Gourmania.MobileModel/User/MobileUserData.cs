@@ -638,7 +638,15 @@ namespace CyvoVia.Gourmania.Model.User
 
         public override void FinishFair(UserFair pFair)
         {
+            Log.Info(LogTag, String.Format("Finish Fair: {0}", pFair.Id));
 
+            // a finished fair is not offered again; the next one comes on in its place
+            RunTransaction(delegate
+            {
+                pFair.FinishCount++;
+                Fairs.Disable(pFair);
+                Fairs.UpdateFairs();
+            });
         }
 
         public override void Buy(UserItem pItem, ItemPrice pPrice, Int32 pCount)
