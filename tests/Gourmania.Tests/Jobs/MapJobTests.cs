@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using CyvoVia.Gourmania.Model;
+using CyvoVia.Gourmania.Model.Play.Field;
 using CyvoVia.Gourmania.Model.Static.Bank;
 using CyvoVia.Gourmania.Model.Static.Levels;
+using CyvoVia.Gourmania.Model.Static.Levels.Elements;
 using CyvoVia.Gourmania.Model.User;
 using CyvoVia.Gourmania.Model.User.Requests;
 using CyvoVia.Gourmania.Presentation.Area;
@@ -168,19 +170,53 @@ namespace Gourmania.Tests.Jobs
         }
 
         [Fact]
-        public void AFinishedFairSaysSo()
+        public void AFairIsEnteredPlayedAndRecordedWhenFinished()
         {
+            // a fair comes on display past level 10, as the user data's load brings it on
+            mHost.Run(() => { Data.GainLevel(10); Data.Fairs.UpdateFairs(); });
+            var lFair = Data.Fairs.All.Values.Single(i => i.IsDisplay);
             Map();
-            // as the fair's map does when all its levels are finished; that map is a scene of its own, not played here
-            var lFair = Data.Fairs.All.Values.First();
-            var lFairMap = new AreaFairPresenter(lFair);
-            mHost.Run(() => { mHost.Presenter.Create(lFairMap); lFairMap.Create(new FairFinishPresenter(lFair)); });
-            mHost.Settle();
-            AssertOnTop(mHost.Find<FairFinishWindow>());
 
+            mHost.Press<AreaFairsPanelView>("OnFair", lFair);
+            AssertOnTop(mHost.Find<FairEnterWindow>());
+            mHost.Press<FairEnterWindow>("OnEnter");
+            mHost.SceneLoaded();
+            Assert.True(mHost.Find<AreaFairView>().IsSceneActiveted);
+            Assert.Null(mHost.Find<AreaView>());
+            mHost.Press<AreaFairView>("OnPathEntryClick", lFair.Levels[1]);
+            AssertOnTop(mHost.Find<LevelEnterWindow>());
+            mHost.Press<LevelEnterWindow>("OnClose");
+            mHost.Press<AreaFairView>("OnQuit");
+            mHost.SceneLoaded();
+            Assert.Null(mHost.Find<AreaFairView>());
+            Assert.NotNull(mHost.Find<AreaView>());
+
+            // its levels won, as the level records a win
+            mHost.Run(() =>
+            {
+                foreach (var lLevel in lFair.Levels.Values)
+                {
+                    var lStatistics = new PlayFieldStatistics(lLevel.Level);
+                    lStatistics.OnCollect((LevelElementType)1, lStatistics.NeededObjects);
+                    Data.StartLevel(lLevel, null);
+                    Data.StopLevel(lLevel, lStatistics, true);
+                }
+            });
+            mHost.Press<AreaFairsPanelView>("OnFair", lFair);
+            mHost.Press<FairEnterWindow>("OnEnter");
+            mHost.SceneLoaded();
+            AssertOnTop(mHost.Find<FairFinishWindow>());
             mHost.Press<FairFinishWindow>("OnClose");
 
             Assert.Null(mHost.Find<FairFinishWindow>());
+            Assert.False(lFair.IsDisplay);
+            // the next start's user data, from the same folder
+            var lNext = new MobileModel { DataStorage = new DataStorage(), NetworkStorage = new NetworkStorage(), Language = "en", DocumentsPath = mHost.Folder };
+            using (lNext)
+            {
+                GameHost.Run(lNext, () => { lNext.LoadStaticData(null); lNext.LoadUserData(null); });
+                Assert.False(lNext.UserData.Fairs.All[lFair.Id].IsDisplay);
+            }
         }
 
         [Fact]
