@@ -18,9 +18,7 @@ namespace CyvoVia.Gourmania.Presentation.Area
         {
             base.OnCreateView();
 
-            View.Fairs = UserData.Fairs == null
-                ? new List<UserFair>()
-                : UserData.Fairs.All.Values.Where(i => i.IsDisplay).ToList();
+            View.Fairs = UserData.Fairs.All.Values.Where(i => i.IsDisplay).ToList();
 
             View.Fair += OnFair;
         }
