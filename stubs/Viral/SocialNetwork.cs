@@ -84,7 +84,12 @@ namespace CyvoVia.Gourmania.Stubs
 
         public void Logout()
         {
-            IsLogged = false;
+            if (IsLogged)
+            {
+                IsLogged = false;
+                if (Logged != null)
+                    Logged();
+            }
         }
 
         public void InfoUpdate()

@@ -6,6 +6,7 @@ using CyvoVia.Gourmania.Presentation.Area;
 using CyvoVia.Gourmania.View.Common;
 using CyvoVia.Gourmania.View.Game;
 using Gourmania.Tests.Start;
+using UnityEngine;
 using Xunit;
 
 namespace Gourmania.Tests.Jobs
@@ -34,6 +35,13 @@ namespace Gourmania.Tests.Jobs
             get { return (MobileUserData)mHost.Game.Model.UserData; }
         }
 
+        // Frames while the menu's buttons hide and show
+        private static void Animate()
+        {
+            for (var i = 0; i < 45; i++)
+                Engine.RunFrame();
+        }
+
         [Fact]
         public void PlayPastTheFirstLevelGoesToTheMap()
         {
@@ -52,12 +60,24 @@ namespace Gourmania.Tests.Jobs
             // a session the network kept, past the first level
             mHost.Run(() => { mHost.Game.Viral.Login(); Data.Login(); Data.GainLevel(1); });
             Assert.True(Data.IsLogged);
+            // the menu's buttons, as its prefab has them
+            var lMenu = mHost.Find<MenuView>();
+            lMenu.LoginButton = new GameObject("Login");
+            lMenu.LogoutButton = new GameObject("Logout");
+            lMenu.LoginButton.transform.SetParent(lMenu.transform, false);
+            lMenu.LogoutButton.transform.SetParent(lMenu.transform, false);
 
             mHost.Press<MenuView>("OnLogout");
             Assert.False(mHost.Game.Viral.IsLogged);
             Assert.False(Data.IsLogged);
+            Animate();
+            Assert.True(lMenu.LoginButton.activeSelf);
+            Assert.False(lMenu.LogoutButton.activeSelf);
 
             mHost.Press<MenuView>("OnLogin");
+            Animate();
+            Assert.False(lMenu.LoginButton.activeSelf);
+            Assert.True(lMenu.LogoutButton.activeSelf);
             Assert.True(Data.IsLogged);
             Assert.False(string.IsNullOrEmpty(Data.AuthKey));
             Assert.NotNull(mHost.Presenter.Child<AreaPresenter>());
