@@ -1,5 +1,5 @@
 // Stands in for the ad network (IAdvertising): always has a rewarded ad and reports it watched to the end as soon as it is
-// shown; it has no "more games" page.
+// shown, and has a "more games" page.
 using System;
 using CyvoVia.Gourmania.Model;
 
@@ -7,6 +7,11 @@ namespace CyvoVia.Gourmania.Stubs
 {
     public sealed class AdNetwork : IAdvertising
     {
+        /// <summary>
+        /// How often the "more games" page was shown.
+        /// </summary>
+        public int MoreGamesShown { get; private set; }
+
         public bool IsNeedGiftAdvertising(GiftAdvertisingType pType)
         {
             return true;
@@ -19,11 +24,12 @@ namespace CyvoVia.Gourmania.Stubs
 
         public bool IsNeedMoreGames()
         {
-            return false;
+            return true;
         }
 
         public void ShowMoreGames()
         {
+            MoreGamesShown++;
         }
     }
 }

@@ -1,8 +1,7 @@
 using System;
-using CyvoVia.Gourmania;
-using CyvoVia.Gourmania.Model;
 using CyvoVia.Gourmania.Model.User;
 using CyvoVia.Gourmania.Presentation.Area;
+using CyvoVia.Gourmania.Stubs;
 using CyvoVia.Gourmania.View.Common;
 using CyvoVia.Gourmania.View.Game;
 using Gourmania.Tests.Start;
@@ -100,12 +99,11 @@ namespace Gourmania.Tests.Jobs
         [Fact]
         public void MoreGamesShowsTheAdNetworksPage()
         {
-            var lAds = new MoreGamesAds();
-            mHost.Game.Advertising = lAds;
+            Assert.True(mHost.Find<MenuView>().NeedMoreGames);
 
             mHost.Press<MenuView>("OnMoreGames");
 
-            Assert.Equal(1, lAds.Shown);
+            Assert.Equal(1, ((AdNetwork)mHost.Game.Advertising).MoreGamesShown);
         }
 
         [Fact]
@@ -124,16 +122,6 @@ namespace Gourmania.Tests.Jobs
             mHost.Press<CheatsView>("OnApply", "reset");
             Assert.Equal(38, Data.Currency);
             Assert.Equal(1, Data.Levels.Current.Id);
-        }
-
-        private sealed class MoreGamesAds : IAdvertising
-        {
-            public int Shown;
-
-            public bool IsNeedGiftAdvertising(GiftAdvertisingType pType) { return false; }
-            public void ShowGiftAdvertising(GiftAdvertisingType pType, Action pReward) { }
-            public bool IsNeedMoreGames() { return true; }
-            public void ShowMoreGames() { Shown++; }
         }
     }
 }
