@@ -14,7 +14,9 @@ using System.Reflection;
 using System.Threading;
 using CyvoVia.Gourmania.Stubs;
 using CyvoVia.Gourmania.View;
+using CyvoVia.Gourmania.View.Core;
 using UnityEngine;
+using UnityEngine.Audio;
 using Object = UnityEngine.Object;
 
 static class Program
@@ -48,6 +50,11 @@ static class Program
         // the scene's sprite lists, without art
         var lUtils = lRoot.AddComponent<ViewUtils>();
         lUtils.ObjectSprites = lUtils.CollectionSprites = lUtils.BoostSprites = lUtils.FairSprites = new ViewUtils.ObjectSprite[0];
+        // the scene's audio manager, on a blank mixer
+        var lAudio = lRoot.AddComponent<AudioManager>();
+        lAudio.Mixer = new AudioMixer();
+        lAudio.MusicVolumeParameter = "Music";
+        lAudio.SoundVolumeParameter = "Sound";
         var lStart = lRoot.AddComponent<GameStart>();
         lStart.ServerAddress = lServer.Address;
         lStart.IsTest = pArgs.Contains("--test");

@@ -6,6 +6,7 @@ using CyvoVia.Gourmania.Model.User.Levels;
 using CyvoVia.Gourmania.Presentation.Area;
 using CyvoVia.Gourmania.Presentation.Level;
 using CyvoVia.Gourmania.View.Area;
+using CyvoVia.Gourmania.View.Core;
 using CyvoVia.Gourmania.View.Game;
 using CyvoVia.Gourmania.View.Level;
 using CyvoVia.Gourmania.View.Level.Panels;
@@ -216,11 +217,21 @@ namespace Gourmania.Tests.Jobs
         }
 
         [Fact]
-        public void LeavingFromThePauseLosesALifeAndRetryReopensTheEnterWindow()
+        public void ThePauseTurnsMusicAndSoundOffAndOnAndLeavingLosesALifeAndRetryReopensTheEnterWindow()
         {
             Enter(4);
             var lLives = Data.Resources.Lives;
             Play();
+
+            // the music and sound toggles raise the panel's handlers with their state
+            mHost.Press<LevelPausePanelView>("OnMusic", false);
+            mHost.Press<LevelPausePanelView>("OnSound", false);
+            Assert.Equal(0f, AudioManager.Instance.musicVolume);
+            Assert.Equal(0f, AudioManager.Instance.soundVolume);
+            mHost.Press<LevelPausePanelView>("OnMusic", true);
+            mHost.Press<LevelPausePanelView>("OnSound", true);
+            Assert.Equal(1f, AudioManager.Instance.musicVolume);
+            Assert.Equal(1f, AudioManager.Instance.soundVolume);
 
             mHost.Press<LevelPausePanelView>("OnLeave");
             mHost.Press<LevelExitWindow>("OnExit");

@@ -11,7 +11,9 @@ using CyvoVia.Gourmania.Model.Storage;
 using CyvoVia.Gourmania.Presentation;
 using CyvoVia.Gourmania.Stubs;
 using CyvoVia.Gourmania.View;
+using CyvoVia.Gourmania.View.Core;
 using UnityEngine;
+using UnityEngine.Audio;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -19,8 +21,8 @@ namespace Gourmania.Tests.Start
 {
     /// <summary>
     /// The scene's root object as the host example sets it up: ViewController with a blank placeholder in each prefab slot,
-    /// ViewUtils without art, the start beside it, pointed at the game-server stand-in on a loopback port; a user folder.
-    /// Tests on it share the engine stand-in's frames, so they run one at a time.
+    /// ViewUtils without art, the audio manager on a blank mixer, the start beside them, pointed at the game-server
+    /// stand-in on a loopback port; a user folder. Tests on it share the engine stand-in's frames, so they run one at a time.
     /// </summary>
     public sealed class GameHost : IDisposable
     {
@@ -54,6 +56,10 @@ namespace Gourmania.Tests.Start
             Controller.InterfaceRoot.transform.SetParent(Root.transform, false);
             var lUtils = Root.AddComponent<ViewUtils>();
             lUtils.ObjectSprites = lUtils.CollectionSprites = lUtils.BoostSprites = lUtils.FairSprites = new ViewUtils.ObjectSprite[0];
+            var lAudio = Root.AddComponent<AudioManager>();
+            lAudio.Mixer = new AudioMixer();
+            lAudio.MusicVolumeParameter = "Music";
+            lAudio.SoundVolumeParameter = "Sound";
             Start = Root.AddComponent<GameStart>();
             Start.ServerAddress = Server.Address;
             Start.IsTest = true;
