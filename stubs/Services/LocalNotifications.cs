@@ -1,11 +1,14 @@
 // Stands in for the device's local notifications (INotifications): records what is scheduled, and the badge number,
-// until cleared.
+// until cleared; each notification scheduled and badge number set writes a line to the game's log.
 using System.Collections.Generic;
+using CyvoVia.Core;
 
 namespace CyvoVia.Gourmania.Stubs
 {
     public sealed class LocalNotifications : INotifications
     {
+        private const string LogTag = "LocalNotifications";
+
         public LocalNotifications()
         {
             Scheduled = new List<KeyValuePair<string, int>>();
@@ -21,11 +24,13 @@ namespace CyvoVia.Gourmania.Stubs
         public void Schedule(string pMessage, int pDelay)
         {
             Scheduled.Add(new KeyValuePair<string, int>(pMessage, pDelay));
+            Log.Info(LogTag, string.Format("Scheduled in {0} s: {1}", pDelay, pMessage));
         }
 
         public void SetBadgeNumber(int pNumber)
         {
             BadgeNumber = pNumber;
+            Log.Info(LogTag, "Badge: " + pNumber);
         }
 
         public void Clear()

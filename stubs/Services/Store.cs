@@ -1,11 +1,15 @@
 // Stands in for the platform's in-app store (IBilling): lists the coin packs and the day of infinite lives that the bank
-// and lives windows offer, with prices. No purchase is paid, unless a test's own call to Pay says the next one is.
+// and lives windows offer, with prices. No purchase is paid, unless a test's own call to Pay says the next one is; each
+// purchase writes a line to the game's log.
 using System.Collections.Generic;
+using CyvoVia.Core;
 
 namespace CyvoVia.Gourmania.Stubs
 {
     public sealed class Store : IBilling
     {
+        private const string LogTag = "Store";
+
         // Store product ids in the form BankProduct reads: "{type}_{item id}_{count}".
         private static readonly Dictionary<string, string> Prices = new Dictionary<string, string>
         {
@@ -37,8 +41,11 @@ namespace CyvoVia.Gourmania.Stubs
 
         public bool Purchase(string pProduct)
         {
+            bool lPaid;
             lock (mPaid)
-                return mPaid.Remove(pProduct);
+                lPaid = mPaid.Remove(pProduct);
+            Log.Info(LogTag, string.Format("Purchase {0}: {1}", pProduct, lPaid ? "paid" : "refused"));
+            return lPaid;
         }
 
         /// <summary>

@@ -1,14 +1,18 @@
 // Stands in for the social network's sign-in SDK (IViral): logs in to the profile its settings give, with the friends
-// they name, and records the requests, invites and posts it is asked for.
+// they name, and records the requests, invites and posts it is asked for; each login, logout, request, invite and post
+// writes a line to the game's log.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CyvoVia.Core;
 using CyvoVia.Gourmania.Model.Viral;
 
 namespace CyvoVia.Gourmania.Stubs
 {
     public sealed class SocialNetwork : IViral
     {
+        private const string LogTag = "SocialNetwork";
+
         private readonly string mKey;
         private readonly SocialProfile mProfile;
         private readonly SocialProfile[] mFriendProfiles;
@@ -70,6 +74,7 @@ namespace CyvoVia.Gourmania.Stubs
 
         public bool Login()
         {
+            Log.Info(LogTag, mProfile == null ? "Login refused" : "Login: " + mProfile.Id);
             if (mProfile == null)
                 return false;
 
@@ -84,6 +89,7 @@ namespace CyvoVia.Gourmania.Stubs
 
         public void Logout()
         {
+            Log.Info(LogTag, "Logout");
             if (IsLogged)
             {
                 IsLogged = false;
@@ -119,23 +125,28 @@ namespace CyvoVia.Gourmania.Stubs
         public bool Request(string pMessage, string[] pFriends)
         {
             Requested.Add(new KeyValuePair<string, string[]>(pMessage, pFriends));
-            return IsLogged && pFriends.Length > 0 && pFriends.All(i => mFriends.ContainsKey(i));
+            var lSent = IsLogged && pFriends.Length > 0 && pFriends.All(i => mFriends.ContainsKey(i));
+            Log.Info(LogTag, string.Format("Request to {0}{1}: {2}", string.Join(", ", pFriends), lSent ? "" : " not sent", pMessage));
+            return lSent;
         }
 
         public int Invite(string pMessage)
         {
             Invited.Add(pMessage);
+            Log.Info(LogTag, "Invite: " + pMessage);
             return IsLogged ? Invitees.Count : 0;
         }
 
         public void PublishDailyAward(int pDay)
         {
             Published.Add(string.Format("DailyAward {0}", pDay));
+            Log.Info(LogTag, "Publish: " + Published.Last());
         }
 
         public void PublishOpenBoost(int pItemId)
         {
             Published.Add(string.Format("OpenBoost {0}", pItemId));
+            Log.Info(LogTag, "Publish: " + Published.Last());
         }
     }
 }
