@@ -1,11 +1,11 @@
 using System;
-using CyvoVia.Gourmania;
-using CyvoVia.Gourmania.Model;
 using CyvoVia.Gourmania.Model.User;
 using CyvoVia.Gourmania.Presentation.Area;
+using CyvoVia.Gourmania.Stubs;
 using CyvoVia.Gourmania.View.Common;
 using CyvoVia.Gourmania.View.Game;
 using Gourmania.Tests.Start;
+using UnityEngine;
 using Xunit;
 
 namespace Gourmania.Tests.Jobs
@@ -34,6 +34,13 @@ namespace Gourmania.Tests.Jobs
             get { return (MobileUserData)mHost.Game.Model.UserData; }
         }
 
+        // Frames while the menu's buttons hide and show
+        private static void Animate()
+        {
+            for (var i = 0; i < 45; i++)
+                Engine.RunFrame();
+        }
+
         [Fact]
         public void PlayPastTheFirstLevelGoesToTheMap()
         {
@@ -52,12 +59,24 @@ namespace Gourmania.Tests.Jobs
             // a session the network kept, past the first level
             mHost.Run(() => { mHost.Game.Viral.Login(); Data.Login(); Data.GainLevel(1); });
             Assert.True(Data.IsLogged);
+            // the menu's buttons, as its prefab has them
+            var lMenu = mHost.Find<MenuView>();
+            lMenu.LoginButton = new GameObject("Login");
+            lMenu.LogoutButton = new GameObject("Logout");
+            lMenu.LoginButton.transform.SetParent(lMenu.transform, false);
+            lMenu.LogoutButton.transform.SetParent(lMenu.transform, false);
 
             mHost.Press<MenuView>("OnLogout");
             Assert.False(mHost.Game.Viral.IsLogged);
             Assert.False(Data.IsLogged);
+            Animate();
+            Assert.True(lMenu.LoginButton.activeSelf);
+            Assert.False(lMenu.LogoutButton.activeSelf);
 
             mHost.Press<MenuView>("OnLogin");
+            Animate();
+            Assert.False(lMenu.LoginButton.activeSelf);
+            Assert.True(lMenu.LogoutButton.activeSelf);
             Assert.True(Data.IsLogged);
             Assert.False(string.IsNullOrEmpty(Data.AuthKey));
             Assert.NotNull(mHost.Presenter.Child<AreaPresenter>());
@@ -80,12 +99,11 @@ namespace Gourmania.Tests.Jobs
         [Fact]
         public void MoreGamesShowsTheAdNetworksPage()
         {
-            var lAds = new MoreGamesAds();
-            mHost.Game.Advertising = lAds;
+            Assert.True(mHost.Find<MenuView>().NeedMoreGames);
 
             mHost.Press<MenuView>("OnMoreGames");
 
-            Assert.Equal(1, lAds.Shown);
+            Assert.Equal(1, ((AdNetwork)mHost.Game.Advertising).MoreGamesShown);
         }
 
         [Fact]
@@ -104,16 +122,6 @@ namespace Gourmania.Tests.Jobs
             mHost.Press<CheatsView>("OnApply", "reset");
             Assert.Equal(38, Data.Currency);
             Assert.Equal(1, Data.Levels.Current.Id);
-        }
-
-        private sealed class MoreGamesAds : IAdvertising
-        {
-            public int Shown;
-
-            public bool IsNeedGiftAdvertising(GiftAdvertisingType pType) { return false; }
-            public void ShowGiftAdvertising(GiftAdvertisingType pType, Action pReward) { }
-            public bool IsNeedMoreGames() { return true; }
-            public void ShowMoreGames() { Shown++; }
         }
     }
 }
