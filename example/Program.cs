@@ -28,7 +28,7 @@ static class Program
         var lPort = ((IPEndPoint)lListener.LocalEndpoint).Port;
         lListener.Stop();
         // the social-network stand-in's tokens are "token-{id}"
-        using var lServer = new GameServer(lPort, pToken => pToken.StartsWith("token-") ? pToken.Substring(6) : null);
+        var lServer = new GameServer(lPort, pToken => pToken.StartsWith("token-") ? pToken.Substring(6) : null);
 
         // the player's log goes to a file, as Unity's does
         Directory.CreateDirectory(Application.persistentDataPath);
@@ -79,6 +79,7 @@ static class Program
                 Execute(lLine.Trim(), lRoot.transform);
             Thread.Sleep(33);
         }
+        lServer.Dispose();
     }
 
     // A new object of the slots' class with a blank object in each slot; two in an array (a fair's windows are indexed by
