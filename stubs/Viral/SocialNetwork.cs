@@ -132,5 +132,30 @@ namespace CyvoVia.Gourmania.Stubs
         {
             Published.Add(string.Format("OpenBoost {0}", pItemId));
         }
+
+        public void PublishFriendBeat(int pLevel, string pFriendId)
+        {
+            Published.Add(string.Format("FriendBeat {0} {1}", pLevel, pFriendId));
+        }
+
+        public void PublishFriendPass(int pLevel, string pFriendId)
+        {
+            Published.Add(string.Format("FriendPass {0} {1}", pLevel, pFriendId));
+        }
+
+        public void PublishNewRecord()
+        {
+            Published.Add("NewRecord");
+        }
+
+        public void PublishNewCollection()
+        {
+            Published.Add("NewCollection");
+        }
+
+        public void PublishEpisodeComplete(int pEpisode)
+        {
+            Published.Add(string.Format("EpisodeComplete {0}", pEpisode));
+        }
     }
 }

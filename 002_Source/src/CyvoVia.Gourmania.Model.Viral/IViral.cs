@@ -59,6 +59,16 @@ namespace CyvoVia.Gourmania.Model.Viral
 
         void PublishOpenBoost(int pItemId);
 
+        void PublishFriendBeat(int pLevel, string pFriendId);
+
+        void PublishFriendPass(int pLevel, string pFriendId);
+
+        void PublishNewRecord();
+
+        void PublishNewCollection();
+
+        void PublishEpisodeComplete(int pEpisode);
+
         /// <summary>
         /// Sends an app request to the friends; true when sent.
         /// </summary>

@@ -6,7 +6,7 @@ namespace CyvoVia.Gourmania.Presentation.Viral
     /// <summary>
     ///     An episode completed by the player's win.
     /// </summary>
-    internal sealed class ViralEpisodeCompletePresenter : Presenter<IViralEpisodeCompleteWindow>
+    internal sealed class ViralEpisodeCompletePresenter : ViralSharePresenter<IViralEpisodeCompleteWindow>
     {
         #region Fields
 
@@ -30,8 +30,11 @@ namespace CyvoVia.Gourmania.Presentation.Viral
             base.OnCreateView();
 
             View.Episode = mEpisode;
+        }
 
-            OpenNow();
+        protected override void Publish()
+        {
+            Game.Viral.PublishEpisodeComplete(mEpisode);
         }
 
         #endregion

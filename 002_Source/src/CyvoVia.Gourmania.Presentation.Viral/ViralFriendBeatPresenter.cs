@@ -7,7 +7,7 @@ namespace CyvoVia.Gourmania.Presentation.Viral
     /// <summary>
     ///     A friend beaten on a level by the player's new score.
     /// </summary>
-    internal sealed class ViralFriendBeatPresenter : Presenter<IViralFriendBeatWindow>
+    internal sealed class ViralFriendBeatPresenter : ViralSharePresenter<IViralFriendBeatWindow>
     {
         #region Fields
 
@@ -37,8 +37,11 @@ namespace CyvoVia.Gourmania.Presentation.Viral
             View.Me = mMe;
             View.Friend = mFriend;
             View.Level = mLevel;
+        }
 
-            OpenNow();
+        protected override void Publish()
+        {
+            Game.Viral.PublishFriendBeat(mLevel, mFriend.Profile.Id);
         }
 
         #endregion

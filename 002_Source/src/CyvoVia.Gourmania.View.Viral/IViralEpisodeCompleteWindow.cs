@@ -1,6 +1,6 @@
 namespace CyvoVia.Gourmania.View.Viral
 {
-    public interface IViralEpisodeCompleteWindow : IWindow
+    public interface IViralEpisodeCompleteWindow : IViralShareWindow
     {
         int Episode { set; }
     }

@@ -2,7 +2,7 @@ using CyvoVia.Gourmania.Model.User.Friends;
 
 namespace CyvoVia.Gourmania.View.Viral
 {
-    public interface IViralFriendBeatWindow : IWindow
+    public interface IViralFriendBeatWindow : IViralShareWindow
     {
         UserLevelScore Me { set; }
         UserLevelScore Friend { set; }

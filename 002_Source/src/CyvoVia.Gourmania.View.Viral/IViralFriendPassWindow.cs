@@ -2,7 +2,7 @@ using CyvoVia.Gourmania.Model.Viral;
 
 namespace CyvoVia.Gourmania.View.Viral
 {
-    public interface IViralFriendPassWindow : IWindow
+    public interface IViralFriendPassWindow : IViralShareWindow
     {
         IProfile Me { set; }
         IProfile Friend { set; }

@@ -1,6 +1,6 @@
 namespace CyvoVia.Gourmania.View.Viral
 {
-    public interface IViralNewCollectionWindow : IWindow
+    public interface IViralNewCollectionWindow : IViralShareWindow
     {
     }
 }

@@ -1,6 +1,6 @@
 namespace CyvoVia.Gourmania.View.Viral
 {
-    public interface IViralNewRecordWindow : IWindow
+    public interface IViralNewRecordWindow : IViralShareWindow
     {
     }
 }
