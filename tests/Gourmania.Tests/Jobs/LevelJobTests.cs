@@ -1,15 +1,20 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using CyvoVia.Gourmania.Model;
 using CyvoVia.Gourmania.Model.User;
 using CyvoVia.Gourmania.Model.User.Levels;
 using CyvoVia.Gourmania.Presentation.Area;
 using CyvoVia.Gourmania.Presentation.Level;
+using CyvoVia.Gourmania.Stubs;
+using CyvoVia.Gourmania.View;
 using CyvoVia.Gourmania.View.Area;
 using CyvoVia.Gourmania.View.Game;
 using CyvoVia.Gourmania.View.Level;
 using CyvoVia.Gourmania.View.Level.Panels;
 using CyvoVia.Gourmania.View.Level.Ribbons;
+using CyvoVia.Gourmania.View.Viral;
 using Gourmania.Tests.Start;
 using UnityEngine;
 using UnityEngine.UI;
@@ -42,6 +47,10 @@ namespace Gourmania.Tests.Jobs
             var lWin = lLevel.WinRibbon.AddComponent<LevelWinRibbon>();
             lWin.ContainerNormal = Child(lLevel.WinRibbon, "Normal");
             lWin.ContainerFox = Child(lLevel.WinRibbon, "Fox");
+            // the share windows' labels
+            var lViral = mHost.Controller.Views.Viral;
+            lViral.FriendBeat.AddComponent<ViralFriendBeatWindow>().Label = Child(lViral.FriendBeat, "Label").AddComponent<Text>();
+            lViral.EpisodeComplete.AddComponent<ViralEpisodeCompleteWindow>().Label = Child(lViral.EpisodeComplete, "Label").AddComponent<Text>();
             mHost.RunUntil<MenuView>();
         }
 
@@ -104,6 +113,62 @@ namespace Gourmania.Tests.Jobs
                 pLevel.Field.Statistics.OnMove();
             pLevel.CheckFinish();
             mHost.Settle();
+        }
+
+        // The test mode's collect of each target as often as the level needs it and pExtra times more (a better score), the
+        // win ribbon, and the finish that the mega booms' and the collect's animation end in. The moves left are spent
+        // first: no mega booms, the score is the targets'.
+        private void Win(LevelPresenter pLevel, int pExtra)
+        {
+            foreach (var i in pLevel.Field.Level.Targets.NeedObjects)
+                for (var j = -pExtra; j < i.Value; j++)
+                    mHost.Press<LevelTargetsPanelView>("OnTargetCheat", i.Key);
+            while (pLevel.Field.Statistics.MovesLeft > 0)
+                pLevel.Field.Statistics.OnMove();
+            RunWhileShown<LevelWinRibbon>();
+            Call(pLevel, "OnFinish", true);
+            mHost.Settle();
+        }
+
+        // The level won again, started as its presenter starts it, with pMore targets collected on top of the last win.
+        private void Replay(LevelPresenter pLevel, int pMore)
+        {
+            mHost.Run(() => Data.StartLevel(pLevel.Level, null));
+            for (var i = 0; i < pMore; i++)
+                mHost.Press<LevelTargetsPanelView>("OnTargetCheat", pLevel.Field.Level.Targets.NeedObjects.First().Key);
+            Call(pLevel, "OnFinish", true);
+            mHost.Settle();
+        }
+
+        // The share windows shown, closed then.
+        private string[] Shared()
+        {
+            var lWindows = mHost.Root.GetComponentsInChildren<ViralShareWindow>().Where(i => i.Alive).ToList();
+            foreach (var i in lWindows)
+                i.OnClose();
+            mHost.Settle();
+            return lWindows.Select(i => i.GetType().Name).OrderBy(i => i).ToArray();
+        }
+
+        // A friend's phone: pId has played up to pLevel, one star each, and signs in, which syncs the levels to the server.
+        private void Friend(string pId, int pLevel)
+        {
+            var lModel = new MobileModel { DataStorage = new DataStorage(), NetworkStorage = new NetworkStorage(), ServerAddress = mHost.Server.Address, Language = "en", IsTest = true };
+            lModel.DocumentsPath = Directory.CreateDirectory(Path.Combine(mHost.Folder, pId)).FullName;
+            lModel.UserData.Viral = new SocialNetwork("token-" + pId, new SocialProfile { Id = pId });
+            using (lModel)
+            {
+                GameHost.Run(lModel, () =>
+                {
+                    lModel.LoadStaticData(null);
+                    lModel.LoadUserData(null);
+                    lModel.UserData.GainLevel(pLevel);
+                    lModel.UserData.Viral.Login();
+                    lModel.UserData.Login();
+                });
+                // the sync that the sign-in queued
+                GameHost.Run(lModel, () => { });
+            }
         }
 
         private static GameObject Child(GameObject pParent, string pName)
@@ -258,20 +323,61 @@ namespace Gourmania.Tests.Jobs
             Enter(4);
             var lLevel = Play();
 
-            // the test mode's collect of a target, as often as the level needs it
-            foreach (var i in lLevel.Field.Level.Targets.NeedObjects)
-                for (var j = 0; j < i.Value; j++)
-                    mHost.Press<LevelTargetsPanelView>("OnTargetCheat", i.Key);
-            RunWhileShown<LevelWinRibbon>();
-            // the mega booms' and the collect's animation end in the finish
-            Call(lLevel, "OnFinish", true);
-            mHost.Settle();
+            Win(lLevel, 0);
 
             Assert.True(Level(4).IsFinished);
             Assert.Equal(5, Data.Levels.Current.Id);
             mHost.Press<LevelWinWindow>("OnClose");
             mHost.SceneLoaded();
             Assert.True(mHost.Presenter.Child<AreaPresenter>().IsProgress);
+        }
+
+        [Fact]
+        public void AWinPastFriendsOpensTheirShareWindowsAndShareShares()
+        {
+            // boris has played this level, anna got as far as it; the player signs in
+            Friend("boris", 4);
+            Friend("anna", 3);
+            mHost.Run(() => { mHost.Game.Viral.Login(); Data.Login(); });
+            Enter(4);
+
+            // a target more than the level needs is a better score than boris's one star
+            Win(Play(), 1);
+
+            Assert.Equal("boris", mHost.Find<ViralFriendBeatWindow>().Friend.Profile.Id);
+            Assert.Equal("anna", mHost.Find<ViralFriendPassWindow>().Friend.Id);
+            mHost.Press<ViralFriendPassWindow>("OnShare");
+            mHost.Press<ViralFriendBeatWindow>("OnShare");
+            Assert.Equal(new[] { "FriendPass 4 anna", "FriendBeat 4 boris" }, ((SocialNetwork)mHost.Game.Viral).Published);
+            Assert.Null(mHost.Find<ViralFriendPassWindow>());
+            Assert.Null(mHost.Find<ViralFriendBeatWindow>());
+        }
+
+        [Fact]
+        public void TheWinsChecksOpenTheRecordMedalAndEpisodeWindows()
+        {
+            Enter(10);
+            var lLevel = Play();
+
+            // the collection level's first win: its first medal, no record, the episode goes on
+            Win(lLevel, 0);
+            Assert.Equal(new[] { "ViralNewCollectionWindow" }, Shared());
+            // won again: three stars instead of one, then a better score for the same three
+            Replay(lLevel, 2);
+            Assert.Equal(new[] { "ViralNewCollectionWindow", "ViralNewRecordWindow" }, Shared());
+            Replay(lLevel, 1);
+            Assert.Equal(new[] { "ViralNewRecordWindow" }, Shared());
+            // the checks of a win that moved the current level from 15 into the next episode
+            mHost.Run(() =>
+            {
+                var lRating = Data.Friends.GetLevelRating(10);
+                Data.GainLevel(15);
+                lLevel.Create(new LevelWinPresenter(Level(15), lRating));
+            });
+            mHost.Settle();
+            Assert.Equal(1, mHost.Find<ViralEpisodeCompleteWindow>().Episode);
+            mHost.Press<ViralEpisodeCompleteWindow>("OnShare");
+            Assert.Equal(new[] { "EpisodeComplete 1" }, ((SocialNetwork)mHost.Game.Viral).Published);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using CyvoVia.Gourmania.Model.Static.Levels;
 using CyvoVia.Gourmania.Model.User.Friends;
 using CyvoVia.Gourmania.Model.User.Levels;
 using CyvoVia.Gourmania.Presentation.Area;
@@ -34,6 +35,8 @@ namespace CyvoVia.Gourmania.Presentation.Level
             base.OnCreate();
 
             Model.Run(CheckFriendBeat);
+            Model.Run(CheckFriendPass);
+            Model.Run(CheckRecord);
             Model.Run(CheckEpisodeComplete);
         }
 
@@ -102,6 +105,42 @@ namespace CyvoVia.Gourmania.Presentation.Level
 
             if (lFriend != null)
                 Create(new ViralFriendBeatPresenter(lMe, lFriend, Level.Level.Id));
+        }
+
+        /// <summary>
+        ///     The friend whose place on the map (the level after the last one played) the win moved the current level past.
+        /// </summary>
+        private void CheckFriendPass()
+        {
+            if (!Alive || mNextLevel == null)
+                return;
+
+            var lFriend = UserData.Friends.GetFriendLevels()
+                .Where(i => i.Key >= mNextLevel.Id && i.Key < UserData.Levels.Current.Id)
+                .OrderByDescending(i => i.Key)
+                .FirstOrDefault();
+
+            if (lFriend.Value != null)
+                Create(new ViralFriendPassPresenter(lFriend.Value.Profile, lFriend.Key));
+        }
+
+        /// <summary>
+        ///     The win beat the player's best score on the level: a new record on a level finished before, a better medal
+        ///     (more stars) on a collection level.
+        /// </summary>
+        private void CheckRecord()
+        {
+            if (!Alive || mLevelRating == null)
+                return;
+
+            var lLevel = Level.Level;
+            var lBefore = mLevelRating.First(i => i.Profile == Game.Viral.Me).BestScore;
+
+            if (lLevel.BestScore > lBefore && lLevel.Level.GetStars(lBefore) > 0)
+                Create(new ViralNewRecordPresenter());
+
+            if (lLevel.Level.Type == LevelType.Collection && lLevel.BestStars > lLevel.Level.GetStars(lBefore))
+                Create(new ViralNewCollectionPresenter());
         }
 
         /// <summary>
