@@ -139,39 +139,43 @@ namespace CyvoVia.Gourmania.Stubs
 
         public void PublishDailyAward(int pDay)
         {
-            Published.Add(string.Format("DailyAward {0}", pDay));
-            Log.Info(LogTag, "Publish: " + Published.Last());
+            Publish(string.Format("DailyAward {0}", pDay));
         }
 
         public void PublishOpenBoost(int pItemId)
         {
-            Published.Add(string.Format("OpenBoost {0}", pItemId));
-            Log.Info(LogTag, "Publish: " + Published.Last());
+            Publish(string.Format("OpenBoost {0}", pItemId));
         }
 
         public void PublishFriendBeat(int pLevel, string pFriendId)
         {
-            Published.Add(string.Format("FriendBeat {0} {1}", pLevel, pFriendId));
+            Publish(string.Format("FriendBeat {0} {1}", pLevel, pFriendId));
         }
 
         public void PublishFriendPass(int pLevel, string pFriendId)
         {
-            Published.Add(string.Format("FriendPass {0} {1}", pLevel, pFriendId));
+            Publish(string.Format("FriendPass {0} {1}", pLevel, pFriendId));
         }
 
         public void PublishNewRecord()
         {
-            Published.Add("NewRecord");
+            Publish("NewRecord");
         }
 
         public void PublishNewCollection()
         {
-            Published.Add("NewCollection");
+            Publish("NewCollection");
         }
 
         public void PublishEpisodeComplete(int pEpisode)
         {
-            Published.Add(string.Format("EpisodeComplete {0}", pEpisode));
+            Publish(string.Format("EpisodeComplete {0}", pEpisode));
+        }
+
+        private void Publish(string pPost)
+        {
+            Published.Add(pPost);
+            Log.Info(LogTag, "Publish: " + pPost);
         }
     }
 }
