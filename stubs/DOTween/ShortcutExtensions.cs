@@ -77,7 +77,7 @@ namespace DG.Tweening
         }
 
         // Random offsets around the local position, fading out, back at the start at the end.
-        public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f)
+        public static Tweener DOShakePosition(this Transform target, float duration, float strength, int vibrato, float randomness)
         {
             return DOTween.To(() =>
             {
@@ -122,9 +122,9 @@ namespace DG.Tweening
             return DOTween.To(() => { float v; target.GetFloat(floatName, out v); return v; }, v => target.SetFloat(floatName, v), endValue, duration).SetTarget(target);
         }
 
-        public static int DOKill(this AudioMixer target, bool complete = false)
+        public static int DOKill(this AudioMixer target)
         {
-            return DOTween.Kill(target, complete);
+            return DOTween.Kill(target, false);
         }
 
         public static int DOKill(this Component target, bool complete = false)

@@ -54,7 +54,6 @@ namespace DG.Tweening
         internal bool mStarted;
         internal bool mComplete;
         float mTime;
-        int mLoop = -1;
 
         internal Tween()
         {
@@ -64,10 +63,8 @@ namespace DG.Tweening
         // One loop's length, without the delay.
         internal abstract float LoopDuration { get; }
 
-        public float Duration(bool includeLoops = true)
+        public float Duration()
         {
-            if (!includeLoops)
-                return LoopDuration;
             return mLoops < 0 ? float.PositiveInfinity : LoopDuration * mLoops;
         }
 
@@ -126,11 +123,6 @@ namespace DG.Tweening
             }
             var lLength = LoopDuration;
             int lLoop = lLength > 0f ? (int)(pTime / lLength) : 0;
-            if (lLoop != mLoop)
-            {
-                mLoop = lLoop;
-                OnLoop();
-            }
             var lPosition = pTime - lLoop * lLength;
             Goto(mLoopType == LoopType.Yoyo && lLoop % 2 == 1 ? lLength - lPosition : lPosition);
         }
@@ -151,10 +143,6 @@ namespace DG.Tweening
         internal abstract void Startup();
 
         internal abstract void Goto(float pPosition);
-
-        internal virtual void OnLoop()
-        {
-        }
     }
 
     // A tween of one value from where it is at the start to its end value.
@@ -286,16 +274,6 @@ namespace DG.Tweening
         {
         }
 
-        internal override void OnLoop()
-        {
-            foreach (var lEntry in mEntries)
-            {
-                lEntry.mFired = false;
-                if (lEntry.mTween != null)
-                    lEntry.mTween.mComplete = false;
-            }
-        }
-
         // Each entry in order; a nested tween renders from its place, callbacks fire once their place is reached.
         internal override void Goto(float pPosition)
         {
@@ -312,8 +290,6 @@ namespace DG.Tweening
                 }
                 else if (lLocal - lEntry.mTween.mDelay >= 0f)
                     lEntry.mTween.Render(lLocal - lEntry.mTween.mDelay);
-                else if (lEntry.mTween.mStarted)
-                    lEntry.mTween.Goto(0f);
             }
         }
     }

@@ -29,7 +29,6 @@ namespace CyvoVia.Gourmania.Stubs
         private readonly HttpListener mListener = new HttpListener();
         private readonly Func<string, string> mTokenOwner;
         private readonly Dictionary<string, User> mUsers = new Dictionary<string, User>();
-        private readonly Thread mThread;
 
         /// <summary>
         /// Starts the server on http://127.0.0.1:pPort/. pTokenOwner tells whose social-network token it is
@@ -41,8 +40,7 @@ namespace CyvoVia.Gourmania.Stubs
             Address = string.Format("http://127.0.0.1:{0}/", pPort);
             mListener.Prefixes.Add(Address);
             mListener.Start();
-            mThread = new Thread(Listen) { IsBackground = true, Name = "Game Server" };
-            mThread.Start();
+            new Thread(Listen) { IsBackground = true, Name = "Game Server" }.Start();
         }
 
         public string Address { get; private set; }
@@ -98,7 +96,7 @@ namespace CyvoVia.Gourmania.Stubs
             foreach (var lPair in pRequest.Url.Query.TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var lParts = lPair.Split(new[] { '=' }, 2);
-                lParameters[Uri.UnescapeDataString(lParts[0])] = lParts.Length > 1 ? Uri.UnescapeDataString(lParts[1]) : string.Empty;
+                lParameters[Uri.UnescapeDataString(lParts[0])] = Uri.UnescapeDataString(lParts[1]);
             }
 
             // The signature as NetworkClient computes it: "key=value" over the sorted keys, then the secret.
@@ -145,7 +143,7 @@ namespace CyvoVia.Gourmania.Stubs
 
             var lAction = Get(pParameters, "action");
             if (lAction == "sync")
-                return Sync(lUser, pBody ?? new Dictionary<string, object>());
+                return Sync(lUser, pBody);
             if (lAction == "frnd")
                 return Friends(Get(pParameters, "fids"));
             if (lAction.StartsWith("wish"))
@@ -185,7 +183,7 @@ namespace CyvoVia.Gourmania.Stubs
         {
             // Only friends asked for, and only those with levels: the client takes an empty map for an error.
             var lFriends = new Dictionary<string, object>();
-            foreach (var lId in (pFriends ?? string.Empty).Split(','))
+            foreach (var lId in pFriends.Split(','))
             {
                 User lFriend;
                 if (mUsers.TryGetValue(lId, out lFriend) && lFriend.Levels.Count > 0)
@@ -214,9 +212,6 @@ namespace CyvoVia.Gourmania.Stubs
             foreach (var lKey in (pKeys ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var lParts = lKey.Split(':');
-                if (lParts.Length != 3)
-                    return Error("Invalid request key");
-
                 var lFriendKey = lParts[0] + ":" + lParts[1];
                 if (pUser.RequestsIn.Remove(lFriendKey))
                 {
@@ -256,16 +251,12 @@ namespace CyvoVia.Gourmania.Stubs
 
         private static int GetScore(string pLevel)
         {
-            var lParts = pLevel.Split(':');
-            return lParts.Length == 2 ? int.Parse(lParts[1]) : 0;
+            return int.Parse(pLevel.Split(':')[1]);
         }
 
         private static IDictionary<string, object> GetMap(IDictionary<string, object> pData, string pKey)
         {
-            object lValue;
-            return pData.TryGetValue(pKey, out lValue) && lValue is IDictionary<string, object>
-                ? (IDictionary<string, object>)lValue
-                : new Dictionary<string, object>();
+            return (IDictionary<string, object>)pData[pKey];
         }
 
         private static string Get(IDictionary<string, string> pParameters, string pKey)

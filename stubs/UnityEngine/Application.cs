@@ -3,14 +3,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
         Android = 11,
         LinuxPlayer = 13
     }
@@ -29,14 +26,10 @@ namespace UnityEngine
         // Raised by Quit, after OnApplicationQuit has been sent: the host ends its frames.
         public static event Action quitting;
 
+        // A desktop player.
         public static RuntimePlatform platform
         {
-            get
-            {
-                if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
-                    return RuntimePlatform.WindowsPlayer;
-                return RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-            }
+            get { return RuntimePlatform.LinuxPlayer; }
         }
 
         // The index of the level loaded last, in the order levels were first loaded (0: the first scene).

@@ -141,14 +141,14 @@ namespace UnityEngine
         }
 
         // A message is any instance method of that name, public or not, declared on the class or a base class.
-        internal void Send(string pName, params object[] pArguments)
+        internal void Send(string pName)
         {
             var lMethod = FindMethod(GetType(), pName);
-            if (lMethod == null || (lMethod.GetParameters().Length != 0 && lMethod.GetParameters().Length != pArguments.Length))
+            if (lMethod == null)
                 return;
             try
             {
-                lMethod.Invoke(this, lMethod.GetParameters().Length == pArguments.Length ? pArguments : null);
+                lMethod.Invoke(this, null);
             }
             catch (TargetInvocationException lException)
             {
@@ -164,7 +164,7 @@ namespace UnityEngine
             {
                 for (var lType = pType; lMethod == null && lType != typeof(MonoBehaviour); lType = lType.BaseType)
                     lMethod = lType.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(m => m.Name == pName && !m.IsGenericMethod);
+                        .FirstOrDefault(m => m.Name == pName);
                 sMethods[lKey] = lMethod;
             }
             return lMethod;

@@ -1,13 +1,12 @@
 // Stand-in for UnityEngine's built-in components and assets (audio, animator, camera, renderers, colliders, meshes):
 // they hold their values; nothing is drawn, played or simulated.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class Sprite : Object
     {
-        public Bounds bounds { get; set; }
+        public Bounds bounds { get; }
     }
 
     public class Texture : Object
@@ -51,12 +50,12 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        public float orthographicSize { get; set; } = 5f;
+        public float orthographicSize { get; } = 5f;
 
         // The screen's width over its height: a landscape screen.
         public float aspect { get; } = 16f / 9f;
 
-        // The first enabled camera of an active object tagged "MainCamera".
+        // The first enabled camera of an active object.
         public static Camera main
         {
             get
@@ -64,7 +63,7 @@ namespace UnityEngine
                 foreach (var lObject in Engine.sObjects)
                 {
                     var lCamera = lObject.GetComponent<Camera>();
-                    if (lCamera != null && lCamera.enabled && lObject.activeInHierarchy && lObject.tag == "MainCamera")
+                    if (lCamera != null && lCamera.enabled && lObject.activeInHierarchy)
                         return lCamera;
                 }
                 return null;
@@ -132,9 +131,9 @@ namespace UnityEngine
 
     public sealed class BoxCollider2D : Collider2D
     {
-        public Vector2 offset { get; set; }
+        public Vector2 offset { get; }
 
-        public Vector2 size { get; set; } = Vector2.one;
+        public Vector2 size { get; } = Vector2.one;
     }
 
     public sealed class TextMesh : Component

@@ -54,8 +54,6 @@ namespace UnityEngine
                 sInvokes.Remove(lCall);
                 if (lCall.mOwner == null)
                     continue;
-                if (MonoBehaviour.FindMethod(lCall.mOwner.GetType(), lCall.mMethod) == null)
-                    Debug.LogError("Trying to Invoke method: " + lCall.mOwner.GetType().Name + "." + lCall.mMethod + " couldn't be called.");
                 lCall.mOwner.Send(lCall.mMethod);
             }
 
@@ -95,7 +93,7 @@ namespace UnityEngine
                     lObject.DestroyNow();
             foreach (var lBehaviour in Behaviours())
                 if (lBehaviour.mRunning)
-                    lBehaviour.Send("OnLevelWasLoaded", Application.mLoadedLevel);
+                    lBehaviour.Send("OnLevelWasLoaded");
         }
 
         internal static void SendAll(string pMessage)
@@ -161,12 +159,12 @@ namespace UnityEngine
         }
     }
 
-    // A running coroutine: a stack of enumerators (a yielded IEnumerator runs nested) and what it waits for.
+    // A running coroutine and what it waits for.
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour mOwner;
         internal bool mDone;
-        readonly Stack<IEnumerator> mStack = new Stack<IEnumerator>();
+        readonly IEnumerator mRoutine;
         int mYieldFrame;
         float mResumeTime;
         Coroutine mWaitFor;
@@ -174,7 +172,7 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour pOwner, IEnumerator pRoutine)
         {
             mOwner = pOwner;
-            mStack.Push(pRoutine);
+            mRoutine = pRoutine;
         }
 
         internal bool IsReady
@@ -184,38 +182,27 @@ namespace UnityEngine
 
         internal void Step()
         {
-            while (!mDone)
+            bool lNext;
+            try
             {
-                var lRoutine = mStack.Peek();
-                bool lNext;
-                try
-                {
-                    lNext = lRoutine.MoveNext();
-                }
-                catch (Exception lException)
-                {
-                    mDone = true;
-                    Debug.LogException(lException);
-                    return;
-                }
-                if (!lNext)
-                {
-                    mStack.Pop();
-                    mDone = mStack.Count == 0;
-                    continue;
-                }
-                var lCurrent = lRoutine.Current;
-                if (lCurrent is IEnumerator)
-                {
-                    mStack.Push((IEnumerator)lCurrent);
-                    continue;
-                }
-                mYieldFrame = Engine.sFrame;
-                mWaitFor = lCurrent as Coroutine;
-                var lWait = lCurrent as WaitForSeconds;
-                mResumeTime = lWait != null ? Time.time + lWait.mSeconds : 0f;
+                lNext = mRoutine.MoveNext();
+            }
+            catch (Exception lException)
+            {
+                mDone = true;
+                Debug.LogException(lException);
                 return;
             }
+            if (!lNext)
+            {
+                mDone = true;
+                return;
+            }
+            var lCurrent = mRoutine.Current;
+            mYieldFrame = Engine.sFrame;
+            mWaitFor = lCurrent as Coroutine;
+            var lWait = lCurrent as WaitForSeconds;
+            mResumeTime = lWait != null ? Time.time + lWait.mSeconds : 0f;
         }
     }
 }

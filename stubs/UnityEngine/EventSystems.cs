@@ -37,7 +37,7 @@ namespace UnityEngine.EventSystems
     // Where the pointer is and where it went down, in screen pixels.
     public class PointerEventData
     {
-        public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
+        public Vector2 position { get; }
+        public Vector2 pressPosition { get; }
     }
 }

@@ -20,7 +20,7 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)), true)
+        public GameObject(string name, params Type[] components) : this(name, false, true)
         {
             foreach (var lType in components)
                 AddComponent(lType);
@@ -43,8 +43,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public string tag { get; set; } = "Untagged";
-
         public bool activeSelf
         {
             get { return mActiveSelf; }
@@ -63,20 +61,19 @@ namespace UnityEngine
             RefreshTree();
         }
 
-        // Finds an active object by name, or by path ("A/B"; "/A/B" starts at a root).
+        // Finds an active object by its path from a root ("/A/B").
         public static GameObject Find(string name)
         {
             var lPath = name.Split('/');
-            bool lFromRoot = name.StartsWith("/");
             foreach (var lObject in Engine.sObjects.ToArray())
             {
                 if (!lObject.activeInHierarchy || lObject.mName != lPath[lPath.Length - 1])
                     continue;
                 var lParent = lObject.transform.mParent;
                 int i = lPath.Length - 2;
-                for (; i >= (lFromRoot ? 1 : 0) && lParent != null && lParent.gameObject.mName == lPath[i]; i--)
+                for (; i >= 1 && lParent != null && lParent.gameObject.mName == lPath[i]; i--)
                     lParent = lParent.mParent;
-                if (i < (lFromRoot ? 1 : 0) && (!lFromRoot || lParent == null))
+                if (i < 1 && lParent == null)
                     return lObject;
             }
             return null;
@@ -153,12 +150,6 @@ namespace UnityEngine
         {
             mComponents[mComponents.IndexOf(mTransform)] = pTransform;
             mTransform = pTransform;
-        }
-
-        internal void RemoveComponent(Component pComponent)
-        {
-            pComponent.Remove();
-            mComponents.Remove(pComponent);
         }
 
         // Children first; every component gets OnDisable/OnDestroy and compares equal to null afterwards.

@@ -178,16 +178,10 @@ namespace UnityEngine
     [Serializable]
     public struct Color
     {
-        public float r;
-        public float g;
-        public float b;
         public float a;
 
         public Color(float r, float g, float b, float a)
         {
-            this.r = r;
-            this.g = g;
-            this.b = b;
             this.a = a;
         }
 

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Object: names, Instantiate (clones a tree), Destroy, DontDestroyOnLoad, FindObjectOfType, Unity's null.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -14,7 +13,7 @@ namespace UnityEngine
         public string name
         {
             get { var lComponent = this as Component; return lComponent != null ? lComponent.gameObject.mName : mName; }
-            set { var lComponent = this as Component; if (lComponent != null) lComponent.gameObject.mName = value; else mName = value; }
+            set { mName = value; }
         }
 
         // A destroyed object equals null, as in Unity.
@@ -46,7 +45,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T pOriginal) where T : Object
         {
-            var lSource = pOriginal as GameObject ?? ((Component)(Object)pOriginal).gameObject;
+            var lSource = (GameObject)(Object)pOriginal;
             var lMap = new Dictionary<Object, Object>();
             var lClone = CloneTree(lSource, null, lMap);
             lClone.mName = lSource.mName + "(Clone)";
@@ -74,22 +73,12 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object pObject)
         {
-            if (pObject == null)
-                return;
-            var lGameObject = pObject as GameObject;
-            if (lGameObject != null)
-                lGameObject.DestroyNow();
-            else if (pObject is Component && !(pObject is Transform))
-                ((Component)pObject).gameObject.RemoveComponent((Component)pObject);
-            else
-                pObject.mDestroyed = true;
+            ((GameObject)pObject).DestroyNow();
         }
 
         public static void DontDestroyOnLoad(Object pObject)
         {
-            var lGameObject = pObject as GameObject ?? (pObject as Component)?.gameObject;
-            if (lGameObject != null)
-                lGameObject.mDontDestroyOnLoad = true;
+            ((GameObject)pObject).mDontDestroyOnLoad = true;
         }
 
         // Only components of active objects are found, as in Unity.
@@ -99,8 +88,6 @@ namespace UnityEngine
             {
                 if (!lObject.activeInHierarchy)
                     continue;
-                if (lObject is T)
-                    return (T)(Object)lObject;
                 var lComponent = lObject.GetComponent<T>();
                 if (lComponent != null)
                     return lComponent;
@@ -113,7 +100,6 @@ namespace UnityEngine
             var lClone = new GameObject(pSource.mName, pSource.transform is RectTransform, false);
             lClone.mActiveSelf = pSource.mActiveSelf;
             lClone.layer = pSource.layer;
-            lClone.tag = pSource.tag;
             pMap[pSource] = lClone;
             pMap[pSource.transform] = lClone.transform;
             lClone.transform.CopyFrom(pSource.transform);
@@ -137,9 +123,9 @@ namespace UnityEngine
 
         // Copies what Unity serializes: public or [SerializeField] fields (every field of the engine's own components),
         // by value, with references to objects inside the clone pointed at the clone.
-        static void CopyFields(object pSource, object pTarget, Dictionary<Object, Object> pMap, int pDepth = 0)
+        static void CopyFields(object pSource, object pTarget, Dictionary<Object, Object> pMap)
         {
-            for (var lType = pSource.GetType(); lType != null && lType != typeof(Object) && lType != typeof(Component) &&
+            for (var lType = pSource.GetType(); lType != null && lType != typeof(Component) &&
                  lType != typeof(Behaviour) && lType != typeof(MonoBehaviour); lType = lType.BaseType)
             {
                 bool lEngine = lType.Assembly == typeof(Object).Assembly;
@@ -149,7 +135,7 @@ namespace UnityEngine
                         continue;
                     if (!lEngine && !lField.IsPublic && !lField.IsDefined(typeof(SerializeField), false))
                         continue;
-                    lField.SetValue(pTarget, CopyValue(lField.GetValue(pSource), pMap, pDepth));
+                    lField.SetValue(pTarget, CopyValue(lField.GetValue(pSource), pMap));
                 }
             }
         }
@@ -157,14 +143,12 @@ namespace UnityEngine
         static bool IsSerializable(Type pType)
         {
             if (pType.IsArray)
-                return pType.GetArrayRank() == 1 && IsSerializable(pType.GetElementType());
-            if (pType.IsGenericType && pType.GetGenericTypeDefinition() == typeof(List<>))
-                return IsSerializable(pType.GetGenericArguments()[0]);
+                return IsSerializable(pType.GetElementType());
             return pType.IsPrimitive || pType.IsEnum || pType == typeof(string) || typeof(Object).IsAssignableFrom(pType) ||
-                   (pType.IsSerializable && pType.Assembly != typeof(object).Assembly && !pType.IsAbstract && !typeof(Delegate).IsAssignableFrom(pType) && !pType.IsGenericType);
+                   (pType.IsSerializable && pType.Assembly != typeof(object).Assembly);
         }
 
-        static object CopyValue(object pValue, Dictionary<Object, Object> pMap, int pDepth)
+        static object CopyValue(object pValue, Dictionary<Object, Object> pMap)
         {
             if (pValue == null || pValue is string || pValue.GetType().IsPrimitive || pValue.GetType().IsEnum)
                 return pValue;
@@ -182,24 +166,13 @@ namespace UnityEngine
             {
                 var lCopy = Array.CreateInstance(lArray.GetType().GetElementType(), lArray.Length);
                 for (int i = 0; i < lArray.Length; i++)
-                    lCopy.SetValue(CopyValue(lArray.GetValue(i), pMap, pDepth), i);
-                return lCopy;
-            }
-            var lList = pValue as IList;
-            if (lList != null)
-            {
-                var lCopy = (IList)Activator.CreateInstance(pValue.GetType());
-                foreach (var lItem in lList)
-                    lCopy.Add(CopyValue(lItem, pMap, pDepth));
+                    lCopy.SetValue(CopyValue(lArray.GetValue(i), pMap), i);
                 return lCopy;
             }
             if (pValue.GetType().IsValueType)
                 return pValue;
-            // Unity stops serializing nested classes at depth 10.
-            if (pDepth >= 10)
-                return null;
             var lResult = Activator.CreateInstance(pValue.GetType(), true);
-            CopyFields(pValue, lResult, pMap, pDepth + 1);
+            CopyFields(pValue, lResult, pMap);
             return lResult;
         }
 

@@ -68,24 +68,9 @@ namespace UnityEngine
             set { mLocalRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
         }
 
-        internal Vector3 lossyScale
-        {
-            get { return mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); }
-        }
-
         public void SetParent(Transform parent, bool worldPositionStays)
         {
-            var lPosition = position;
-            var lRotation = rotation;
-            var lScale = lossyScale;
             Link(parent);
-            if (worldPositionStays)
-            {
-                position = lPosition;
-                rotation = lRotation;
-                var lParentScale = parent == null ? Vector3.one : parent.lossyScale;
-                mLocalScale = new Vector3(Divide(lScale.x, lParentScale.x), Divide(lScale.y, lParentScale.y), Divide(lScale.z, lParentScale.z));
-            }
             gameObject.RefreshTree();
             OnParentChanged();
         }

@@ -53,7 +53,7 @@ namespace UnityEngine.UI
         float mMaxValue = 1f;
         float mValue;
 
-        public Direction direction { get; set; }
+        public Direction direction { get; }
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
@@ -96,7 +96,7 @@ namespace UnityEngine.UI
 
         Vector2 mNormalizedPosition;
 
-        public RectTransform content { get; set; }
+        public RectTransform content { get; }
 
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
