@@ -1,8 +1,11 @@
 // Stands in for the social network's sign-in SDK (IViral): logs in to the profile its settings give, with the friends
 // they name, and records the requests, invites and posts it is asked for; each login, logout, request, invite and post
-// writes a line to the game's log.
+// writes a line to the game's log. Created on a session file (a path the start gives it), it keeps the sign-in there
+// between starts, as a device's SDK keeps the player's session: Login writes it, Logout removes it, and a stand-in created
+// on a path that holds one starts signed in. Without a path the sign-in lasts as long as the stand-in.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using CyvoVia.Core;
 using CyvoVia.Gourmania.Model.Viral;
@@ -13,6 +16,7 @@ namespace CyvoVia.Gourmania.Stubs
     {
         private const string LogTag = "SocialNetwork";
 
+        private readonly string mSessionPath;
         private readonly string mKey;
         private readonly SocialProfile mProfile;
         private readonly SocialProfile[] mFriendProfiles;
@@ -25,7 +29,17 @@ namespace CyvoVia.Gourmania.Stubs
         /// pFriends the player's friends in the game.
         /// </summary>
         public SocialNetwork(string pKey, SocialProfile pProfile, params SocialProfile[] pFriends)
+            : this(null, pKey, pProfile, pFriends)
         {
+        }
+
+        /// <summary>
+        /// pSessionPath is the file that keeps the sign-in between starts; the others as above.
+        /// </summary>
+        public SocialNetwork(string pSessionPath, string pKey, SocialProfile pProfile, params SocialProfile[] pFriends)
+        {
+            mSessionPath = pSessionPath;
+            IsLogged = pSessionPath != null && File.Exists(pSessionPath);
             mKey = pKey;
             mProfile = pProfile;
             mFriendProfiles = pFriends;
@@ -81,6 +95,8 @@ namespace CyvoVia.Gourmania.Stubs
             if (!IsLogged)
             {
                 IsLogged = true;
+                if (mSessionPath != null)
+                    File.WriteAllText(mSessionPath, mProfile.Id);
                 if (Logged != null)
                     Logged();
             }
@@ -93,6 +109,8 @@ namespace CyvoVia.Gourmania.Stubs
             if (IsLogged)
             {
                 IsLogged = false;
+                if (mSessionPath != null)
+                    File.Delete(mSessionPath);
                 if (Logged != null)
                     Logged();
             }

@@ -22,19 +22,21 @@ namespace Gourmania.Tests.Start
     /// <summary>
     /// The scene's root object as the host example sets it up: ViewController with a blank placeholder in each prefab slot,
     /// ViewUtils without art, the audio manager on a blank mixer, the start beside them, pointed at the game-server
-    /// stand-in on a loopback port; a user folder. Tests on it share the engine stand-in's frames, so they run one at a time.
+    /// stand-in on a loopback port; a user folder, its own or an earlier start's. Tests on it share the engine stand-in's
+    /// frames, so they run one at a time.
     /// </summary>
     public sealed class GameHost : IDisposable
     {
-        public readonly string Folder = Path.Combine(Path.GetTempPath(), "gourmania-game-" + Guid.NewGuid().ToString("N"));
+        public readonly string Folder;
         public readonly GameObject Root = new GameObject("Game");
         public readonly ViewController Controller;
         public readonly GameStart Start;
         public readonly GameServer Server;
         public readonly Network Internet = new Network();
 
-        public GameHost(string pLanguage = "en")
+        public GameHost(string pLanguage = "en", string pFolder = null)
         {
+            Folder = pFolder ?? Path.Combine(Path.GetTempPath(), "gourmania-game-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             Application.persistentDataPath = Folder;
             ViewController.LockQueue = false;
@@ -88,7 +90,8 @@ namespace Gourmania.Tests.Start
             Object.DestroyImmediate(Root);
             ViewController.LockQueue = false;
             Server.Dispose();
-            Directory.Delete(Folder, true);
+            if (Directory.Exists(Folder))
+                Directory.Delete(Folder, true);
         }
 
         // The live view of type T under the root, or null.

@@ -1,6 +1,7 @@
 namespace CyvoVia.Gourmania.View
 {
     using System;
+    using System.IO;
     using CyvoVia.Core;
     using CyvoVia.Gourmania.Model;
     using CyvoVia.Gourmania.Model.Viral;
@@ -35,7 +36,9 @@ namespace CyvoVia.Gourmania.View
                     ServerAddress = ServerAddress,
                     IsTest = IsTest
                 },
-                Viral = new SocialNetwork("token-player", new SocialProfile { Id = "player", Name = "Player", FirstName = "Player" },
+                // the sign-in is kept beside the user's database, as the device's SDK keeps it between starts
+                Viral = new SocialNetwork(Path.Combine(Application.persistentDataPath, "social_session"), "token-player",
+                    new SocialProfile { Id = "player", Name = "Player", FirstName = "Player" },
                     new SocialProfile { Id = "anna", Name = "Anna", FirstName = "Anna", Gender = ProfileGender.Female },
                     new SocialProfile { Id = "boris", Name = "Boris", FirstName = "Boris", Gender = ProfileGender.Male }),
                 Billing = new Store(),
