@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using CyvoVia.Gourmania.Model.User;
 using CyvoVia.Gourmania.Presentation.Area;
 using CyvoVia.Gourmania.Stubs;
@@ -73,6 +74,14 @@ namespace Gourmania.Tests.Jobs
             Assert.True(lMenu.LoginButton.activeSelf);
             Assert.False(lMenu.LogoutButton.activeSelf);
 
+            // on a device the frames go on while the sign-in reaches the server, so the menu shows it before the map takes
+            // over; here the loopback server may answer before the next frame
+            mHost.Game.Viral.Logged += () =>
+            {
+                var lFrame = new ManualResetEventSlim();
+                mHost.Game.View.Run(lFrame.Set);
+                lFrame.Wait(5000);
+            };
             mHost.Press<MenuView>("OnLogin");
             Animate();
             Assert.False(lMenu.LoginButton.activeSelf);
