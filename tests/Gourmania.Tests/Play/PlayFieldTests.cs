@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using CyvoVia.Core.Math;
 using CyvoVia.Gourmania.Model.Play.Boosts;
 using CyvoVia.Gourmania.Model.Play.Combinations;
@@ -235,6 +236,11 @@ namespace Gourmania.Tests.Play
             var lBooms = lField.ApplyMegaBoom();
             Assert.Single(lBooms.FieldChanges.SelectMany(c => c.CurveAdded.Keys).OfType<PlayObjectMegaBoom>());
             Assert.True(lBooms.HasAnimation(PlayFieldAnimation.AnimationType.MegaBoom));
+            // the object the boom replaced is gone from the field, and so is the boom once it went off
+            var lReplaced = lBooms.FieldChanges.SelectMany(c => c.Destroyed).Single(i => i.Value == CombinationType.Changed).Key;
+            Assert.True(lReplaced.IsDestroyed);
+            Assert.DoesNotContain(lReplaced, lField.Matrix.Objects);
+            Assert.Empty(lField.Matrix.Objects.OfType<PlayObjectMegaBoom>());
         }
 
         [Fact]
@@ -285,6 +291,32 @@ namespace Gourmania.Tests.Play
             Assert.Equal(9, lShifted.Count);
             Assert.All(lShifted, i => Assert.Equal(lBefore[i.Key], i.Value.First()));
             Assert.All(lShifted, i => Assert.Equal(i.Key.Position, i.Value.Last()));
+        }
+
+        [Fact]
+        public void BoardWhereNoMoveCanBeMadeIsShuffledOnceAndTheStartEnds()
+        {
+            var lField = new PlayField(Make("12|21", pReserve: false));
+
+            var lStart = Task.Run(() => lField.ApplyStart());
+
+            Assert.True(lStart.Wait(TimeSpan.FromSeconds(20)), "the start shuffles forever");
+            Assert.Single(lStart.Result.FieldChanges);
+            Assert.Null(lField.GetCandidate());
+        }
+
+        [Fact]
+        public void MergedChangesKeepTheAnimationsOfTheSameCell()
+        {
+            var lFirst = new PlayFieldChange();
+            var lSecond = new PlayFieldChange();
+            lFirst.Animate(new PlayFieldAnimation { Position = new Vector2i(1, 1), Type = PlayFieldAnimation.AnimationType.MatchCross });
+            lSecond.Animate(new PlayFieldAnimation { Position = new Vector2i(1, 1), Type = PlayFieldAnimation.AnimationType.MegaBoom });
+
+            lFirst.Merge(lSecond);
+
+            Assert.Equal(new[] { PlayFieldAnimation.AnimationType.MatchCross, PlayFieldAnimation.AnimationType.MegaBoom },
+                lFirst.Animations[new Vector2i(1, 1)].Select(i => i.Type));
         }
     }
 }

@@ -202,7 +202,10 @@ namespace CyvoVia.Gourmania.Model.Play.Field
 				mDirtyChanged[i.Key] = i.Value;
 			}
 
-			mAnimations.AddRange(pChange.mAnimations);
+			foreach (var i in pChange.mAnimations.Values.SelectMany(a => a))
+			{
+				Animate(i);
+			}
 			mCellChanged.AddRange(pChange.mCellChanged);
 		}
 

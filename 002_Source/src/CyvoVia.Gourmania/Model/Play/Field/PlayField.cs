@@ -101,9 +101,11 @@ namespace CyvoVia.Gourmania.Model.Play.Field
 			foreach (PlayObject lObject in lObjects)
 			{
 				lChange.Destroy(lObject, CombinationType.Changed);
+				lObject.IsDestroyed = true;
 
 				LevelElement lElement = LevelElements.GetElement(99901);
 				PlayObject lBoostObject = CreateObject(lElement, lObject.Position);
+				Matrix[lBoostObject.Position] = lBoostObject;
 
 				lChange.CurveAdd(lBoostObject, Vector2i.Zero, lBoostObject.Position);
 
@@ -268,7 +270,7 @@ namespace CyvoVia.Gourmania.Model.Play.Field
 				{
 					PlayFieldChange lMixerChange = null;
 
-					while (!mCombinationFinder.IsExistCandidate())
+					if (!mCombinationFinder.IsExistCandidate())
 					{
 						lMixerChange = RandomMix();
 					}
