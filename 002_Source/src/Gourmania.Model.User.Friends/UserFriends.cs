@@ -80,7 +80,7 @@ namespace CyvoVia.Gourmania.Model.User.Friends {
 
         public virtual IDictionary<Int32, UserFriend> GetFriendLevels() {
             Dictionary<Int32, UserFriend> lResult = (Friends == null ? Enumerable.Empty<UserFriend>() : Friends.Values)
-                .Where(pI => pI.Levels != null)
+                .Where(pI => pI.Levels != null && pI.Levels.Count > 0)
                 .GroupBy(pI => pI.Levels.Keys.Max())
                 .ToDictionary(pI => pI.Key + 1, pI => pI.First());
             return lResult;

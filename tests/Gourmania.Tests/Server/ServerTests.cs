@@ -134,6 +134,14 @@ namespace Gourmania.Tests.Server
             Assert.Equal(lScore, lRating[0].BestScore);
             Assert.Same(lData.Viral.Me, lRating[1].Profile);
             Assert.Equal(2, lRating.Count);
+
+            // on the map a friend stands at the level after the last one played; one who played none has no place yet
+            IDictionary<int, UserFriend> lPlaces = null;
+            Run(lData.Model, () => lPlaces = lData.Friends.GetFriendLevels());
+            Assert.Equal(new[] { 2 }, lPlaces.Keys);
+            lData.Friends.Friends["b"].Levels = new Dictionary<int, int>();
+            Run(lData.Model, () => lPlaces = lData.Friends.GetFriendLevels());
+            Assert.Empty(lPlaces);
         }
 
         [Fact]
