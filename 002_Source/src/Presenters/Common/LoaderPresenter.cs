@@ -99,12 +99,12 @@ namespace CyvoVia.Gourmania.Presentation.Common
 
         #region Support
 
-        protected void WaitView()
+        protected bool WaitView()
         {
             while (!mViewReady)
             {
                 if (Game == null || !Game.IsAlive)
-                    return;
+                    return false;
 
                 if (mViewError)
                 {
@@ -114,13 +114,15 @@ namespace CyvoVia.Gourmania.Presentation.Common
 
                     OnError(lError);
 
-                    return;
+                    return false;
                 }
 
                 OnProgress();
 
                 Thread.Sleep(millisecondsTimeout: 100);
             }
+
+            return true;
         }
 
         private void PrecessAction()

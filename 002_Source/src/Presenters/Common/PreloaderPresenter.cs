@@ -36,9 +36,7 @@ namespace CyvoVia.Gourmania.Presentation.Common
 
         protected override void OnFinish()
         {
-            WaitView();
-
-            if (!Alive)
+            if (!WaitView() || !Alive)
                 return;
 
             base.OnFinish();

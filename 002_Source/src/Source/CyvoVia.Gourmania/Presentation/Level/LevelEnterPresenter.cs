@@ -165,6 +165,7 @@ namespace CyvoVia.Gourmania.Presentation.Level
                             Create(lPresenter);
 
                             lEvent.WaitOne();
+                            lEvent.Close();
                         });
             }
         }
