@@ -41,13 +41,14 @@ namespace CyvoVia.Core
         /// </summary>
         public static IEnumerable<T> RemoveWhere<T>(this IList<T> pList, Func<T, bool> pWhere)
         {
+            var vRemoved = new List<T>();
             for (var i = 0; i < pList.Count; )
             {
                 var vCurrentItem = pList[i];
 
                 if (pWhere.Invoke(vCurrentItem))
                 {
-                    yield return vCurrentItem;
+                    vRemoved.Add(vCurrentItem);
                     pList.RemoveAt(i);
                 }
                 else
@@ -55,6 +56,7 @@ namespace CyvoVia.Core
                     i++;
                 }
             }
+            return vRemoved;
         }
 
         /// <summary>

@@ -94,6 +94,11 @@ namespace CyvoVia.Core
             {
                 lock (mLock) return base.NextDouble();
             }
+
+            public override void NextBytes(byte[] pBuffer)
+            {
+                lock (mLock) base.NextBytes(pBuffer);
+            }
         }
     }
 }

@@ -106,6 +106,21 @@ namespace Gourmania.Tests.Core
         }
 
         [Fact]
+        public void ValuesAreReadInTurnFromOneStream()
+        {
+            byte[] lFirst, lSecond;
+            AmfSerializer.Serialize("first", out lFirst);
+            AmfSerializer.Serialize(2, out lSecond);
+            var lStream = new MemoryStream();
+            lStream.Write(lFirst, 0, lFirst.Length);
+            lStream.Write(lSecond, 0, lSecond.Length);
+            lStream.Position = 0;
+
+            Assert.Equal("first", AmfSerializer.Deserialize(lStream));
+            Assert.Equal(2, AmfSerializer.Deserialize(lStream));
+        }
+
+        [Fact]
         public void TruncatedDataThrows()
         {
             Assert.Throws<EndOfStreamException>(() => AmfSerializer.Deserialize(new byte[] { 0x06, 0x09, 0x61 }));

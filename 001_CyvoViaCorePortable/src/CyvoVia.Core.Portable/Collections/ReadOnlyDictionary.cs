@@ -56,12 +56,12 @@ namespace CyvoVia.Core.Collections
 
         bool IDictionary.IsReadOnly
         {
-            get { return mSource.IsReadOnly; }
+            get { return true; }
         }
 
         bool ICollection<KeyValuePair<TKey, TValue>>.IsReadOnly
         {
-            get { return mSource.IsReadOnly; }
+            get { return true; }
         }
 
         bool IDictionary.IsFixedSize

@@ -14,7 +14,7 @@ namespace CyvoVia.Core.Serialization
         /// </summary>
         public static object Deserialize(Stream pStream)
         {
-            return new AmfReader(new BufferedStream(pStream)).ReadValue();
+            return new AmfReader(pStream).ReadValue();
         }
 
         public static object Deserialize(byte[] pData)
