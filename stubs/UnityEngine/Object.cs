@@ -73,7 +73,10 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object pObject)
         {
-            ((GameObject)pObject).DestroyNow();
+            if (pObject is GameObject)
+                ((GameObject)pObject).DestroyNow();
+            else
+                pObject.mDestroyed = true;
         }
 
         public static void DontDestroyOnLoad(Object pObject)

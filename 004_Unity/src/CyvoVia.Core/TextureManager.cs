@@ -53,6 +53,7 @@ namespace CyvoVia.Core
                 }
                 else
                 {
+                    UnityEngine.Object.Destroy(lTexture);
                     lTexture = null;
                 }
             }

@@ -1013,7 +1013,7 @@ namespace CyvoVia.Gourmania.View.Level
 
 				foreach (KeyValuePair<PlayObject, CombinationType> iDestroyed in iChange.Destroyed)
 				{
-					if (lNeededTemp[iDestroyed.Key.Type] == 0)
+					if (lNeededTemp[iDestroyed.Key.Type] > 0)
 						lNeededTemp[iDestroyed.Key.Type]--;
 				}
 

@@ -33,7 +33,7 @@ namespace CyvoVia.Gourmania.View.Level.Utils
                 GameObject lCell = new GameObject(string.Format("Cell [{0}, {1}]", lKvp.Key.x, lKvp.Key.y),
                     typeof(SpriteRenderer));
                 lCell.transform.SetParent(transform, false);
-                lCell.transform.localPosition = new Vector3(lKvp.Key.x, pCells.GetLength(0) - lKvp.Key.y - 1);
+                lCell.transform.localPosition = new Vector3(lKvp.Key.x, pCells.GetLength(1) - lKvp.Key.y - 1);
 
                 SpriteRenderer lRenderer = lCell.GetComponent<SpriteRenderer>();
                 lRenderer.sortingLayerName = SortingLayerName;
