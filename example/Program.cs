@@ -133,15 +133,19 @@ static class Program
             return;
         }
 
-        var lArguments = lMethod.GetParameters()
-            .Select(p => Convert.ChangeType(lParts[1], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
         try
         {
+            var lArguments = lMethod.GetParameters()
+                .Select(p => Convert.ChangeType(lParts[1], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
             lMethod.Invoke(lComponent, lArguments);
         }
         catch (TargetInvocationException lException)
         {
             Debug.LogException(lException.InnerException);
+        }
+        catch (Exception lException) when (lException is FormatException || lException is InvalidCastException || lException is OverflowException)
+        {
+            Console.WriteLine(lException.Message);
         }
     }
 
