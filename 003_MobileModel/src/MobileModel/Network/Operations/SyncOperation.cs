@@ -140,13 +140,11 @@ namespace CyvoVia.Gourmania.Model.Network.Operations
                     if (opened != null)
                     {
                         episode.IsOpen = Convert.ToInt(opened) > 0;
-                        yield return episode;
                     }
 
                     if (time != null)
                     {
                         episode.OpenTime = Convert.ToLong(time);
-                        yield return episode;
                     }
 
                     if (friends != null)
@@ -158,8 +156,10 @@ namespace CyvoVia.Gourmania.Model.Network.Operations
                         list.AddRange(friends.Split(':').Where(i => !string.IsNullOrEmpty(i)));
 
                         episode.FriendsHelp = list.ToArray();
-                        yield return episode;
                     }
+
+                    if (opened != null || time != null || friends != null)
+                        yield return episode;
                 }
             }
         }

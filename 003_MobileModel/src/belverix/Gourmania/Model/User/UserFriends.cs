@@ -10,6 +10,8 @@ namespace CyvoVia.Gourmania.Model.User
 {
     internal sealed class UserFriends : CyvoVia.Gourmania.Model.User.Friends.UserFriends
     {
+        private readonly object mLock = new object();
+
         public UserFriends(UserData pUserData)
                 : base(pUserData)
         {
@@ -57,7 +59,10 @@ namespace CyvoVia.Gourmania.Model.User
 
         internal void Logout()
         {
-            Friends = null;
+            lock (mLock)
+            {
+                Friends = null;
+            }
             OnChange();
         }
 
@@ -78,7 +83,10 @@ namespace CyvoVia.Gourmania.Model.User
             {
                 UpdateFriendsScore();
             }
-            return base.GetLevelRating(pLevel);
+            lock (mLock)
+            {
+                return base.GetLevelRating(pLevel);
+            }
         }
 
         public override IList<UserCollectionsScore> GetCollectionsRating()
@@ -87,7 +95,10 @@ namespace CyvoVia.Gourmania.Model.User
             {
                 UpdateFriendsScore();
             }
-            return base.GetCollectionsRating();
+            lock (mLock)
+            {
+                return base.GetCollectionsRating();
+            }
         }
 
         public override IDictionary<int, UserFriend> GetFriendLevels()
@@ -96,7 +107,10 @@ namespace CyvoVia.Gourmania.Model.User
             {
                 UpdateFriendsScore();
             }
-            return base.GetFriendLevels();
+            lock (mLock)
+            {
+                return base.GetFriendLevels();
+            }
         }
 
 
@@ -153,18 +167,21 @@ namespace CyvoVia.Gourmania.Model.User
                 IDictionary<string, IDictionary<int, int>> lFriendLevels = lHiScoreOperation.Friends;
                 if (lFriendLevels != null)
                 {
-                    if (Friends == null)
+                    lock (mLock)
                     {
-                        Friends = new Dictionary<string, UserFriend>();
-                    }
-                    UserFriend lFriend;
-                    foreach (KeyValuePair<string, IDictionary<int, int>> lLevels in lFriendLevels)
-                    {
-                        if (!Friends.TryGetValue(lLevels.Key, out lFriend))
+                        if (Friends == null)
                         {
-                            Friends.Add(lLevels.Key, lFriend = new UserFriend(Viral.Friends[lLevels.Key]));
+                            Friends = new Dictionary<string, UserFriend>();
                         }
-                        lFriend.Levels = lLevels.Value;
+                        UserFriend lFriend;
+                        foreach (KeyValuePair<string, IDictionary<int, int>> lLevels in lFriendLevels)
+                        {
+                            if (!Friends.TryGetValue(lLevels.Key, out lFriend))
+                            {
+                                Friends.Add(lLevels.Key, lFriend = new UserFriend(Viral.Friends[lLevels.Key]));
+                            }
+                            lFriend.Levels = lLevels.Value;
+                        }
                     }
                 }
             }
