@@ -10,7 +10,7 @@ namespace CyvoVia.Core.Collections
 
         public DefaultableDictionary(IDictionary<TKey, TValue> pSource)
         {
-            if (!(pSource is System.Collections.IDictionary))
+            if (!(pSource is IDictionary))
                 throw new ArgumentException();
 
             mSource = pSource;
@@ -124,7 +124,7 @@ namespace CyvoVia.Core.Collections
 
         void ICollection<KeyValuePair<TKey, TValue>>.Add(KeyValuePair<TKey, TValue> pItem)
         {
-            ((ICollection<KeyValuePair<TKey, TValue>>) mSource).Add(pItem);
+            mSource.Add(pItem);
         }
 
         public bool Remove(TKey pKey)
@@ -139,7 +139,7 @@ namespace CyvoVia.Core.Collections
 
         bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> pItem)
         {
-            return ((ICollection<KeyValuePair<TKey, TValue>>) mSource).Remove(pItem);
+            return mSource.Remove(pItem);
         }
 
         public void Clear()

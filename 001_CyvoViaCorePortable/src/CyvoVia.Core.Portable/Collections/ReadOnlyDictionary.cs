@@ -13,7 +13,7 @@ namespace CyvoVia.Core.Collections
             if (pSource == null)
                 throw new ArgumentNullException();
 
-            if (!(pSource is System.Collections.IDictionary))
+            if (!(pSource is IDictionary))
                 throw new ArgumentException();
 
             mSource = pSource;
