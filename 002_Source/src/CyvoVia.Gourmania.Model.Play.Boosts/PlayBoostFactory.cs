@@ -25,21 +25,19 @@ namespace CyvoVia.Gourmania.Model.Play.Boosts
       return new T();
     }
 
-    #region Methods
     public static PlayBoost Create(Item pItem)
     {
       Func<PlayBoost> lCreator;
-      PlayBoost pResult = null;
+      PlayBoost lResult = null;
       if (Creators.TryGetValue(pItem.Id, out lCreator))
       {
-        pResult = lCreator();
-        pResult.Type = LevelElementType.Boost;
-        pResult.Position = new Vector2i(-1, -1);
-        pResult.Item = pItem;
+        lResult = lCreator();
+        lResult.Type = LevelElementType.Boost;
+        lResult.Position = new Vector2i(-1, -1);
+        lResult.Item = pItem;
       }
-      return pResult;
+      return lResult;
     }
-    #endregion
     #endregion
   }
 }

@@ -66,7 +66,7 @@ namespace CyvoVia.Gourmania.Model.Play.Combinations
             );
             int lResultCount = lResult.Count;
             lResult.AddRange(
-                mMatrix.Objects.Where<PlayObject>(delegate(PlayObject pObject)
+                mMatrix.Objects.Where(delegate(PlayObject pObject)
                     {
                         return pObject is PlayObjectDropDown && (lResultCount > 0 || (pObject != pFirst && pObject != pSecond));
                     }).Where(delegate(PlayObject pObject)
@@ -98,7 +98,7 @@ namespace CyvoVia.Gourmania.Model.Play.Combinations
             return mMatrix.Objects.Select(delegate(PlayObject pObject)
             {
                 return GetCandidate(pObject, HalfDirections);
-            }).Any((CombinationCandidate lCandidate) => lCandidate != null);
+            }).Any(lCandidate => lCandidate != null);
         }
 
         public CombinationCandidate GetRandomCandidate()
@@ -106,7 +106,7 @@ namespace CyvoVia.Gourmania.Model.Play.Combinations
             return mMatrix.Objects.Select(delegate(PlayObject pObject)
             {
                 return GetCandidate(pObject, HalfDirections);
-            }).Where((CombinationCandidate lCandidate) => lCandidate != null).ToList().Random();
+            }).Where(lCandidate => lCandidate != null).ToList().Random();
         }
 
         public CombinationCandidate GetCandidate(PlayObject pObject, params Vector2i[] pDirections)
@@ -208,12 +208,12 @@ namespace CyvoVia.Gourmania.Model.Play.Combinations
 
         private IList<PlayObject> Check(PlayObject pObject, bool pVertical)
         {
-            var result = new List<PlayObject> {pObject};
+            var lResult = new List<PlayObject> {pObject};
 
-            result.AddRange(EnumerateDirection(pObject, (pVertical ? -Vector2i.Down : Vector2i.Right)));
-            if (result.Count >= 3)
+            lResult.AddRange(EnumerateDirection(pObject, (pVertical ? -Vector2i.Down : Vector2i.Right)));
+            if (lResult.Count >= 3)
             {
-                return result;
+                return lResult;
             }
             return null;
         }
@@ -276,13 +276,12 @@ namespace CyvoVia.Gourmania.Model.Play.Combinations
 
         private IEnumerable<Combination> GetCombinationsMatch34(IList<IList<PlayObject>> pLines, PlayObject pMainObject, Func<IList<PlayObject>, bool> pAffected)
         {
-            Func<IList<PlayObject>, bool> predicate = delegate(IList<PlayObject> pLine)
+            Func<IList<PlayObject>, bool> lPredicate = delegate(IList<PlayObject> pLine)
             {
                 return pLine.Count >= 3 && !pAffected(pLine);
             };
-            foreach (IList<PlayObject> list in pLines.RemoveWhere(predicate))
+            foreach (IList<PlayObject> lLine in pLines.RemoveWhere(lPredicate))
             {
-                IList<PlayObject> lLine = list;
                 PlayObject lMainObject = lLine.Contains(pMainObject) ? pMainObject : lLine[0];
                 yield return
                     new Combination(lLine, lMainObject, lLine.Count == 3 ? CombinationType.Match3 : CombinationType.Match4);

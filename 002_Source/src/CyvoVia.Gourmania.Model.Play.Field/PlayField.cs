@@ -91,10 +91,9 @@ namespace CyvoVia.Gourmania.Model.Play.Field
 
 		internal PlayFieldChangeSequence ApplyMegaBoom()
 		{
-			PlayFieldChangeSequence lSequence = null;
+			PlayFieldChangeSequence lSequence = new PlayFieldChangeSequence();
 
 			PlayFieldChange lChange = new PlayFieldChange();
-			lSequence = new PlayFieldChangeSequence();
 
 			List<PlayObject> lObjects = Matrix.GetRandomObjectsToGenerate(Statistics.MovesLeft, null).ToList();
 			List<Combination> lCombinations = new List<Combination>();
@@ -408,13 +407,13 @@ namespace CyvoVia.Gourmania.Model.Play.Field
 			const int TRY_COUNT = 10;
 			for (var retry = 0; retry < TRY_COUNT; retry++)
 			{
-				bool lLastFailed = false;
+				bool lAnyFailed = false;
 				foreach (PlayFieldCell lCell in pCells)
 				{
-					lLastFailed |= GenerateRandomCell(lCell);
+					lAnyFailed |= GenerateRandomCell(lCell);
 				}
 
-				if (!lLastFailed && mCombinationFinder.IsExistCandidate() || retry == TRY_COUNT - 1)
+				if (!lAnyFailed && mCombinationFinder.IsExistCandidate() || retry == TRY_COUNT - 1)
 				{
 					return;
 				}

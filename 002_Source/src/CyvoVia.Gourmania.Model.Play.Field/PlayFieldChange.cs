@@ -283,13 +283,13 @@ namespace CyvoVia.Gourmania.Model.Play.Field
 
 		internal void Animate(PlayFieldAnimation pAnimation)
 		{
-			IList<PlayFieldAnimation> vAniamtions = null;
-			if (!mAnimations.TryGetValue(pAnimation.Position, out vAniamtions))
+			IList<PlayFieldAnimation> vAnimations = null;
+			if (!mAnimations.TryGetValue(pAnimation.Position, out vAnimations))
 			{
-				mAnimations.Add(pAnimation.Position, vAniamtions = new List<PlayFieldAnimation>());
+				mAnimations.Add(pAnimation.Position, vAnimations = new List<PlayFieldAnimation>());
 			}
 
-			vAniamtions.Add(pAnimation);
+			vAnimations.Add(pAnimation);
 		}
 
 		internal void CellChange(PlayFieldCell pCell)

@@ -46,10 +46,10 @@ namespace CyvoVia.Gourmania.Model.Play.Field
         for (Int32 i = 0; i < Size.x; i++)
           for (Int32 j = 0; j < Size.y; j++)
           {
-            PlayObject pObject = mObjects[i, j];
-            if (pObject != null)
+            PlayObject lObject = mObjects[i, j];
+            if (lObject != null)
             {
-              yield return pObject;
+              yield return lObject;
             }
           }
       }
@@ -62,10 +62,10 @@ namespace CyvoVia.Gourmania.Model.Play.Field
         for (Int32 i = 0; i < Size.x; i++)
           for (Int32 j = 0; j < Size.y; j++)
           {
-            PlayFieldCell pCell = mCells[i, j];
-            if (pCell != null)
+            PlayFieldCell lCell = mCells[i, j];
+            if (lCell != null)
             {
-              yield return pCell;
+              yield return lCell;
             }
           }
       }
@@ -75,37 +75,37 @@ namespace CyvoVia.Gourmania.Model.Play.Field
     {
       get
       {
-        Dictionary<Vector2i, PlayFieldCell> pResult =
+        Dictionary<Vector2i, PlayFieldCell> lResult =
           new Dictionary<Vector2i, PlayFieldCell>(Vector2i.Comparer);
 
-        PlayFieldCell pGenerator = null;
+        PlayFieldCell lGenerator = null;
         for (int i = 0; i < Size.x; i++)
         {
           for (int j = 0; j < Size.y; j++)
           {
-            PlayFieldCell pCell = GetCell(i, j);
-            if (pCell != null && pCell.IsObjectGenerator)
+            PlayFieldCell lCell = GetCell(i, j);
+            if (lCell != null && lCell.IsObjectGenerator)
             {
-              pGenerator = pCell;
+              lGenerator = lCell;
             }
 
-            if (pGenerator != null)
+            if (lGenerator != null)
             {
-              PlayObject pObject = GetObject(i, j);
-              if (pCell != null && pObject == null)
+              PlayObject lObject = GetObject(i, j);
+              if (lCell != null && lObject == null)
               {
-                pResult.Add(pCell.Position, pGenerator);
+                lResult.Add(lCell.Position, lGenerator);
               }
               else
               {
-                pGenerator = null;
+                lGenerator = null;
               }
             }
           }
-          pGenerator = null;
+          lGenerator = null;
         }
 
-        return pResult;
+        return lResult;
       }
     }
 
@@ -113,10 +113,10 @@ namespace CyvoVia.Gourmania.Model.Play.Field
     {
       for (Int32 i = 0; i < NearDiagonalDirections.Length; i++)
       {
-        PlayObject pNearObject = this[pObject.Position + NearDiagonalDirections[i]];
-        if (pNearObject != null)
+        PlayObject lNearObject = this[pObject.Position + NearDiagonalDirections[i]];
+        if (lNearObject != null)
         {
-          yield return pNearObject;
+          yield return lNearObject;
         }
       }
     }
@@ -125,10 +125,10 @@ namespace CyvoVia.Gourmania.Model.Play.Field
     {
       for (Int32 i = 0; i < NearDirections.Length; i++)
       {
-        PlayObject pNearObject = this[pObject.Position + NearDirections[i]];
-        if (pNearObject != null)
+        PlayObject lNearObject = this[pObject.Position + NearDirections[i]];
+        if (lNearObject != null)
         {
-          yield return pNearObject;
+          yield return lNearObject;
         }
       }
     }
@@ -142,13 +142,13 @@ namespace CyvoVia.Gourmania.Model.Play.Field
     {
       for (Int32 i = 0; i < NearDirections.Length; i++)
       {
-        Vector2i pPosition = pCell.Position + NearDirections[i];
-        if (IsValidPosition(pPosition))
+        Vector2i lPosition = pCell.Position + NearDirections[i];
+        if (IsValidPosition(lPosition))
         {
-          PlayFieldCell pNearCell = GetCell(pPosition);
-          if (pNearCell != null)
+          PlayFieldCell lNearCell = GetCell(lPosition);
+          if (lNearCell != null)
           {
-            yield return pNearCell;
+            yield return lNearCell;
           }
         }
       }
@@ -156,22 +156,22 @@ namespace CyvoVia.Gourmania.Model.Play.Field
 
     internal PlayObject GetRandomObjectToGenerate(Func<PlayObject, Boolean> pPredicate)
     {
-      List<PlayObject> pObjects = Objects.Where(o =>
+      List<PlayObject> lObjects = Objects.Where(o =>
         !o.IsFrozen && o is PlayObjectColor && 
         (pPredicate == null || pPredicate(o))).ToList();
 
-      return pObjects.Count > 0 ? pObjects.Random() : null;
+      return lObjects.Count > 0 ? lObjects.Random() : null;
     }
 
     internal IEnumerable<PlayObject> GetRandomObjectsToGenerate(Int32 pCount, Func<PlayObject, Boolean> pWhere)
     {
-      IEnumerable<PlayObject> pObjects = Objects.Where(o => !o.IsFrozen && o is PlayObjectColor);
+      IEnumerable<PlayObject> lObjects = Objects.Where(o => !o.IsFrozen && o is PlayObjectColor);
       if (pWhere != null)
       {
-        pObjects = pObjects.Where(pWhere);
+        lObjects = lObjects.Where(pWhere);
       }
 
-      return pObjects.Shuffle().Take(pCount);
+      return lObjects.Shuffle().Take(pCount);
     }
 
     internal IEnumerable<PlayObject> GetHorizontalLine(Int32 y)
@@ -180,10 +180,10 @@ namespace CyvoVia.Gourmania.Model.Play.Field
       {
         for (Int32 i = 0; i < Size.x; i++)
         {
-          PlayObject pObject = mObjects[i, y];
-          if (pObject != null)
+          PlayObject lObject = mObjects[i, y];
+          if (lObject != null)
           {
-            yield return pObject;
+            yield return lObject;
           }
         }
       }
@@ -195,10 +195,10 @@ namespace CyvoVia.Gourmania.Model.Play.Field
       {
         for (Int32 i = 0; i < Size.y; i++)
         {
-          PlayObject pObject = mObjects[x, i];
-          if (pObject != null)
+          PlayObject lObject = mObjects[x, i];
+          if (lObject != null)
           {
-            yield return pObject;
+            yield return lObject;
           }
         }
       }
@@ -278,8 +278,8 @@ namespace CyvoVia.Gourmania.Model.Play.Field
 
     public Int32 GetObjectsCount(Int32 pId)
     {
-      Int32 pCount;
-      return mObjectsCount.TryGetValue(pId, out pCount) ? pCount : 0;
+      Int32 lCount;
+      return mObjectsCount.TryGetValue(pId, out lCount) ? lCount : 0;
     }
 
     public PlayObject GetObject(Int32 x, Int32 y)
@@ -311,11 +311,11 @@ namespace CyvoVia.Gourmania.Model.Play.Field
 
     public void Swap(PlayObject pFirst, PlayObject pSecond)
     {
-      Vector2i pFirstPosition = pFirst.Position;
-      Vector2i pSecondPosition = pSecond.Position;
+      Vector2i lFirstPosition = pFirst.Position;
+      Vector2i lSecondPosition = pSecond.Position;
 
-      pFirst.Position = pSecondPosition;
-      pSecond.Position = pFirstPosition;
+      pFirst.Position = lSecondPosition;
+      pSecond.Position = lFirstPosition;
 
       this[pFirst.Position] = pFirst;
       this[pSecond.Position] = pSecond;

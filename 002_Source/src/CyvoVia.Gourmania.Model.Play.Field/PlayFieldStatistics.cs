@@ -119,7 +119,7 @@ namespace CyvoVia.Gourmania.Model.Play.Field {
 		/// Текущий набраный счет.
 		/// </summary>
 		public Int32 Score {
-			get { return (this.Percent * 800); }
+			get { return (this.Percent * Level.ScorePerPercent); }
 		}
 
 		/// <summary>

@@ -43,9 +43,9 @@ namespace CyvoVia.Gourmania.Model.Play.Objects {
 
 		PlayFieldChange GenerateObjects() {
 			PlayFieldChange lChange = new PlayFieldChange();
-			var lFields = this.Field.Matrix.GetRandomObjectsToGenerate(GeneratedObjectsCount,
+			var lObjects = this.Field.Matrix.GetRandomObjectsToGenerate(GeneratedObjectsCount,
 				iObject => iObject.Type != LevelElementType.Common6).ToList();
-			foreach (PlayObject iObject in lFields) {
+			foreach (PlayObject iObject in lObjects) {
 				PlayObject lObject = this.Field.ReplaceObject(LevelElementType.Common6, iObject);
 				lChange.Destroy(iObject, CombinationType.Changed);
 				lChange.CurveAdd(lObject, this.Position, lObject.Position);

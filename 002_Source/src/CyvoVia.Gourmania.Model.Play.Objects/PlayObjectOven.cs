@@ -29,9 +29,9 @@ namespace CyvoVia.Gourmania.Model.Play.Objects {
 
 			PlayFieldChange lChange = new PlayFieldChange();
 
-			List<PlayObject> lFields = this.Field.Matrix.GetRandomObjectsToGenerate(GeneratedObjectsCount,
+			List<PlayObject> lObjects = this.Field.Matrix.GetRandomObjectsToGenerate(GeneratedObjectsCount,
 				iObject => iObject.Type != lType).ToList();
-			foreach (PlayObject iObject in lFields) {
+			foreach (PlayObject iObject in lObjects) {
 				PlayObject lObject = this.Field.ReplaceObject(lType, iObject);
 				lChange.Destroy(iObject, CombinationType.Changed);
 				lChange.CurveAdd(lObject, this.Position, lObject.Position);

@@ -19,7 +19,7 @@ namespace CyvoVia.Gourmania.Model.Static.Levels
         /// <summary>
         /// Score of one percent of the targets (PlayFieldStatistics.Score).
         /// </summary>
-        private const int ScorePerPercent = 800;
+        internal const int ScorePerPercent = 800;
 
         private LevelCell[,] mCells;
 

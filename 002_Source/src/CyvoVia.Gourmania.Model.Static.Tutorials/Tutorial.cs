@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
+using CyvoVia.Core.Math;
+using CyvoVia.Gourmania.Model.Static.Levels;
 
 namespace CyvoVia.Gourmania.Model.Static.Tutorials
 {
@@ -20,9 +23,9 @@ namespace CyvoVia.Gourmania.Model.Static.Tutorials
             /* 3 - 0 */
             Steps.Add(step = new TutorialStep(3, 0, TutorialStepType.Bank) { Previous = Win });
             /* 6 - 1 */
-            Steps.Add(step = new TutorialStep(6, 1, TutorialStepType.Boost) { Boost = 40, Position = new CyvoVia.Core.Math.Vector2i(6, 3) });
+            Steps.Add(step = new TutorialStep(6, 1, TutorialStepType.Boost) { Boost = 40, Position = new Vector2i(6, 3) });
             /* 10 - 1 */
-            Steps.Add(step = new TutorialStep(10, 1, TutorialStepType.Boost) { Boost = 41, Position = new CyvoVia.Core.Math.Vector2i(0, 2) });
+            Steps.Add(step = new TutorialStep(10, 1, TutorialStepType.Boost) { Boost = 41, Position = new Vector2i(0, 2) });
             /* 11 - 1 */
             Steps.Add(step = new TutorialStep(11, 1, TutorialStepType.Targets) { Mask = TutorialLevelMask.Tutor_11_1 });
             /* 13 - 1 */
@@ -30,11 +33,11 @@ namespace CyvoVia.Gourmania.Model.Static.Tutorials
             Steps.Add(step = new TutorialStep(13, 2, TutorialStepType.Field) { Mask = TutorialLevelMask.Tutor_13_2, Previous = step });
             Steps.Add(step = new TutorialStep(13, 3, TutorialStepType.Field) { Mask = TutorialLevelMask.Tutor_13_3, Previous = step });
             /* 14 - 1 */
-            Steps.Add(step = new TutorialStep(14, 1, TutorialStepType.BoostUse) { Boost = 40, Position = new CyvoVia.Core.Math.Vector2i(4, 2) });
+            Steps.Add(step = new TutorialStep(14, 1, TutorialStepType.BoostUse) { Boost = 40, Position = new Vector2i(4, 2) });
             /* 15 - 1 */
             Steps.Add(step = new TutorialStep(15, 1, TutorialStepType.Boost) { Boost = 35 });
             /* 19 - 1 */
-            Steps.Add(step = new TutorialStep(19, 1, TutorialStepType.Boost) { Boost = 34, Position = new CyvoVia.Core.Math.Vector2i(1, 1) });
+            Steps.Add(step = new TutorialStep(19, 1, TutorialStepType.Boost) { Boost = 34, Position = new Vector2i(1, 1) });
             /* 23 - 0 */
             Steps.Add(step = new TutorialStep(23, 0, TutorialStepType.BoostEnter) { Boost = 42, Previous = Enter });
             /* 23 - 1 */
@@ -78,9 +81,9 @@ namespace CyvoVia.Gourmania.Model.Static.Tutorials
             Steps.Add(step = new TutorialStep(191, 1, TutorialStepType.Field) { Mask = TutorialLevelMask.Tutor_191_1 });
         }
 
-        public static bool IsValidGenerateBoost(int pLevel, int pBoost, CyvoVia.Core.Math.Vector2i pPosition)
+        public static bool IsValidGenerateBoost(int pLevel, int pBoost, Vector2i pPosition)
         {
-            var has = System.Linq.Enumerable.Any(Steps, i => i.Level == pLevel && i.Type == TutorialStepType.BoostObject && i.Boost == pBoost);
+            var has = Steps.Any(i => i.Level == pLevel && i.Type == TutorialStepType.BoostObject && i.Boost == pBoost);
             if (!has) return true;
             switch (pBoost)
             {
@@ -93,26 +96,26 @@ namespace CyvoVia.Gourmania.Model.Static.Tutorials
     internal static class TutorialLevelMask
     {
         /* 1 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_1_1 {
+        public static LevelMask Tutor_1_1 {
             get {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[2, 3] = m[3, 3] = m[4, 3] = true;
                 m[2, 4] = m[3, 4] = m[4, 4] = true;
                 return m;
             }
         }
         /* 1 - 2 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_1_2 {
+        public static LevelMask Tutor_1_2 {
             get {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[6, 2] = m[6, 3] = m[6, 4] = m[6, 5] = true;
                 return m;
             }
         }
         /* 2 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_2_1 {
+        public static LevelMask Tutor_2_1 {
             get {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[2, 3] = m[3, 3] = true;
                 m[2, 4] = m[3, 4] = true;
                 m[2, 5] = m[3, 5] = true;
@@ -120,18 +123,18 @@ namespace CyvoVia.Gourmania.Model.Static.Tutorials
             }
         }
         /* 11 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_11_1 {
+        public static LevelMask Tutor_11_1 {
             get {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[1, 2] = m[2, 2] = m[3, 2] = true;
                 m[1, 3] = m[2, 3] = m[3, 3] = true;
                 return m;
             }
         }
         /* 13 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_13_1 {
+        public static LevelMask Tutor_13_1 {
             get {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[1, 3] = m[2, 3] = true;
                 m[1, 4] = m[2, 4] = true;
                 m[1, 5] = m[2, 5] = true;
@@ -140,9 +143,9 @@ namespace CyvoVia.Gourmania.Model.Static.Tutorials
             }
         }
         /* 13 - 2 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_13_2 {
+        public static LevelMask Tutor_13_2 {
             get {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[3, 3] = m[4, 3] = true;
                 m[3, 4] = m[4, 4] = true;
                 m[3, 5] = m[4, 5] = true;
@@ -151,37 +154,37 @@ namespace CyvoVia.Gourmania.Model.Static.Tutorials
             }
         }
         /* 13 - 3 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_13_3 {
+        public static LevelMask Tutor_13_3 {
             get {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[1, 6] = m[2, 6] = m[3, 6] = m[4, 6] = true;
                 m[3, 5] = true;
                 return m;
             }
         }
         /* 28 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_28_1 {
+        public static LevelMask Tutor_28_1 {
             get {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[3, 2] = m[4, 2] = m[5, 2] = true;
                 m[3, 3] = m[4, 3] = m[5, 3] = true;
                 return m;
             }
         }
         /* 28 - 2 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_28_2 {
+        public static LevelMask Tutor_28_2 {
             get {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[4, 2] = m[4, 3] = m[4, 4] = m[4, 5] = true;
                 return m;
             }
         }
         /* 31 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_31_1
+        public static LevelMask Tutor_31_1
         {
             get
             {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[2, 2] = m[5, 2] = true;
                 m[3, 3] = m[4, 3] = true;
                 m[3, 4] = m[4, 4] = true;
@@ -190,21 +193,21 @@ namespace CyvoVia.Gourmania.Model.Static.Tutorials
             }
         }
         /* 41 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_41_1
+        public static LevelMask Tutor_41_1
         {
             get
             {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 for (var x = 2; x <= 5; x++) for (var y = 2; y <= 5; y++) m[x, y] = true;
                 return m;
             }
         }
         /* 56 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_56_1
+        public static LevelMask Tutor_56_1
         {
             get 
             {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[4, 1] = m[5, 1] = true;
                 m[3, 2] = m[4, 2] = m[5, 2] = true;
                 m[5, 3] = true;
@@ -213,11 +216,11 @@ namespace CyvoVia.Gourmania.Model.Static.Tutorials
             }
         }
         /* 56 - 2 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_56_2
+        public static LevelMask Tutor_56_2
         {
             get
             {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[3, 2] = m[4, 2] = true;
                 m[1, 3] = m[2, 3] = m[3, 3] = m[4, 3] = true;
                 m[3, 4] = m[4, 4] = true;
@@ -225,54 +228,54 @@ namespace CyvoVia.Gourmania.Model.Static.Tutorials
             }
         }
         /* 71 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_71_1
+        public static LevelMask Tutor_71_1
         {
             get
             {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[2, 3] = m[3, 3] = m[4, 3] = true;
                 m[2, 4] = m[3, 4] = m[4, 4] = true;
                 return m;
             }
         }
         /* 102 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_102_1
+        public static LevelMask Tutor_102_1
         {
             get
             {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[3, 3] = m[4, 3] = m[5, 3] = true;
                 m[3, 4] = m[4, 4] = m[5, 4] = true;
                 return m;
             }
         }
         /* 131 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_131_1
+        public static LevelMask Tutor_131_1
         {
             get
             {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[2, 3] = m[3, 3] = m[4, 3] = m[5, 3] = true;
                 m[2, 4] = m[3, 4] = m[4, 4] = m[5, 4] = true;
                 return m;
             }
         }
         /* 161 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_161_1
+        public static LevelMask Tutor_161_1
         {
             get
             {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[3, 2] = m[4, 2] = true;
                 return m;
             }
         }
         /* 164 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_164_1
+        public static LevelMask Tutor_164_1
         {
             get
             {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[4, 3] = m[5, 3] = m[6, 3] = true;
                 m[4, 4] = m[5, 4] = m[6, 4] = true;
                 m[4, 5] = m[5, 5] = m[6, 5] = true;
@@ -280,11 +283,11 @@ namespace CyvoVia.Gourmania.Model.Static.Tutorials
             }
         }
         /* 191 - 1 */
-        public static CyvoVia.Gourmania.Model.Static.Levels.LevelMask Tutor_191_1
+        public static LevelMask Tutor_191_1
         {
             get
             {
-                var m = new CyvoVia.Gourmania.Model.Static.Levels.LevelMask(CyvoVia.Gourmania.Model.Static.Levels.Level.MaxSize);
+                var m = new LevelMask(Level.MaxSize);
                 m[4, 2] = m[5, 2] = m[6, 2] = true;
                 m[4, 3] = m[5, 3] = m[6, 3] = true;
                 m[4, 4] = m[5, 4] = m[6, 4] = true;
@@ -308,7 +311,7 @@ namespace CyvoVia.Gourmania.Model.Static.Tutorials
         public int Level { get; internal set; }
         public int Part { get; internal set; }
         public int Boost { get; internal set; }
-        public CyvoVia.Gourmania.Model.Static.Levels.LevelMask Mask { get; internal set; }
-        public CyvoVia.Core.Math.Vector2i Position { get; internal set; }
+        public LevelMask Mask { get; internal set; }
+        public Vector2i Position { get; internal set; }
     }
 }

@@ -63,7 +63,7 @@ namespace CyvoVia.Gourmania.Model.User.Episodes
         }
         public ItemPrice Price
         {
-            get { return new ItemPrice(Episode.Price.Item, (int)System.Math.Round(((float)Episode.Price.Count / (float)Episode.Friends) * (Episode.Friends - FriendsHelpCount))); }
+            get { return new ItemPrice(Episode.Price.Item, (int)System.Math.Round(((float)Episode.Price.Count / Episode.Friends) * (Episode.Friends - FriendsHelpCount))); }
         }
         public int FinishedCount
         {

@@ -64,7 +64,7 @@ namespace CyvoVia.Gourmania.Model.User.Fairs
             for (var i = 0; i < Fair.Levels.Count; i++)
             {
                 var level = Fair.Levels[i + 1];
-                var userLevel = Levels[(i + 1)];
+                var userLevel = Levels[i + 1];
                 userLevel.IsOpen = true;
                 if (!userLevel.IsFinished)
                 {
