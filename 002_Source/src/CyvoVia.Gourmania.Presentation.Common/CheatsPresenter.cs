@@ -42,11 +42,11 @@ namespace CyvoVia.Gourmania.Presentation.Common
                     {
                         Log.Info(LogTag, pValue);
 
-                        string[] pArgs = pValue.Split(' ');
-                        string pCommand = pArgs[0].ToLowerInvariant();
-                      	pArgs = pArgs.Skip(count: 1).ToArray();
+                        string[] lArgs = pValue.Split(' ');
+                        string lCommand = lArgs[0].ToLowerInvariant();
+                        lArgs = lArgs.Skip(1).ToArray();
 
-                      	ApplyCommand(pCommand, pArgs);
+                        ApplyCommand(lCommand, lArgs);
                     }
                     finally
                     {
@@ -88,20 +88,20 @@ namespace CyvoVia.Gourmania.Presentation.Common
 
         private void ApplyMoney(string[] pArgs)
         {
-            int pCount;
-            if (pArgs.Length != 1 || !int.TryParse(pArgs[0], out pCount) || pCount <= 0)
+            int lCount;
+            if (pArgs.Length != 1 || !int.TryParse(pArgs[0], out lCount) || lCount <= 0)
                 return;
 
-            UserData.GainItem(UserData.Items.All[3], pCount);
+            UserData.GainItem(UserData.Items.All[3], lCount);
         }
 
         private void ApplyLevel(string[] pArgs)
         {
-            int pLevels;
-            if (pArgs.Length != 1 || !int.TryParse(pArgs[0], out pLevels) || pLevels <= 0)
+            int lLevels;
+            if (pArgs.Length != 1 || !int.TryParse(pArgs[0], out lLevels) || lLevels <= 0)
                 return;
 
-            UserData.GainLevel(pLevels);
+            UserData.GainLevel(lLevels);
         }
 
         private void ApplyReset(string[] pArgs)

@@ -13,10 +13,6 @@ namespace CyvoVia.Gourmania.Presentation.Common
 
         private const float ViewWeight = 0.2f;
 
-        #endregion
-
-        #region Fields
-
         private float mActionsValue;
         private int mProcessedActions;
         private bool mViewReady;
@@ -37,7 +33,7 @@ namespace CyvoVia.Gourmania.Presentation.Common
 
         #endregion
 
-        #region Coonstructors
+        #region Constructors
 
         protected LoaderPresenter()
         {
@@ -52,7 +48,7 @@ namespace CyvoVia.Gourmania.Presentation.Common
             View.Ready += OnViewReady;
             View.Error += OnViewError;
 
-            Model.Run(PrecessAction);
+            Model.Run(ProcessAction);
         }
 
         protected void OnProgressAction(float pProgress)
@@ -119,13 +115,13 @@ namespace CyvoVia.Gourmania.Presentation.Common
 
                 OnProgress();
 
-                Thread.Sleep(millisecondsTimeout: 100);
+                Thread.Sleep(100);
             }
 
             return true;
         }
 
-        private void PrecessAction()
+        private void ProcessAction()
         {
             try
             {
@@ -146,7 +142,7 @@ namespace CyvoVia.Gourmania.Presentation.Common
 
                 if (mProcessedActions < Actions.Count)
                 {
-                    Model.Run(PrecessAction);
+                    Model.Run(ProcessAction);
                 }
                 else
                 {

@@ -43,7 +43,7 @@ namespace CyvoVia.Gourmania.Presentation.Common
 
             Game.View.Run(() => View.Hide());
 
-            Create<MenuPresenter>(new MenuPresenter());
+            Create(new MenuPresenter());
         }
 
         #region Load

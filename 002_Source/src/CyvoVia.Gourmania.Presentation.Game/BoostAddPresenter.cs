@@ -114,7 +114,7 @@ namespace CyvoVia.Gourmania.Presentation.Game
                     if (!Alive)
                         return;
 
-                    Create<BankPresenter>(new BankPresenter(BankReferrer.Boost));
+                    Create(new BankPresenter(BankReferrer.Boost));
                 });
             });
         }

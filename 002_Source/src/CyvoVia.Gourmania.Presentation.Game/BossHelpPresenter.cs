@@ -164,7 +164,7 @@ namespace CyvoVia.Gourmania.Presentation.Game
                     if (!Alive)
                         return;
 
-                    Create<BankPresenter>(new BankPresenter(BankReferrer.BossHelp));
+                    Create(new BankPresenter(BankReferrer.BossHelp));
                 });
             });
         }

@@ -123,14 +123,13 @@ namespace CyvoVia.Gourmania.Presentation.Game
 
         private void ToScene()
         {
-            IScenePresenter lPresenter = null;
+            IScenePresenter lPresenter;
             if (UserData.Levels.Current.Id == 1 && UserData.IsEnoughLives())
                 lPresenter = new LevelPresenter(UserData.Levels.All[1], 0);
             else
                 lPresenter = new Area.AreaPresenter();
 
-            GamePresenter game = Parent<GamePresenter>();
-            game.SwitchScene(this, lPresenter);
+            Parent<GamePresenter>().SwitchScene(this, lPresenter);
         }
     }
 }

@@ -123,13 +123,13 @@ namespace CyvoVia.Gourmania.Presentation.Level {
             Create(new LevelBoostsPanelPresenter());
             Create(new LevelPausePanelPresenter());
             SetLock(true);
-            var pLevelTargetsRibbonPresenter = new LevelTargetsRibbonPresenter();
-            pLevelTargetsRibbonPresenter.Destroyed += pPresenter => {
+            var lTargetsRibbonPresenter = new LevelTargetsRibbonPresenter();
+            lTargetsRibbonPresenter.Destroyed += pPresenter => {
                 if (!Alive) return;
                 Game.View.Run(() => View.StartGame());
-                PlayFieldChangeSequence pDropSequence = Field.ApplyStart();
-                if (!pDropSequence.IsEmpty) {
-                    View.Change(pDropSequence, () => {
+                PlayFieldChangeSequence lDropSequence = Field.ApplyStart();
+                if (!lDropSequence.IsEmpty) {
+                    View.Change(lDropSequence, () => {
                         SetLock(false);
                         CheckTutorial(false);
                         CheckFinish();
@@ -139,14 +139,14 @@ namespace CyvoVia.Gourmania.Presentation.Level {
                     CheckTutorial(false);
                 }
             };
-            Create(pLevelTargetsRibbonPresenter);
+            Create(lTargetsRibbonPresenter);
         }
 
         private void OnHighlight() {
             if (IsFinish) return;
             if (Boost != null) return;
-            IList<PlayObject> pCandidates = Field.GetCandidate();
-            if (pCandidates != null) View.HighlightObjects(pCandidates);
+            IList<PlayObject> lCandidates = Field.GetCandidate();
+            if (lCandidates != null) View.HighlightObjects(lCandidates);
         }
 
         private void OnBack() {
@@ -306,8 +306,7 @@ namespace CyvoVia.Gourmania.Presentation.Level {
                 CheckTutorial(true);
                 OnShowBoost(Boost);
             } else {
-                var lPresenter = new BoostAddPresenter(pItem.Item);
-                Create(lPresenter);
+                Create(new BoostAddPresenter(pItem.Item));
             }
         }
 
@@ -417,9 +416,9 @@ namespace CyvoVia.Gourmania.Presentation.Level {
         /// <param name="pChangeSequence"> Результат хода. </param>
         private void OnMoveFinish(PlayFieldChangeSequence pChangeSequence) {
             if (Level.Level.Type == LevelType.Boss && mBossHelp > 0 && pChangeSequence.CombinationsCount > 0) {
-                int pCount = mBossHelp * pChangeSequence.CombinationsCount;
-                Field.Statistics.OnBossHelpUse(pCount);
-                Child<LevelTargetsPanelPresenter>().OnBossHelpUse(pCount);
+                int lCount = mBossHelp * pChangeSequence.CombinationsCount;
+                Field.Statistics.OnBossHelpUse(lCount);
+                Child<LevelTargetsPanelPresenter>().OnBossHelpUse(lCount);
             }
             SetLock(false);
             CheckTutorial(false);
@@ -436,10 +435,10 @@ namespace CyvoVia.Gourmania.Presentation.Level {
                 CheckTutorial(true);
                 IsFinish = true;
                 var lRibbonPresenter = new LevelWinRibbonPresenter();
-                lRibbonPresenter.Destroyed += param0 => {
-                    PlayFieldChangeSequence pMegaBoom = Field.ApplyMegaBoom();
+                lRibbonPresenter.Destroyed += pPresenter => {
+                    PlayFieldChangeSequence lMegaBoom = Field.ApplyMegaBoom();
                     SetLock(true);
-                    View.Change(pMegaBoom, () => View.WinCollect(() => {
+                    View.Change(lMegaBoom, () => View.WinCollect(() => {
                         SetLock(false);
                         OnFinish(true);
                     }));
@@ -447,12 +446,12 @@ namespace CyvoVia.Gourmania.Presentation.Level {
                 Create(lRibbonPresenter);
             } else if (Field.Statistics.MovesLeft <= 0) {
                 CheckTutorial(true);
-                var lRibbonPresenter = new LevelTargetsFailPresenter();
-                lRibbonPresenter.Repair += pItem => {
+                var lFailPresenter = new LevelTargetsFailPresenter();
+                lFailPresenter.Repair += pItem => {
                     Field.Statistics.OnBoost(pItem);
                 };
-                lRibbonPresenter.Close += () => Model.Run(() => { OnFinish(false); });
-                Create(lRibbonPresenter);
+                lFailPresenter.Close += () => Model.Run(() => { OnFinish(false); });
+                Create(lFailPresenter);
             }
         }
 

@@ -197,7 +197,7 @@ namespace Gourmania.Tests.Jobs
                 foreach (var lLevel in lFair.Levels.Values)
                 {
                     var lStatistics = new PlayFieldStatistics(lLevel.Level);
-                    lStatistics.OnCollect((LevelElementType)1, lStatistics.NeededObjects);
+                    lStatistics.OnCollect(LevelElementType.Common1, lStatistics.NeededObjects);
                     Data.StartLevel(lLevel, null);
                     Data.StopLevel(lLevel, lStatistics, true);
                 }
