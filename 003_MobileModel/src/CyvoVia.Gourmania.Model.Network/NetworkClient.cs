@@ -58,12 +58,12 @@ namespace CyvoVia.Gourmania.Model.Network
             return string.Format("{0}{1}?{2}", Model.ServerAddress, pOperation.Entry, parameters);
         }
 
-        private static string Signature(System.Collections.Specialized.NameValueCollection pParameters, string pSolt)
+        private static string Signature(System.Collections.Specialized.NameValueCollection pParameters, string pSalt)
         {
             var signature = new StringBuilder();
             foreach (var key in pParameters.AllKeys.OrderBy(key => key))
                 signature.AppendFormat("{0}={1}", key, pParameters[key]);
-            signature.Append(pSolt);
+            signature.Append(pSalt);
             return Utils.Hash(signature.ToString());
         }
     }

@@ -95,9 +95,9 @@ namespace CyvoVia.Gourmania.Model.User
 
                 Friends.Update(false);
             }
-            catch (Exception pExeption)
+            catch (Exception e)
             {
-                Log.Exception(LogTag, pExeption);
+                Log.Exception(LogTag, e);
 
                 mLogged = false;
                 mAuthKey = null;
@@ -197,7 +197,7 @@ namespace CyvoVia.Gourmania.Model.User
         {
             get
             {
-                return (UserItems)(Object)mItems;
+                return (UserItems)mItems;
             }
 
             private set
@@ -210,7 +210,7 @@ namespace CyvoVia.Gourmania.Model.User
         {
             get
             {
-                return (UserLevels)(Object)mLevels;
+                return (UserLevels)mLevels;
             }
 
             private set
@@ -223,7 +223,7 @@ namespace CyvoVia.Gourmania.Model.User
         {
             get
             {
-                return (UserEpisodes)(Object)mEpisodes;
+                return (UserEpisodes)mEpisodes;
             }
 
             private set
@@ -236,7 +236,7 @@ namespace CyvoVia.Gourmania.Model.User
         {
             get
             {
-                return (UserFairs)(Object)mFairs;
+                return (UserFairs)mFairs;
             }
 
             private set
@@ -249,7 +249,7 @@ namespace CyvoVia.Gourmania.Model.User
         {
             get
             {
-                return (UserResources)(Object)mResources;
+                return (UserResources)mResources;
             }
             
             private set
@@ -262,7 +262,7 @@ namespace CyvoVia.Gourmania.Model.User
         {
             get
             {
-                return (UserFriends)(Object)mFriends;
+                return (UserFriends)mFriends;
             }
 
             private set
@@ -275,7 +275,7 @@ namespace CyvoVia.Gourmania.Model.User
         {
             get
             {
-                return (UserRequests)(Object)mRequests;
+                return (UserRequests)mRequests;
             }
 
             private set
@@ -288,7 +288,7 @@ namespace CyvoVia.Gourmania.Model.User
         {
             get
             {
-                return (MobileModel)(Object)mModel;
+                return (MobileModel)mModel;
             }
         }
 

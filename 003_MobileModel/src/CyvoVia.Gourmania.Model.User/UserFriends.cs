@@ -187,7 +187,7 @@ namespace CyvoVia.Gourmania.Model.User
             }
             catch (Exception lException)
             {
-                Log.Exception("Model", lException);
+                Log.Exception(MobileModel.LogTag, lException);
             }
 
             OnChange();

@@ -257,7 +257,7 @@ namespace CyvoVia.Gourmania.Model.User
 
 		void SetValue(ResourceType pType, Int64 pTime, Int32 pValue, Boolean pChange)
 		{
-			UserData.Connection.UpdateEntry<Int32, UserResourceData>(mData, (Int32)pType, pData =>
+			UserData.Connection.UpdateEntry(mData, (Int32)pType, pData =>
 				{
 					pData.Type = (Int32)pType;
 					pData.Time = pTime;

@@ -102,8 +102,7 @@ namespace CyvoVia.Gourmania.Model
 
         public void LoadStaticData(Action<float> pProgress)
         {
-            var data = GetData("data/data.amf.z", pProgress);
-            mStaticData.Load(data);
+            mStaticData.Load(GetData("data/data.amf.z", pProgress));
         }
 
         public void LoadUserData(Action<float> pProgress)

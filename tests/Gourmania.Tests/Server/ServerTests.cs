@@ -72,7 +72,7 @@ namespace Gourmania.Tests.Server
         {
             var lLevel = pData.Levels.All[1];
             var lStatistics = new PlayFieldStatistics(lLevel.Level);
-            lStatistics.OnCollect((LevelElementType)1, lStatistics.NeededObjects * pTimes);
+            lStatistics.OnCollect(LevelElementType.Common1, lStatistics.NeededObjects * pTimes);
             Run(pData.Model, () => { pData.StartLevel(lLevel, null); pData.StopLevel(lLevel, lStatistics, true); });
             Run(pData.Model, () => { });
             return lStatistics.Score;

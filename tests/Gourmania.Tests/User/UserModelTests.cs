@@ -78,7 +78,7 @@ namespace Gourmania.Tests.User
         {
             var lLevel = Data.Levels.Current;
             var lStatistics = new PlayFieldStatistics(lLevel.Level);
-            lStatistics.OnCollect((LevelElementType)1, lStatistics.NeededObjects * 3 / 2);
+            lStatistics.OnCollect(LevelElementType.Common1, lStatistics.NeededObjects * 3 / 2);
             Run(() => { Data.StartLevel(lLevel, null); Data.StopLevel(lLevel, lStatistics, true); });
 
             mModel.Dispose();
