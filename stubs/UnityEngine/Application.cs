@@ -15,7 +15,7 @@ namespace UnityEngine
     public static class Application
     {
         static readonly List<string> sLevels = new List<string> { string.Empty };
-        internal static int mLoadedLevel;
+        internal static int sLoadedLevel;
 
         // The folders of the shipped data (beside the program) and of the user's documents (the host may set it).
         public static string streamingAssetsPath { get; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets");
@@ -35,7 +35,7 @@ namespace UnityEngine
         // The index of the level loaded last, in the order levels were first loaded (0: the first scene).
         public static int loadedLevel
         {
-            get { return mLoadedLevel; }
+            get { return sLoadedLevel; }
         }
 
         // Takes effect at the end of the frame.

@@ -86,7 +86,7 @@ namespace UnityEngine
         // Destroys the root objects that are not kept with DontDestroyOnLoad; no scene content is loaded.
         static void LoadLevel()
         {
-            Application.mLoadedLevel = Application.LevelIndex(sLevelToLoad);
+            Application.sLoadedLevel = Application.LevelIndex(sLevelToLoad);
             sLevelToLoad = null;
             foreach (var lObject in sObjects.ToArray())
                 if (lObject.transform.parent == null && !lObject.mDontDestroyOnLoad)

@@ -27,13 +27,13 @@ namespace CyvoVia.Gourmania.View.Area {
 			}
 
 			foreach (Transform lEntryTransform in lPath.transform) {
-				int lLevelId = Serialization.Parse.Int(lEntryTransform.gameObject.name, "level_");
+				int lPlace = Serialization.Parse.Int(lEntryTransform.gameObject.name, "level_");
 				AreaPathEntry lEntry = lEntryTransform.GetComponent<AreaPathEntry>();
 
 				UserLevel lUserLevel = null;
-				if (lEntry != null && lLevelId > 0 && Fair.Levels.TryGetValue(lLevelId, out lUserLevel)) {
+				if (lEntry != null && lPlace > 0 && Fair.Levels.TryGetValue(lPlace, out lUserLevel)) {
 					lEntry.Level = lUserLevel;
-					lEntry.Avalible = lLevelId <= Fair.CurrentLevel.Id;
+					lEntry.Avalible = lPlace <= Fair.CurrentLevel.Id;
 					lEntry.Click += OnPathEntryClick;
 					lEntry.UpdateState();
 				}

@@ -191,9 +191,9 @@ namespace CyvoVia.Gourmania.View.Area {
 
 		public void UpdateFriendLevels(IDictionary<int, UserFriend> pFriendLevels) {
 			foreach (KeyValuePair<int, AreaPathEntry> lEntry in mPathEntries) {
-				UserFriend pFriend = null;
-				if (pFriendLevels.TryGetValue(lEntry.Key, out pFriend)) {
-					lEntry.Value.UpdateAvatar(pFriend.Profile, GetAvatarAngle(lEntry.Key));
+				UserFriend lFriend = null;
+				if (pFriendLevels.TryGetValue(lEntry.Key, out lFriend)) {
+					lEntry.Value.UpdateAvatar(lFriend.Profile, GetAvatarAngle(lEntry.Key));
 				} else {
 					lEntry.Value.UpdateAvatar(null, 0);
 				}
@@ -226,26 +226,26 @@ namespace CyvoVia.Gourmania.View.Area {
 		}
 
 		private float GetAvatarAngle(int pLevel) {
-			Vector3 pForward;
-			Vector3 pBack;
+			Vector3 lForward;
+			Vector3 lBack;
 
-			Vector3 lOreign = mPathEntries[pLevel].transform.localPosition;
+			Vector3 lOrigin = mPathEntries[pLevel].transform.localPosition;
 			if (mPathEntries.ContainsKey(pLevel - 1)) {
 				Vector3 lForwardPosition = mPathEntries[pLevel - 1].transform.localPosition;
-				pForward = (lForwardPosition - lOreign).normalized;
+				lForward = (lForwardPosition - lOrigin).normalized;
 			} else {
-				pForward = Vector3.zero;
+				lForward = Vector3.zero;
 			}
 
 			if (mPathEntries.ContainsKey(pLevel + 1)) {
 				Vector3 lBackPosition = mPathEntries[pLevel + 1].transform.localPosition;
-				pBack = (lBackPosition - lOreign).normalized;
+				lBack = (lBackPosition - lOrigin).normalized;
 			} else {
-				pBack = Vector3.zero;
+				lBack = Vector3.zero;
 			}
 
-			float lForwardAngle = Mathf.Atan2(pForward.y, pForward.x) * Mathf.Rad2Deg;
-			float lBackAngle = Mathf.Atan2(pBack.y, pBack.x) * Mathf.Rad2Deg;
+			float lForwardAngle = Mathf.Atan2(lForward.y, lForward.x) * Mathf.Rad2Deg;
+			float lBackAngle = Mathf.Atan2(lBack.y, lBack.x) * Mathf.Rad2Deg;
 			float lOffset = (360 - Mathf.DeltaAngle(lBackAngle, lForwardAngle)) / 2;
 			float lResult = lForwardAngle + lOffset;
 			if (Mathf.DeltaAngle(lResult, lBackAngle) < 90) {
@@ -430,28 +430,28 @@ namespace CyvoVia.Gourmania.View.Area {
 		}
 
 		private int GetBusDirection(int pLevel) {
-			Vector3 pPrevPosition;
-			Vector3 pCurrentPosition;
-			Vector3 pNextPosition;
+			Vector3 lPrevPosition;
+			Vector3 lCurrentPosition;
+			Vector3 lNextPosition;
 			
-			GetEntryPosition(pLevel, out pNextPosition);
+			GetEntryPosition(pLevel, out lNextPosition);
 			if (mBusEntry != null && mBusEntry.Level.Id == pLevel) {
-				pNextPosition = mBus.localPosition;
+				lNextPosition = mBus.localPosition;
 			}
 			
-			if (GetEntryPosition(pLevel - 1, out pPrevPosition)) {
+			if (GetEntryPosition(pLevel - 1, out lPrevPosition)) {
 				if (mBusEntry != null && mBusEntry.Level.Id == pLevel - 1) {
-					pPrevPosition = mBus.localPosition;
+					lPrevPosition = mBus.localPosition;
 				}
-				pCurrentPosition = pNextPosition;
-			} else if (GetEntryPosition(pLevel + 1, out pCurrentPosition)) {
+				lCurrentPosition = lNextPosition;
+			} else if (GetEntryPosition(pLevel + 1, out lCurrentPosition)) {
 				if (mBusEntry != null && mBusEntry.Level.Id == pLevel + 1) {
-					pCurrentPosition = mBus.localPosition;
+					lCurrentPosition = mBus.localPosition;
 				}
-				pPrevPosition = pNextPosition;
+				lPrevPosition = lNextPosition;
 			}
 
-			return GetBusDirection(pPrevPosition, pCurrentPosition);
+			return GetBusDirection(lPrevPosition, lCurrentPosition);
 		}
 		
 		private int GetBusDirection(Vector3 pFrom, Vector3 pTo) {

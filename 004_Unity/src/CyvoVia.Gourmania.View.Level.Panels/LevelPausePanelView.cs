@@ -61,8 +61,7 @@ namespace CyvoVia.Gourmania.View.Level.Panels
 
             lButton.localScale = Vector3.zero;
 
-            Tweener lTween =
-                lButton.DOScale(1f, 0.8f)
+            lButton.DOScale(1f, 0.8f)
                     .SetEase(Ease.OutElastic)
                     .SetDelay(0.5f)
                     .OnComplete(

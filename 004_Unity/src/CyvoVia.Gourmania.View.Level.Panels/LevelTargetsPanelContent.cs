@@ -80,10 +80,10 @@ namespace CyvoVia.Gourmania.View.Level.Panels
             {
                 int iType = lPair.Key;
 
-                bool lDiamondCollection = Statistics.Level.Type == LevelType.Collection &&
+                bool lIsCollection = Statistics.Level.Type == LevelType.Collection &&
                                           Statistics.Level.Targets.IsCollectionObject((LevelElementType)iType);
 
-                Sprite lSprite = lDiamondCollection
+                Sprite lSprite = lIsCollection
                                      ? ViewUtils.GetCollectionSprite(Statistics.Level.Id)
                                      : ViewUtils.GetObjectSprite(iType);
                 if (lSprite == null)

@@ -98,7 +98,7 @@ namespace CyvoVia.Gourmania.View.Level.Panels
 
             foreach (LevelTargetsPanelContent lContent in Contents)
             {
-                lContent.OnCollect((int)pObject.Type);
+                lContent.OnCollect(lType);
             }
         }
 

@@ -16,7 +16,7 @@ namespace CyvoVia.Gourmania.View.Level.Ribbons
         public Transform BossFox;
         public Transform[] BossFairs;
 
-        public UnityEngine.UI.Text BossTitleText;
+        public Text BossTitleText;
 
         public CyvoVia.Gourmania.Model.Static.Levels.Level Level { get; set; }
 

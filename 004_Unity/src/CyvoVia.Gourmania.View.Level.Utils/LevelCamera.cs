@@ -10,8 +10,8 @@ namespace CyvoVia.Gourmania.View.Level.Utils
         const float CameraOffset = 0.16f;
 
         public static readonly Vector4 Interface = new Vector4(180, 120, 120, 180);
-        public static readonly Vector2 InterfaceSize = new Vector2(LevelCamera.Interface.x + LevelCamera.Interface.z, LevelCamera.Interface.w + LevelCamera.Interface.y);
-        public static readonly Vector2 Offset = (new Vector2(LevelCamera.Interface.z - LevelCamera.Interface.x, LevelCamera.Interface.w - LevelCamera.Interface.y)) / 2;
+        public static readonly Vector2 InterfaceSize = new Vector2(Interface.x + Interface.z, Interface.w + Interface.y);
+        public static readonly Vector2 Offset = (new Vector2(Interface.z - Interface.x, Interface.w - Interface.y)) / 2;
 
         Vector2i mSize;
         Vector3 mPosition;
@@ -44,9 +44,9 @@ namespace CyvoVia.Gourmania.View.Level.Utils
                 var lInterfaceSize = mInterface.rect.size;
 
                 if (mCamera.aspect < 1)
-                    lResult.y = mCameraSize.y * LevelCamera.Offset.y / lInterfaceSize.y;
+                    lResult.y = mCameraSize.y * Offset.y / lInterfaceSize.y;
                 else
-                    lResult.x = mCameraSize.x * LevelCamera.Offset.x / lInterfaceSize.x;
+                    lResult.x = mCameraSize.x * Offset.x / lInterfaceSize.x;
 
                 return lResult;
             }

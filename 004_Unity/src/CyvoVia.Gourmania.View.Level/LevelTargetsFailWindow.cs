@@ -42,12 +42,12 @@ namespace CyvoVia.Gourmania.View.Level
 		{
 			base.OnCreateView ();
 
-			bool isKarat = Statistics.Level.Type == LevelType.Boss;
+			bool isBoss = Statistics.Level.Type == LevelType.Boss;
 			
-			ContainerNormal.SetActive (!isKarat);
-			ContainerFox.SetActive (isKarat);
+			ContainerNormal.SetActive (!isBoss);
+			ContainerFox.SetActive (isBoss);
 			
-			if (!isKarat)
+			if (!isBoss)
 			{
 				CreateTargets ();
 			}
@@ -73,7 +73,7 @@ namespace CyvoVia.Gourmania.View.Level
 				}
 			}
 
-			CreateProducts (isKarat ? ProductsFox : ProductsNormal);
+			CreateProducts (isBoss ? ProductsFox : ProductsNormal);
 
 			if (mAskFriend != null)
 			{

@@ -487,13 +487,13 @@ namespace CyvoVia.Gourmania.View.Level
 
 		private IEnumerator HighlightCoroutine()
 		{
-			this.mLastActionTime = Time.time + 5f;
+			this.mLastActionTime = Time.time + DelayRepeatHighlightTime;
 
 			while (this.Alive)
 			{
 				float lDelayTime = 0f;
 
-				while ((lDelayTime = this.mLastActionTime + 5f - Time.time) > 0f)
+				while ((lDelayTime = this.mLastActionTime + DelayActionsHighlightTime - Time.time) > 0f)
 					yield return new WaitForSeconds(lDelayTime);
 
 				if (this.Lock > 0)
@@ -505,7 +505,7 @@ namespace CyvoVia.Gourmania.View.Level
 				if (this.Highlight != null)
 					this.Highlight();
 
-				this.mLastActionTime = Time.time + 5f;
+				this.mLastActionTime = Time.time + DelayRepeatHighlightTime;
 			}
 		}
 

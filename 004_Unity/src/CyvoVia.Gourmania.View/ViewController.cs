@@ -98,7 +98,7 @@ namespace CyvoVia.Gourmania.View
             public GameObject EpisodeComplete;
         }
 
-        public ViewController.PrefabViews Views;
+        public PrefabViews Views;
         public GameObject InterfaceRoot;
         public GameObject Loading;
 
